@@ -318,7 +318,7 @@ namespace LolipopPage
 					AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_pouring_juice);
 
 					ingredient.GetComponent<DynamicAsset>().url = "soltevan/Ingredient/kettle2.png";
-					m_pot.GetComponent<Container>().AddFood(url: "soltevan/Ingredient/inbowl/water1.png", material: m_bowMat, reflectTool: true, noiseFactor: 3);
+					m_pot.GetComponent<Container>().AddFood("soltevan/Ingredient/inbowl/water1.png", m_bowMat, true, 3);
 
 					//add particles
 					particleWater.transform.position = ingredient.GetComponent<PourIngredient>().triggle.transform.position;
@@ -497,7 +497,7 @@ namespace LolipopPage
 
 				particle.transform.position = m_flavorBottle.GetComponent<PourIngredient>().triggle.transform.position;
 				particle.GetComponent<Particle2DSystem>().Play();
-				m_pot.GetComponent<Container>().AddFood(url: "soltevan/lolipop/syrup/pot_powder" + (m_flavorIndex + 1) + "_1.png", material: m_bowMat, reflectTool: true, noiseFactor: 3);
+				m_pot.GetComponent<Container>().AddFood("soltevan/lolipop/syrup/pot_powder" + (m_flavorIndex + 1) + "_1.png", m_bowMat, true, 3);
 			};
 
 			pourIng.onPourFinish = () =>

@@ -127,7 +127,7 @@ public class Blender : MonoBehaviour {
             float overTime = 1;
             if (step == 1)
             {
-                container.PourFood(isAni:true, duraction: overTime*2);
+                container.PourFood(true, overTime*2);
 
                 if (m_blenderType == 1)
                 {
@@ -138,7 +138,7 @@ public class Blender : MonoBehaviour {
             }
             else if(step == 2)
             {
-                container.PourFood(isAni:true,duraction: overTime);
+                container.PourFood(true, overTime);
 
                 if (m_blenderType == 1)
                 {
@@ -177,7 +177,7 @@ public class Blender : MonoBehaviour {
 			if (m_crashCount == 1)
 			{
 				AudioManager.Instance.StopMusicByPath( SoundConifgs.Vo_slushy_ready_soon);
-				container.PourFood(isAni:true ,duraction: dt*2);
+				container.PourFood(true, dt*2);
 				if (m_blenderType == 1)
 				{
 					container.AddFood(m_pathPre+"crushed_fruit"+(m_flavorIndex+1)+".png",(Resources.Load("ccats/Material/BlenderCup"+m_blenderType) as Material),true,dt/2);
@@ -185,7 +185,7 @@ public class Blender : MonoBehaviour {
 					container.AddFood(m_pathPre+"crushed_fruit"+(m_flavorIndex+1)+".png",(Resources.Load("ccats/Material/BlenderCup"+m_blenderType) as Material),true,dt/2);
 				}
 			}else if(m_crashCount == 2){
-				container.PourFood(isAni:true,duraction: dt);
+				container.PourFood(true, dt);
 				if (m_blenderType == 1)
 				{
 					container.AddFood(m_pathPre+"blender_slushy"+(m_flavorIndex+1)+".png",(Resources.Load("ccats/Material/BlenderCup"+m_blenderType) as Material),true,dt/2);

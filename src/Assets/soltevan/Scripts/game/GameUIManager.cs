@@ -122,7 +122,7 @@ public class GameUIManager : MonoBehaviour {
 			obj11.GetComponent<Particle2DSystem> ().transform.localScale=Vector3.one;
 			obj11.GetComponent<Particle2DSystem> ().transform.localPosition=Vector3.zero;
 
-			MySceneManager.Instance.ReplaceScene ("TakeRolePhotoScene",1,false);
+			MySceneManager.Instance.ReplaceScene ("ChooseScene",1,false);
 			break;
 		case sHomeShop:
 			GameObject obj = GameObject.Instantiate (Resources.Load ("soltevan/Prefab/ShopLayer") as GameObject) as GameObject;

@@ -99,7 +99,7 @@ namespace GummyCandyPage
             freezer.onFreezeState = (Freezer.FreezeState state) =>
             {
 
-                if (state == Freezer.FreezeState.IN)
+                if (state == Freezer.FreezeState.FreezeStart)
                 {
                     GuideManager.Instance.RemoveAllGuides();
 

@@ -16,7 +16,8 @@ public class UnlockManager
 		UnLockCoin,
 		UnLockVideo,
 		UnLockInterstitial,
-		UnLockIap
+		UnLockIap,
+		FreeUnlock
 	}
 
 	public enum UnlockContent

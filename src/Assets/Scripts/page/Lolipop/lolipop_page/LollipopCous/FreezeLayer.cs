@@ -81,7 +81,7 @@ namespace LolipopPage
              };
 
             freezer.onFreezeState = (Freezer.FreezeState state)=>{
-                if(state == Freezer.FreezeState.Freezing){
+                if(state == Freezer.FreezeState.FreezeStart){
                     GuideManager.Instance.RemoveAllGuides();
                     m_progress.SetActive(true);
                     m_progress.GetComponent<UIEffect>().show();
