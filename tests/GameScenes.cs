@@ -11,7 +11,8 @@ static class GameScenes
 {
 	public static readonly string[] Foods = { "DonutMakeScene", "CandyAppleMakeScene", "RockCandyMakeScene", "GummyCandyMakeScene", "LolipopMakeScene" };
 	public static readonly string[] HomeButtons = { GameUIManager.sHomeShop, GameUIManager.sHomeRate, GameUIManager.sHomePolicy, GameUIManager.sHomeStart };
-	static readonly string[] HudButtons = { GameUIManager.sHomeStart, GameUIManager.sHomeShop, GameUIManager.sHomeRate, GameUIManager.sHomePolicy, GameUIManager.sHome, GameUIManager.sNext };
+	static readonly string[] HudButtons = { GameUIManager.sHomeStart, GameUIManager.sHomeShop, GameUIManager.sHomeRate, GameUIManager.sHomePolicy, GameUIManager.sHome, GameUIManager.sNext,
+		GameUIManager.sBack, GameUIManager.sReset, GameUIManager.sEat, GameUIManager.sServe, GameUIManager.sEatAgain };
 
 	/// <summary>Registers every scene and prefab; build indexes as in the build settings (the empty first scene is 0).</summary>
 	public static void Register()

@@ -49,13 +49,17 @@ static class MakeScenes
 	/// Opens a make scene whose layers the builders create (in order), starting at step <paramref name="start"/>,
 	/// as the launch leaves the game: purchase flags and item tables loaded, no pour or crack running.
 	/// </summary>
-	public static GamePageManager Open(int start, params Func<Transform, BaseLayer>[] layers)
+	public static GamePageManager Open(int start, params Func<Transform, BaseLayer>[] layers) => Open(start, null, layers);
+
+	/// <summary>Open, entering with the GameDatas fields that <paramref name="datas"/> sets (as the earlier steps leave them).</summary>
+	public static GamePageManager Open(int start, Action datas, params Func<Transform, BaseLayer>[] layers)
 	{
 		Host.Reset();
 		RegisterPrefabs();
 		UnlockManager.instance.Init();
 		PourIngredient.isPouring = false;
 		CrackEgg.isCracking = false;
+		datas?.Invoke();
 		GamePageManager page = null;
 		Host.RegisterScene("MakeScene", () =>
 		{

@@ -64,8 +64,22 @@ namespace DG.Tweening
 			if (end && !Dead)
 			{
 				completed = true;
-				onComplete?.Invoke();
+				Run(onComplete);
 			}
+		}
+
+		// In safe mode an error inside a callback is logged and the tweens go on, as DOTween does.
+		static void Run(Action callback)
+		{
+			if (callback == null)
+				return;
+			if (!DOTween.useSafeMode)
+			{
+				callback();
+				return;
+			}
+			try { callback(); }
+			catch (Exception e) { UnityEngine.Debug.LogWarning("DOTween: an error inside a tween callback was taken care of: " + e.Message); }
 		}
 
 		// Back to where it was before it ran (a looping sequence restarting).

@@ -68,7 +68,8 @@ public class SpriteDrag : MonoBehaviour
 		if (enabled && canDrag && OnEndDragAction != null) OnEndDragAction(this);
 	}
 
-	/// <summary>Ends the drag and tweens back to where it began (over backDuring), then raises OnTweenBackAction.</summary>
+	/// <summary>Ends the drag and tweens back to where it began (over backDuring), draggable again (a drop on a target
+	/// disabled it; StickFruitLayer drags it again after BackPosition()), then raises OnTweenBackAction.</summary>
 	public void BackPosition(bool flag = false)
 	{
 		m_dragging = false;
@@ -77,6 +78,7 @@ public class SpriteDrag : MonoBehaviour
 		m_back = transform.DOMove(to, backDuring).OnComplete(() =>
 		{
 			m_back = null;
+			enabled = true;
 			if (OnTweenBackAction != null) OnTweenBackAction(this);
 		});
 	}

@@ -167,10 +167,16 @@ namespace UnityEngine
 			var touching = new List<(Collider2D, Collider2D)>();	// bodies stopped against a solid collider touch it
 			foreach (var body in colliders.Select(c => c.attachedRigidbody).Where(b => b && b.simulated && b.bodyType == RigidbodyType2D.Dynamic).Distinct().ToList())
 			{
+				var own = body.GetComponentsInChildren<Collider2D>().Where(c => c.Live && !c.isTrigger).ToList();
+				// a body sunk into what it rests on (its centre still above that top, as when the support moved or scaled) is
+				// pushed back out onto it, as Unity's solver separates them
+				float lift = (from o in own from c in colliders
+					where !c.isTrigger && c.attachedRigidbody != body && Intersects(o.bounds, c.bounds) && o.bounds.center.y > c.bounds.max.y
+					select c.bounds.max.y - o.bounds.min.y).DefaultIfEmpty(0).Max();
+				if (lift > 0) { body.transform.position += new Vector3(0, lift + 1e-4f, 0); body.velocity = Vector2.zero; }
 				body.velocity += gravity * body.gravityScale * dt;
 				Vector3 before = body.transform.position;
 				body.transform.position = before + (Vector3)(body.velocity * dt);
-				var own = body.GetComponentsInChildren<Collider2D>().Where(c => c.Live && !c.isTrigger).ToList();
 				var hits = (from o in own from c in colliders
 					where !c.isTrigger && c.attachedRigidbody != body && Intersects(o.bounds, c.bounds) && !Intersects(BoundsAt(o, before - body.transform.position), c.bounds)
 					select (o, c)).ToList();

@@ -18,7 +18,7 @@ namespace CandyApplePage
             base.Start();
             AudioManager.Instance.PlaySoundEffect(SoundConifgs.Vo_eat_serve, 0.5f);
             m_candy.GetComponent<Container>().AddFood("ccats/candyapple/flavor/fruit/" + (GameDatas.Instance.m_flavorIndex + 1) + "/" + (GameDatas.Instance.m_sauceIndex + 1) + ".png", null, false, 0f, new Vector2(0f, -0.1f));
-            m_candy.GetComponent<Container>().AddOther("ccats/candyapple/dec/stick" + (GameDatas.Instance.m_strawIndex + 1) + ".png", "stick", 1, new Vector3(0, -1.7f, 0), false, 3f);
+            m_candy.GetComponent<Container>().AddOther("ccats/candyapple/dec/stick/" + (GameDatas.Instance.m_strawIndex + 1) + ".png", "stick", 1, new Vector3(0, -1.7f, 0), false, 3f);
         }
         void Update()
         {

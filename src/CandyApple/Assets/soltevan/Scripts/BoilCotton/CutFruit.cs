@@ -33,6 +33,7 @@ public class CutFruit : MonoBehaviour
         {
             m_cutTargetFruit = new GameObject("main");
             m_cutTargetFruit.AddComponent<SpriteRenderer>();
+            m_cutTargetFruit.AddComponent<DynamicAsset>();
             m_cutTargetFruit.transform.SetParent(transform, false);
             Debug.Log("========" + m_pathPre + "0.png");
             m_cutTargetFruit.GetComponent<SpriteRenderer>().sortingOrder = 2;
@@ -71,6 +72,7 @@ public class CutFruit : MonoBehaviour
                 {
                     GameObject piece = new GameObject("piece" + (m_cutCount + 1));
                     piece.AddComponent<SpriteRenderer>();
+                    piece.AddComponent<DynamicAsset>();
                     piece.transform.SetParent(transform, false);
                     piece.transform.localPosition = new Vector3(-0.5f, 0, 0);
 
@@ -85,6 +87,7 @@ public class CutFruit : MonoBehaviour
             {
                 GameObject piece = new GameObject("piece" + m_cutCount);
                 piece.AddComponent<SpriteRenderer>();
+                piece.AddComponent<DynamicAsset>();
                 piece.transform.SetParent(transform, false);
                 piece.transform.position = GetNextCutWorldPos() + new Vector3(size.x / (m_cutStep + 1) + addV, -0.2f + i * 0.3f, 0);
 
@@ -111,6 +114,7 @@ public class CutFruit : MonoBehaviour
                 m_cutTargetFruit.GetComponent<DynamicAsset>().url = m_pathPre + (m_cutCount + 1) + ".png";
                 GameObject piece = new GameObject("piece");
                 piece.AddComponent<SpriteRenderer>();
+                piece.AddComponent<DynamicAsset>();
                 piece.transform.SetParent(transform, false);
                 piece.transform.position = GetNextCutWorldPos() + new Vector3(1.2f, 0, 0); ;
                 piece.transform.localScale = new Vector3(-1, 1, 1);
@@ -136,6 +140,7 @@ public class CutFruit : MonoBehaviour
                 m_cutTargetFruit.transform.position = m_cutTargetFruit.transform.position + new Vector3(-0.5f, 0, 0);
                 GameObject piece = new GameObject("piece");
                 piece.AddComponent<SpriteRenderer>();
+                piece.AddComponent<DynamicAsset>();
                 piece.transform.SetParent(transform, false);
                 piece.transform.position = GetNextCutWorldPos() + new Vector3(1.5f, 0, 0); ;
                 piece.transform.localScale = new Vector3(1f, 1, 1);
@@ -159,6 +164,7 @@ public class CutFruit : MonoBehaviour
                 m_cutTargetFruit.GetComponent<DynamicAsset>().url = m_pathPre + (m_cutCount + 1) + ".png";
                 GameObject piece = new GameObject("piece");
                 piece.AddComponent<SpriteRenderer>();
+                piece.AddComponent<DynamicAsset>();
                 piece.transform.SetParent(transform, false);
                 piece.transform.position = GetNextCutWorldPos() + new Vector3(1.2f, 0, 0); ;
                 piece.transform.localScale = new Vector3(-1, 1, 1);
@@ -170,6 +176,7 @@ public class CutFruit : MonoBehaviour
                 m_cutTargetFruit.GetComponent<DynamicAsset>().url = m_pathPre + (m_cutCount + 2) + ".png";
                 GameObject piece = new GameObject("core");
                 piece.AddComponent<SpriteRenderer>();
+                piece.AddComponent<DynamicAsset>();
                 piece.transform.SetParent(transform, false);
                 piece.transform.localPosition = new Vector3(0, 0, 0); ;
                 piece.GetComponent<SpriteRenderer>().sortingOrder = 2;
