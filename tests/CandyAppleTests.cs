@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using UI = GameUIManager;
+using static MakeScenes;
 
 public class CandyAppleTests
 {
@@ -16,13 +17,10 @@ public class CandyAppleTests
 	static BaseLayer ChooseFruit(Transform root)
 	{
 		var layer = MakeScenes.Layer<ChooseFruitLayer>(root);
-		layer.m_freezer = Child("Freezer", layer.transform, new Vector3(-3, 0, 0));
-		Slide(layer.m_freezer, UIEffect.AppearDirection.Left, true);
-		var freezer = layer.m_freezer.AddComponent<Freezer>();
-		freezer.m_door = MakeScenes.Sprite("Door", freezer.transform, new Vector3(-3, 1.5f, 0));
-		freezer.m_switch = MakeScenes.Sprite("Switch", freezer.transform, new Vector3(-1.5f, 2, 0));
-		freezer.m_door.AddComponent<SpriteTouch>();
-		freezer.m_switch.AddComponent<SpriteTouch>();
+		var slide = MakeScenes.Freezer(layer.transform, new Vector3(-3, 0, 0)).GetComponent<UIEffect>();
+		slide.appearDirection = UIEffect.AppearDirection.Left;
+		slide.autoShow = true;
+		layer.m_freezer = slide.gameObject;
 		layer.m_basket = MakeScenes.Sprite("Basket", layer.transform, new Vector3(3, -1, 0), 2f);
 		layer.m_foodList = Enumerable.Range(0, 4)
 			.Select(i => MakeScenes.Tool("Fruit" + i, layer.transform, new Vector3(-4 + 0.7f * i, -1, 0), layer.m_basket.transform, i)).ToArray();
@@ -32,17 +30,17 @@ public class CandyAppleTests
 	static BaseLayer ChooseStick(Transform root)
 	{
 		var layer = MakeScenes.Layer<ChooseStickLayer>(root);
-		var view = GameScenes.Ui("StickScrollView", Canvas);
+		var view = GameScenes.Ui("StickScrollView", MakeScenes.Canvas);
 		view.AddComponent<ScrollRect>().horizontal = true;
 		Slide(view, UIEffect.AppearDirection.down);
 		layer.m_scrollview = view.AddComponent<ScrollViewController>();
 		layer.m_scrollview.m_decType = "candyapple_stick";
 		layer.m_scrollview.m_content = GameScenes.Ui("Content", view.transform);
-		layer.m_scrollview.m_itemPrefab = Cell();
+		layer.m_scrollview.m_itemPrefab = Cell("ca/Cell");
 		layer.m_scrollview.m_pathPre = "ccats/candyapple/dec/stick_icon/";
 		layer.m_scrollview.m_autoLoad = true;
 		view.SetActive(false);
-		layer.m_ok = GameScenes.Ui("Ok", Canvas);
+		layer.m_ok = GameScenes.Ui("Ok", MakeScenes.Canvas);
 		layer.m_ok.SetActive(false);
 		return layer;
 	}
@@ -111,20 +109,16 @@ public class CandyAppleTests
 		layer.m_flavorBottle = Pourer("FlavorBottle", t, new Vector3(2, 1, 0), layer.m_pot, 0);
 		layer.m_flavorBottle.AddComponent<Bottle>();
 		layer.m_flavorBottle.AddComponent<SpriteTouch>().onClick.AddListener(layer.PourFlavor);
-		Child("Cap", layer.m_flavorBottle.transform, new Vector3(2, 1.5f, 0));
-		Child("cappos", layer.m_flavorBottle.transform, new Vector3(2, 1.5f, 0));
+		Child("Cap", layer.m_flavorBottle.transform, new Vector3(0, 0.5f, 0));
+		Child("cappos", layer.m_flavorBottle.transform, new Vector3(0, 0.5f, 0));
 		layer.m_flavorBottle.SetActive(false);
 		layer.m_spoon = MakeScenes.Tool("Spoon", t, new Vector3(3, -1, 0), layer.m_pot.transform, 2);
 		layer.m_spoon.AddComponent<DynamicAsset>();
 		Slide(layer.m_spoon, UIEffect.AppearDirection.Right);
 		layer.m_spoon.SetActive(false);
-		layer.m_progress = GameScenes.Ui("Progress", Canvas);
-		GameScenes.Ui("Bar", layer.m_progress.transform);
-		layer.m_progress.AddComponent<Progress>();
-		Slide(layer.m_progress, UIEffect.AppearDirection.Up);
-		layer.m_progress.SetActive(false);
+		layer.m_progress = MakeScenes.Progress("Progress", null, UIEffect.AppearDirection.Up);
 
-		layer.m_flavorScrollView = GameScenes.Ui("FlavorScrollView", Canvas);
+		layer.m_flavorScrollView = GameScenes.Ui("FlavorScrollView", MakeScenes.Canvas);
 		layer.m_flavorScrollView.AddComponent<ScrollRect>().horizontal = true;
 		Slide(layer.m_flavorScrollView, UIEffect.AppearDirection.down);
 		var port = GameScenes.Ui("Viewport", layer.m_flavorScrollView.transform);
@@ -151,38 +145,38 @@ public class CandyAppleTests
 		Slide(layer.m_plate, UIEffect.AppearDirection.Right, true);
 		layer.m_stickFood = MakeScenes.Tool("StickFood", layer.m_plate.transform, new Vector3(3, 0, 0), layer.m_pan.transform);
 		layer.m_stickFood.AddComponent<DynamicAsset>();
-		layer.m_stick = Picture("Stick", layer.m_stickFood.transform, new Vector3(3, 0, 0));
+		layer.m_stick = Picture("Stick", layer.m_stickFood.transform);
 		return layer;
 	}
 
 	static BaseLayer Decorate(Transform root)
 	{
 		var layer = MakeScenes.Layer<DecorateLayer>(root);
-		layer.m_typeScrollView = GameScenes.Ui("TypeScrollView", Canvas);
+		layer.m_typeScrollView = GameScenes.Ui("TypeScrollView", MakeScenes.Canvas);
 		layer.m_typeScrollView.AddComponent<ScrollRect>();
 		Slide(layer.m_typeScrollView, UIEffect.AppearDirection.Left);
 		var types = layer.m_typeScrollView.AddComponent<TypeScrollViewController>();
 		types.m_packageName = DecorationConfig.m_packageCandyApple;
 		types.m_content = GameScenes.Ui("Content", layer.m_typeScrollView.transform);
-		types.m_itemPrefab = Cell();
-		layer.m_banner = GameScenes.Ui("Banner", Canvas);
+		types.m_itemPrefab = Cell("ca/Cell");
+		layer.m_banner = GameScenes.Ui("Banner", MakeScenes.Canvas);
 		Slide(layer.m_banner, UIEffect.AppearDirection.down);
 		layer.m_decorateionScrollView = GameScenes.Ui("DecorationScrollView", layer.m_banner.transform);
 		layer.m_decorateionScrollView.AddComponent<ScrollRect>().horizontal = true;
 		Slide(layer.m_decorateionScrollView, UIEffect.AppearDirection.down);
 		var items = layer.m_decorateionScrollView.AddComponent<ScrollViewController>();
 		items.m_content = GameScenes.Ui("Content", layer.m_decorateionScrollView.transform);
-		items.m_itemPrefab = Cell();
+		items.m_itemPrefab = Cell("ca/Cell");
 		items.m_pathPre = "ccats/decoration/icon/";
 		layer.m_typeScrollView.SetActive(false);
 		layer.m_banner.SetActive(false);
 
 		layer.m_plate = Child("Plate", layer.transform, new Vector3(0, -0.5f, 0));
-		layer.m_stick = Picture("Stick", layer.m_plate.transform, new Vector3(0, -0.1f, 0));
-		layer.m_stickMask = Picture("StickMask", layer.m_stick.transform, new Vector3(0, -0.1f, 0));
-		layer.m_fruit = Picture("Fruit", layer.m_stick.transform, new Vector3(0, -0.1f, 0));
-		layer.m_decorations = Child("Decorations", layer.m_fruit.transform, Vector3.zero).transform;
-		layer.m_foodShapCols = Child("Shapes", layer.m_stick.transform, Vector3.zero);
+		layer.m_stick = Picture("Stick", layer.m_plate.transform, new Vector3(0, 0.4f, 0));
+		layer.m_stickMask = Picture("StickMask", layer.m_stick.transform);
+		layer.m_fruit = Picture("Fruit", layer.m_stick.transform);
+		layer.m_decorations = Child("Decorations", layer.m_fruit.transform, new Vector3(0, 0.1f, 0)).transform;
+		layer.m_foodShapCols = Child("Shapes", layer.m_stick.transform, new Vector3(0, 0.1f, 0));
 		for (int i = 0; i < 4; i++)
 			MakeScenes.Sprite("Shape" + i, layer.m_foodShapCols.transform, Vector3.zero).transform.localPosition = new Vector3(0, -0.87f, 0);
 		layer.m_capture = Capture(root);
@@ -193,11 +187,11 @@ public class CandyAppleTests
 	{
 		var layer = MakeScenes.Layer<EatLayer>(root);
 		layer.m_plate = Child("Plate", layer.transform, new Vector3(0, -0.5f, 0));
-		layer.m_foodRender = Child("FoodRender", layer.transform, Vector3.zero).AddComponent<RenderTexturePainter>();
-		layer.m_stick = Picture("Stick", layer.m_foodRender.transform, Vector3.zero);
-		layer.m_stickMask = Picture("StickMask", layer.m_stick.transform, Vector3.zero);
+		layer.m_foodRender = Child("FoodRender", layer.transform).AddComponent<RenderTexturePainter>();
+		layer.m_stick = Picture("Stick", layer.m_foodRender.transform);
+		layer.m_stickMask = Picture("StickMask", layer.m_stick.transform);
 		layer.m_stickMask.SetActive(false);
-		layer.m_tapEat = GameScenes.Ui("TapToEat", Canvas);
+		layer.m_tapEat = GameScenes.Ui("TapToEat", MakeScenes.Canvas);
 		Slide(layer.m_tapEat, UIEffect.AppearDirection.Up);
 		layer.m_tapEat.SetActive(false);
 		layer.m_capture = Capture(root);
@@ -208,7 +202,7 @@ public class CandyAppleTests
 	static BaseLayer Display(Transform root)
 	{
 		var layer = MakeScenes.Layer<DisplayLayer>(root);
-		layer.m_candy = Child("Candy", layer.transform, Vector3.zero);
+		layer.m_candy = Child("Candy", layer.transform);
 		layer.m_candy.AddComponent<Container>();
 		layer.m_capture = Capture(root);
 		layer.m_capture.SetLefTopPosition(new Vector3(-2, 2, 0));
@@ -231,58 +225,12 @@ public class CandyAppleTests
 	static ScreenCaptureRect Capture(Transform root)
 	{
 		Transform found = root.Find("Capture");
-		return found != null ? found.GetComponent<ScreenCaptureRect>() : Child("Capture", root, Vector3.zero).AddComponent<ScreenCaptureRect>();
+		return found != null ? found.GetComponent<ScreenCaptureRect>() : Child("Capture", root).AddComponent<ScreenCaptureRect>();
 	}
 
 	// a tool that pours into its target when dropped on it
-	static GameObject Pourer(string name, Transform parent, Vector3 position, GameObject target, int tag)
-	{
-		var go = MakeScenes.Tool(name, parent, position, target.transform, tag);
-		go.AddComponent<DynamicAsset>();
-		var pour = go.AddComponent<PourIngredient>();
-		pour.target = target;
-		pour.targetOffset = new Vector3(-1, 1.5f, 0);
-		pour.triggle = Child("Trigger", go.transform, position);
-		return go;
-	}
-
-	// the cell prefab of the click bars
-	static GameObject Cell()
-	{
-		Host.RegisterPrefab("ca/Cell", () =>
-		{
-			var cell = GameScenes.Ui("Cell", null);
-			cell.AddComponent<Image>();
-			cell.AddComponent<DynamicAsset>();
-			return cell;
-		});
-		return Resources.Load<GameObject>("ca/Cell");
-	}
-
-	static GameObject Child(string name, Transform parent, Vector3 position)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.transform.position = position;
-		return go;
-	}
-
-	static GameObject Picture(string name, Transform parent, Vector3 position)
-	{
-		var go = Child(name, parent, position);
-		go.AddComponent<SpriteRenderer>();
-		go.AddComponent<DynamicAsset>();
-		return go;
-	}
-
-	static void Slide(GameObject go, UIEffect.AppearDirection from, bool auto = false)
-	{
-		var effect = go.AddComponent<UIEffect>();
-		effect.appearDirection = from;
-		effect.autoShow = auto;
-	}
-
-	static Transform Canvas => GameObject.Find("/Canvas").transform;
+	static GameObject Pourer(string name, Transform parent, Vector3 position, GameObject target, int tag) =>
+		PourTool(name, parent, position, target, tag, new Vector3(-1, 1.5f, 0));
 
 	// the page with empty steps before the layers and one after, entered with GameDatas as the earlier steps leave it
 	static GamePageManager OpenAt(int step, Action datas, params Func<Transform, BaseLayer>[] layers) =>
@@ -297,16 +245,6 @@ public class CandyAppleTests
 		datas.m_flavorType = type;
 	};
 
-	static void Near(Vector3 expected, Vector3 actual) =>
-		Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"expected {expected}, was {actual}");
-
-	static bool Shown(string button) => MakeScenes.Button(button).activeSelf;
-
-	static void ClickHud(string name)
-	{
-		Host.Click(MakeScenes.Button(name));
-		Host.Run(0.6f);
-	}
 
 	// ---- one test a step ----
 

@@ -62,6 +62,25 @@ public class ChooseTests
 	}
 
 	[Fact]
+	public void HudHide_SlidesTheButtonOutRefusesItsTapAndDeactivatesItAtTheEnd()
+	{
+		Host.Reset();
+		GameScenes.Open("ChooseScene");
+		Host.Run(1.5f);
+		GameObject home = GameScenes.Button(GameUIManager.sHome);
+		Vector3 shown = home.transform.position;
+		Object.FindObjectOfType<GameUIManager>().ShowButton(GameUIManager.sHome, false);
+		Host.Run(0.5f);
+		Assert.True(home.activeSelf);
+		Assert.InRange(home.transform.position.y, shown.y - 1f, shown.y - 0.01f);
+		Host.Click(home);
+		Assert.Null(Object.FindObjectOfType<PopupLayer>());
+		Host.Run(0.6f);
+		Assert.False(home.activeSelf);
+		Assert.Equal(shown.y - 1f, home.transform.position.y, 3);
+	}
+
+	[Fact]
 	public void HudPolicyAndRate_OpenThePageAndRecordTheRating()
 	{
 		Host.Reset();

@@ -6,31 +6,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using D = DonutPage;
+using static MakeScenes;
 
 public class DonutTests
 {
 	static readonly Func<Transform, BaseLayer> E = MakeScenes.Empty;
 
 	// ---- the layers as the scene holds them ----
-
-	static GameObject Pour(string name, Transform parent, Vector3 pos, GameObject target, int tag) =>
-		Pourer(MakeScenes.Tool(name, parent, pos, target.transform, tag), target);
-
-	static GameObject Pourer(GameObject go, GameObject target)
-	{
-		go.AddComponent<DynamicAsset>();
-		var pour = go.AddComponent<PourIngredient>();
-		pour.target = target;
-		pour.triggle = new GameObject("Spout");
-		pour.triggle.transform.SetParent(go.transform, false);
-		return go;
-	}
-
-	static GameObject Hidden(GameObject go)
-	{
-		go.SetActive(false);
-		return go;
-	}
 
 	/// <summary>An object with the given components under a parent.</summary>
 	static GameObject Obj(string name, Transform parent, params Type[] parts)
@@ -40,7 +22,7 @@ public class DonutTests
 		return go;
 	}
 
-	static Sprite Picture(int size) => Sprite.Create(new Texture2D(size, size), new Rect(0, 0, size, size), Vector2.one * 0.5f);
+	static Sprite Picture(int size) => UnityEngine.Sprite.Create(new Texture2D(size, size), new Rect(0, 0, size, size), Vector2.one * 0.5f);
 
 	static D.MixFlourLayer MixFlour(Transform root)
 	{
@@ -51,7 +33,7 @@ public class DonutTests
 		layer.m_bowl.AddComponent<Container>();
 		layer.m_Ingredients = Obj("Ingredients", t);
 		var shelf = layer.m_Ingredients.transform;
-		GameObject Add(string name, float x, int tag) => Pour(name, shelf, new Vector3(x, 2.5f), layer.m_bowl, tag);
+		GameObject Add(string name, float x, int tag) => PourTool(name, shelf, new Vector3(x, 2.5f), layer.m_bowl, tag);
 		layer.m_powder = Add("Powder", -4, 3);
 		layer.m_salt = Add("Salt", -3, 4);
 		var eggs = new[] { "Egg0", "Egg1" }.Select((name, i) =>
@@ -77,7 +59,7 @@ public class DonutTests
 		layer.m_sieve.AddComponent<UIEffect>();
 		Hidden(layer.m_sieve);
 		layer.m_flour = Hidden(Obj("FlourBag", t, typeof(UIEffect)));
-		layer.m_flourSpoon = Hidden(Pour("FlourSpoon", shelf, new Vector3(4.3f, 1.5f), layer.m_sieve, 2));
+		layer.m_flourSpoon = Hidden(PourTool("FlourSpoon", shelf, new Vector3(4.3f, 1.5f), layer.m_sieve, 2));
 		layer.m_flourSpoon.AddComponent<Container>();
 		layer.m_flourSpoon.AddComponent<UIEffect>();
 
@@ -136,25 +118,18 @@ public class DonutTests
 			bowl.AddComponent<Container>();
 			bowl.AddComponent<BaseObject>().tag = i;
 		}
-		layer.m_bowl = Pour("BigBowl", t, new Vector3(0, 1.5f), layer.m_smallBowls, 0);
+		layer.m_bowl = PourTool("BigBowl", t, new Vector3(0, 1.5f), layer.m_smallBowls, 0);
 		layer.m_bowl.AddComponent<Container>();
 		layer.m_bowl.AddComponent<UIEffect>();
 		Hidden(Obj("Batter", layer.m_bowl.transform));
 		layer.m_spoon = MakeScenes.Tool("Spoon", t, new Vector3(3, 0), bowls);
 		layer.m_spoon.AddComponent<DynamicAsset>();
 		layer.m_spoon.AddComponent<UIEffect>();
-		layer.m_flavorBottle = Hidden(Pourer(MakeScenes.Sprite("FlavorBottle", t, Vector3.zero, 0.6f), null));
-		layer.m_flavorBottle.AddComponent<SpriteTouch>().onClick.AddListener(layer.PourFlavor);
+		layer.m_flavorBottle = Hidden(Pourer(Touchable("FlavorBottle", t, Vector3.zero, layer.PourFlavor, 0.6f), null));
 		layer.m_mixBowlCount = Hidden(Obj("MixBowlCount", t));
 		layer.m_mixBowlCount.AddComponent<MixBowlCount>().m_countNum = Obj("Mark", layer.m_mixBowlCount.transform, typeof(SpriteRenderer), typeof(DynamicAsset));
 		layer.m_flavorScrollview = Hidden(Bar<DragItemScrollViewController>("FlavorBar", t, "donut_flavor", bowls).gameObject);
 		return layer;
-	}
-
-	static GameObject Cell()
-	{
-		Host.RegisterPrefab("test/DonutCell", () => Obj("Cell", null, typeof(RectTransform), typeof(Image), typeof(DynamicAsset)));
-		return Resources.Load<GameObject>("test/DonutCell");
 	}
 
 	/// <summary>A hidden bar of cells to tap: view T with its Content.</summary>
@@ -173,7 +148,7 @@ public class DonutTests
 		var bar = ClickBar("ModuleBar", layer.transform, out layer.m_scrollview);
 		layer.m_scrollview.m_decType = "donut_module";
 		layer.m_scrollview.m_content = bar.transform.Find("Content").gameObject;
-		layer.m_scrollview.m_itemPrefab = Cell();
+		layer.m_scrollview.m_itemPrefab = Cell("test/DonutCell");
 		layer.m_scrollview.m_autoLoad = true;
 		var locks = bar.AddComponent<RewardManager>();
 		locks.m_utils = new List<GameObject>();
@@ -221,8 +196,7 @@ public class DonutTests
 		layer.m_plate = MakeScenes.Sprite("Plate", t, new Vector3(3, -1), 2f);
 		layer.m_donut = Obj("Donut", layer.m_plate.transform, typeof(SpriteRenderer), typeof(SpriteDrag), typeof(SortLayerManager));
 		layer.m_donutGilter = Obj("Gilter", null, typeof(SpriteRenderer), typeof(DynamicAsset));
-		layer.m_bottle = Hidden(Pourer(MakeScenes.Sprite("Shaker", t, Vector3.zero, 0.6f), layer.m_donut));
-		layer.m_bottle.AddComponent<SpriteTouch>().onClick.AddListener(layer.PourFlavor);
+		layer.m_bottle = Hidden(Pourer(Touchable("Shaker", t, Vector3.zero, layer.PourFlavor, 0.6f), layer.m_donut));
 		layer.m_bottle.AddComponent<Bottle>().m_lid = Hidden(Obj("Lid", layer.m_bottle.transform));
 		layer.m_scrollview = Bar<DragItemScrollViewController>("GilterBar", t, "donut_gilter", layer.m_plate.transform).gameObject;
 		return layer;
@@ -234,10 +208,10 @@ public class DonutTests
 		var t = layer.transform;
 		layer.m_typeScrollView = ClickBar("TypeBar", t, out TypeScrollViewController types);
 		types.m_content = layer.m_typeScrollView.transform.Find("Content").gameObject;
-		types.m_itemPrefab = Cell();
+		types.m_itemPrefab = Cell("test/DonutCell");
 		layer.m_decorateionScrollView = ClickBar("DecorationBar", t, out ScrollViewController items);
 		items.m_content = layer.m_decorateionScrollView.transform.Find("Content").gameObject;
-		items.m_itemPrefab = Cell();
+		items.m_itemPrefab = Cell("test/DonutCell");
 		layer.m_banner = Hidden(Obj("Banner", null, typeof(UIEffect)));
 		layer.m_plate = Obj("Plate", null, typeof(UIEffect));
 		layer.m_plate.transform.position = new Vector3(0, -3);
@@ -285,13 +259,6 @@ public class DonutTests
 
 	static int Foods(GameObject container) => container.GetComponent<Container>().foodRoot.transform.childCount;
 
-	static void Click(string button)
-	{
-		Host.Click(GameScenes.Button(button));
-		Host.Run(0.6f);
-	}
-
-	static bool Shown(string button) => GameScenes.Button(button).activeSelf;
 
 	// ---- the jobs ----
 
@@ -404,7 +371,7 @@ public class DonutTests
 		Assert.Equal(2, GameDatas.Instance.m_shapeIndex);
 		var mould = layer.GetComponentsInChildren<DynamicAsset>().Single(a => a.url == "ccats/donut/module/module/2.png");
 		Assert.Equal(new Vector3(0, -1.8f), mould.transform.position);
-		Click(GameUIManager.sNext);
+		ClickHud(GameUIManager.sNext);
 		Assert.Equal(2, page.Step());
 		Host.Run(0.5f);
 		Assert.Equal(3, page.Step());
@@ -511,16 +478,16 @@ public class DonutTests
 		Assert.Single(layer.transform.Cast<Transform>(), c => c.GetComponent<DynamicAsset>() != null);
 		Host.Run(2.2f);
 		Assert.DoesNotContain(layer.transform.Cast<Transform>(), c => c.GetComponent<DynamicAsset>() != null);
-		Click(GameUIManager.sReset);
+		ClickHud(GameUIManager.sReset);
 		Assert.Equal(0, layer.m_decorations.childCount);
 		Host.Tap(new Vector3(-0.5f, 0));
 		Host.Tap(new Vector3(0.5f, 0));
-		Click(GameUIManager.sNext);
+		ClickHud(GameUIManager.sNext);
 		Host.Run(1.5f);
 		Assert.False(Shown(GameUIManager.sNext) || Shown(GameUIManager.sReset) || layer.m_typeScrollView.activeSelf);
 		Assert.True(Shown(GameUIManager.sEat) && Shown(GameUIManager.sServe));
 		Assert.True(GameDatas.Instance.m_captureDic.ContainsKey("Capture"));
-		Click(GameUIManager.sServe);
+		ClickHud(GameUIManager.sServe);
 		var served = GameDatas.Instance.m_serveFood;
 		Assert.False(served.activeSelf);
 		Assert.Equal(2, served.transform.Find("Decorations").childCount);
@@ -532,9 +499,9 @@ public class DonutTests
 	public void Eat_BitesUntilHalfIsGoneThenEatAgainAndNextBackToChoose()
 	{
 		var layer = OpenDecorate(out var page);
-		Click(GameUIManager.sNext);
+		ClickHud(GameUIManager.sNext);
 		Host.Run(1f);
-		Click(GameUIManager.sEat);
+		ClickHud(GameUIManager.sEat);
 		Host.Run(0.5f);
 		Assert.Equal(8, page.Step());
 		var eat = (D.EatLayer)page.m_layers[8];
@@ -547,9 +514,9 @@ public class DonutTests
 		Host.Run(0.5f);
 		Assert.True(Shown(GameUIManager.sEatAgain) && Shown(GameUIManager.sNext));
 		Assert.True(eat.m_capture.CaculateTransparentPercent("EatLayer") <= 0.5f);
-		Click(GameUIManager.sEatAgain);
+		ClickHud(GameUIManager.sEatAgain);
 		Assert.Equal(1f, eat.m_capture.CaculateTransparentPercent("EatLayer"));
-		Click(GameUIManager.sNext);
+		ClickHud(GameUIManager.sNext);
 		Host.Run(1f);
 		Assert.Equal("ChooseScene", GameScenes.LastScene);
 	}

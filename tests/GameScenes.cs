@@ -95,7 +95,8 @@ static class GameScenes
 	}
 
 	/// <summary>A bar of five items under /GameLayer with a RewardManager (its Start puts the locks on).</summary>
-	public static RewardManager LockedBar(UnlockManager.UnlockContent content = UnlockManager.UnlockContent.UnlockDecoration)
+	public static RewardManager LockedBar(UnlockManager.UnlockContent content = UnlockManager.UnlockContent.UnlockDecoration,
+		RewardManager.AdsType ads = RewardManager.AdsType.RewardAds)
 	{
 		var bar = new GameObject("Bar");
 		bar.transform.SetParent(GameObject.Find("/GameLayer").transform, false);
@@ -110,6 +111,7 @@ static class GameScenes
 		manager.m_utils = items;
 		manager.m_lockKey = "gummy_flavor";
 		manager.m_lockContent = content;
+		manager.m_adsType = ads;
 		Host.Step();
 		return manager;
 	}

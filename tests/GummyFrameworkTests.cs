@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static MakeScenes;
 
 public class GummyFrameworkTests
 {
@@ -21,7 +22,7 @@ public class GummyFrameworkTests
 	{
 		var layer = MakeScenes.Layer<MakeSyrupLayer>(root);
 		var t = layer.transform;
-		var canvas = GameObject.Find("/Canvas").transform;
+		var canvas = MakeScenes.Canvas;
 		layer.m_bowMat = new Material(Shader.Find("Sprites/Default"));
 		layer.m_bowl = MakeScenes.Sprite("Bowl", t, BowlPos, 2f);
 		layer.m_bowl.AddComponent<Container>().m_sortingLayerName = "Make";
@@ -57,44 +58,24 @@ public class GummyFrameworkTests
 		layer.m_spoon = MakeScenes.Tool("Spoon", t, new Vector3(3.5f, -1.5f, 0), layer.m_bowl.transform, 2);
 		layer.m_spoon.AddComponent<DynamicAsset>();
 		layer.m_spoon.AddComponent<UIEffect>();
-		layer.m_progress = GameScenes.Ui("Progress", canvas);
-		GameScenes.Ui("Bar", layer.m_progress.transform).AddComponent<Image>();
-		layer.m_progress.AddComponent<Progress>();
-		layer.m_progress.AddComponent<UIEffect>();
-		foreach (var go in new[] { layer.m_flavorBag, layer.m_water, layer.m_spoon, layer.m_progress })
+		layer.m_progress = MakeScenes.Progress("Progress");
+		foreach (var go in new[] { layer.m_flavorBag, layer.m_water, layer.m_spoon })
 			go.SetActive(false);
 		return layer;
-	}
-
-	static void Pourer(GameObject go, GameObject target, Vector3 offset)
-	{
-		var pour = go.AddComponent<PourIngredient>();
-		pour.target = target;
-		pour.targetOffset = offset;
-		pour.triggle = new GameObject("Mouth");
-		pour.triggle.transform.SetParent(go.transform, false);
 	}
 
 	/// <summary>Step 1: the mould list (a vertical grid) on the canvas and its tick.</summary>
 	static BaseLayer Moulds(Transform root)
 	{
 		var layer = MakeScenes.Layer<ChooseModuleLayer>(root);
-		var canvas = GameObject.Find("/Canvas").transform;
-		Host.RegisterPrefab("test/ModuleItem", () =>
-		{
-			var item = GameScenes.Ui("Item", null);
-			item.AddComponent<Image>();
-			item.AddComponent<DynamicAsset>();
-			item.AddComponent<BaseObject>();
-			return item;
-		});
+		var canvas = MakeScenes.Canvas;
 		var view = GameScenes.Ui("ModuleScrollView", canvas);
 		view.AddComponent<ScrollRect>().vertical = true;
 		view.AddComponent<UIEffect>();
 		var scroll = view.AddComponent<ScrollViewController>();
 		scroll.m_content = GameScenes.Ui("Content", view.transform);
 		scroll.m_content.AddComponent<GridLayoutGroup>();
-		scroll.m_itemPrefab = Resources.Load<GameObject>("test/ModuleItem");
+		scroll.m_itemPrefab = Cell("test/ModuleItem");
 		scroll.m_decType = "gummy_module";
 		scroll.m_pathPre = "ccats/gummycandy/tool/module/icon";
 		scroll.m_pathSuf = "";
@@ -118,11 +99,7 @@ public class GummyFrameworkTests
 		layer.m_pot.AddComponent<Container>();
 		layer.m_pot.AddComponent<UIEffect>();
 		Pourer(layer.m_pot, layer.m_module, Vector3.zero);
-		var batter = new GameObject("Batter");
-		batter.transform.SetParent(layer.m_pot.transform, false);
-		batter.AddComponent<SpriteRenderer>();
-		batter.AddComponent<DynamicAsset>();
-		batter.SetActive(false);
+		Hidden(Picture("Batter", layer.m_pot.transform));
 		return layer;
 	}
 
@@ -142,12 +119,7 @@ public class GummyFrameworkTests
 		void OnClick(GameObject go) { if (go.name == GameUIManager.sBack) GoBack(); }
 	}
 
-	static string[] Food(GameObject container) =>
-		container.GetComponent<Container>().foodRoot.transform.Cast<Transform>().Select(c => c.GetComponent<DynamicAsset>().url).ToArray();
-
 	static DragItemScrollViewController Bar(MakeSyrupLayer layer) => layer.m_flavorScrollView.GetComponent<DragItemScrollViewController>();
-
-	static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
 
 	// ---- the jobs ----
 
@@ -166,13 +138,13 @@ public class GummyFrameworkTests
 		Assert.True(layer.m_water.activeSelf);
 		Host.DragSprite(layer.m_water, BowlPos);
 		Host.Run(2f);
-		Assert.Equal(new[] { "ccats/gummycandy/flavor/bowl/jello2_1.png", "ccats/Ingredient/inbowl/pot_water0.png" }, Food(layer.m_bowl));
+		Assert.Equal(new[] { "ccats/gummycandy/flavor/bowl/jello2_1.png", "ccats/Ingredient/inbowl/pot_water0.png" }, FoodUrls(layer.m_bowl));
 		Assert.True(layer.m_spoon.activeSelf && layer.m_progress.activeSelf);
 
 		Host.PointerDown(layer.m_spoon.transform.position);
 		Host.PointerMove(BowlPos);
 		Host.Run(7.5f);	// 400 stirring frames over the bowl, then the old layers fade out
-		Assert.Equal(new[] { "ccats/gummycandy/flavor/syrup/stir3.png" }, Food(layer.m_bowl));
+		Assert.Equal(new[] { "ccats/gummycandy/flavor/syrup/stir3.png" }, FoodUrls(layer.m_bowl));
 		Assert.Equal(1f, layer.m_progress.transform.Find("Bar").localScale.x, 3);
 		Assert.Equal(0, page.Step());
 		Host.PointerUp(BowlPos);
@@ -208,14 +180,14 @@ public class GummyFrameworkTests
 		var page = MakeScenes.Open(2, Chosen(2, 3), MakeScenes.Empty, PourSyrup, MakeScenes.Empty);
 		var layer = (PourSyrupLayer)page.m_layers[2];
 		Assert.Equal("ccats/gummycandy/tool/module/4.png", layer.m_module.GetComponent<DynamicAsset>().url);
-		Assert.Equal(new[] { "ccats/gummycandy/flavor/syrup/stir3.png" }, Food(layer.m_pot));
+		Assert.Equal(new[] { "ccats/gummycandy/flavor/syrup/stir3.png" }, FoodUrls(layer.m_pot));
 		for (int i = 1; i <= 4; i++)
 		{
 			Host.DragSprite(layer.m_pot, layer.m_module.transform.position);
 			Host.Run(2.5f);
-			Assert.Equal(i, Food(layer.m_module).Length);
+			Assert.Equal(i, FoodUrls(layer.m_module).Length);
 		}
-		Assert.All(Food(layer.m_module), url => Assert.Equal("ccats/gummycandy/flavor/syrup/3/graph4.png", url));
+		Assert.All(FoodUrls(layer.m_module), url => Assert.Equal("ccats/gummycandy/flavor/syrup/3/graph4.png", url));
 		var cavities = layer.m_module.GetComponent<Container>().foodRoot.transform.Cast<Transform>().Select(c => c.localPosition).ToArray();
 		Near(new Vector3(-0.65f, 0.58f), cavities[0]);
 		Near(new Vector3(0.59f, 0.58f), cavities[1]);
@@ -244,7 +216,7 @@ public class GummyFrameworkTests
 		Assert.Same(Bar(layer).m_content.transform, item.transform.parent);
 		Near(slot, item.transform.localPosition);
 		Assert.False(layer.m_flavorBag.activeSelf);
-		Assert.Empty(Food(layer.m_bowl));
+		Assert.Empty(FoodUrls(layer.m_bowl));
 		Assert.False(layer.m_water.activeSelf);
 	}
 
@@ -269,7 +241,7 @@ public class GummyFrameworkTests
 		Host.DragSprite(layer.m_water, new Vector3(-3f, -1f, 0));
 		Host.Run(0.5f);
 		Near(kettle, layer.m_water.transform.position);
-		Assert.Equal(new[] { "ccats/gummycandy/flavor/bowl/jello0_1.png" }, Food(layer.m_bowl));
+		Assert.Equal(new[] { "ccats/gummycandy/flavor/bowl/jello0_1.png" }, FoodUrls(layer.m_bowl));
 		Assert.False(layer.m_spoon.activeSelf);
 	}
 

@@ -9,6 +9,7 @@ using Spread = GummyCandyPage.SpreadSugarLayer;
 using AddCandy = GummyCandyPage.AddCandyLayer;
 using Display = GummyCandyPage.DisplayLayer;
 using Eat = GummyCandyPage.EatLayer;
+using static MakeScenes;
 
 public class GummyMakeTests
 {
@@ -57,12 +58,12 @@ public class GummyMakeTests
 		var container = m_box.AddComponent<Container>();
 		m_box.AddComponent<SpriteDrag>().enabled = false;
 		m_box.AddComponent<CollisionSpriteTool>();
-		var floor = Child("Col", m_box.transform, Vector3.zero).AddComponent<PolygonCollider2D>();
+		var floor = Child("Col", m_box.transform).AddComponent<PolygonCollider2D>();
 		floor.points = new[] { new Vector2(-1, -1), new Vector2(1, -1), new Vector2(1, -0.9f), new Vector2(-1, -0.9f) };
 		var target = Child("BoxCol", m_box.transform, new Vector3(0, 0.3f, 0)).AddComponent<BoxCollider2D>();
 		target.size = new Vector2(2, 1.4f);
 		target.isTrigger = true;
-		Child("front", m_box.transform, Vector3.zero).AddComponent<SpriteRenderer>();
+		Child("front", m_box.transform).AddComponent<SpriteRenderer>();
 		for (int i = 1; i <= 4; i++)
 		{
 			var slice = Child("Slice" + i, m_box.transform, new Vector3(i % 2 == 0 ? 0.5f : -0.5f, i > 2 ? -0.5f : 0.5f, 0));
@@ -90,29 +91,11 @@ public class GummyMakeTests
 	{
 		m_freeze = MakeScenes.Layer<Freeze>(root);
 		var t = m_freeze.transform;
-		var freezer = Child("Freezer", t, new Vector3(-1, 0, 0)).AddComponent<Freezer>();
-		freezer.gameObject.AddComponent<UIEffect>().disAppearAffterEffect = false;
-		freezer.m_door = MakeScenes.Sprite("Door", freezer.transform, freezer.transform.position, 2f);
-		freezer.m_door.AddComponent<SpriteTouch>().onClick.AddListener(freezer.OnDoorMoveEnd);
-		freezer.m_switch = MakeScenes.Sprite("Switch", freezer.transform, new Vector3(0.8f, 0, 0), 0.4f);
-		freezer.m_switch.AddComponent<SpriteTouch>().onClick.AddListener(freezer.OnSwitchClick);
-		freezer.m_switch.AddComponent<DynamicAsset>();
-		freezer.m_glass = Child("Glass", freezer.transform, Vector3.zero);
-		freezer.m_glass2 = Child("Glass2", freezer.transform, Vector3.zero);
-		freezer.m_badIce = Child("BadIce", freezer.transform, Vector3.zero);
-		foreach (var go in new[] { freezer.m_glass, freezer.m_glass2, freezer.m_badIce })
-			go.AddComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
-		m_freeze.m_freezer = freezer.gameObject;
-		m_freeze.m_module = Child("Module", t, new Vector3(-1, -0.3f, 0));
-		m_freeze.m_module.AddComponent<SpriteRenderer>();
-		m_freeze.m_module.AddComponent<DynamicAsset>();
+		m_freeze.m_freezer = MakeScenes.Freezer(t, new Vector3(-1, 0, 0)).gameObject;
+		m_freeze.m_module = Picture("Module", t, new Vector3(-1, -0.3f, 0));
 		m_freeze.m_module.AddComponent<Container>();
 		m_freeze.m_module.AddComponent<UIEffect>().disAppearAffterEffect = false;
-		m_freeze.m_progress = Child("Progress", t, new Vector3(2, 3, 0));
-		Child("Bar", m_freeze.m_progress.transform, Vector3.zero).AddComponent<SpriteRenderer>();
-		m_freeze.m_progress.AddComponent<Progress>();
-		m_freeze.m_progress.AddComponent<UIEffect>();
-		m_freeze.m_progress.SetActive(false);
+		m_freeze.m_progress = MakeScenes.Progress("Progress", t);
 		return m_freeze;
 	}
 
@@ -121,7 +104,7 @@ public class GummyMakeTests
 	{
 		m_spread = MakeScenes.Layer<Spread>(root);
 		var t = m_spread.transform;
-		m_spread.m_plate = Child("Plate", t, Vector3.zero);
+		m_spread.m_plate = Child("Plate", t);
 		m_spread.m_plate.AddComponent<BoxCollider2D>().size = new Vector2(3, 2);
 		m_spread.m_plate.AddComponent<Container>();
 		m_spread.m_plate.AddComponent<UIEffect>();
@@ -129,8 +112,8 @@ public class GummyMakeTests
 		m_spread.m_sieve.AddComponent<Container>();
 		m_spread.m_sieve.AddComponent<SpriteTouch>().onClick.AddListener(m_spread.OnSieveClick);
 		m_spread.m_sieve.AddComponent<UIEffect>();
-		m_spread.m_sugar = Pourer(MakeScenes.Tool("SugarBag", t, new Vector3(-3, 2, 0), m_spread.m_sieve.transform), m_spread.m_sieve);
-		m_spread.m_module = Pourer(MakeScenes.Tool("Mould", t, new Vector3(-3, -1.5f, 0), m_spread.m_plate.transform), m_spread.m_plate);
+		m_spread.m_sugar = Slide(PourTool("SugarBag", t, new Vector3(-3, 2, 0), m_spread.m_sieve, 0, Tip, Spout), UIEffect.AppearDirection.None);
+		m_spread.m_module = Slide(PourTool("Mould", t, new Vector3(-3, -1.5f, 0), m_spread.m_plate, 0, Tip, Spout), UIEffect.AppearDirection.None);
 		m_spread.m_module.AddComponent<Container>();
 		m_spread.m_sugarBox = MakeScenes.Sprite("SugarBox", t, new Vector3(3.5f, -2.5f, 0));
 		m_spread.m_sugarBox.SetActive(false);
@@ -201,39 +184,13 @@ public class GummyMakeTests
 		return m_eat;
 	}
 
-	static GameObject Child(string name, Transform parent, Vector3 local)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.transform.localPosition = local;
-		return go;
-	}
-
-	static GameObject Pourer(GameObject tool, GameObject target)
-	{
-		tool.AddComponent<DynamicAsset>();
-		tool.AddComponent<UIEffect>();
-		var pour = tool.AddComponent<PourIngredient>();
-		pour.target = target;
-		pour.targetOffset = new Vector3(-0.5f, 1f, 0);
-		pour.triggle = Child("Spout", tool.transform, new Vector3(0.3f, 0.3f, 0));
-		return tool;
-	}
+	/// <summary>Where the sugar bag and the mould tip over their target, and their spout.</summary>
+	static readonly Vector3 Tip = new Vector3(-0.5f, 1f, 0), Spout = new Vector3(0.3f, 0.3f, 0);
 
 	static Transform Foods(GameObject container) => container.GetComponent<Container>().foodRoot.transform;
 
-	static string[] Urls(Transform parent) => parent.Cast<Transform>().Select(c => c.GetComponent<DynamicAsset>().url).ToArray();
-
 	/// <summary>The needle's turn, -180..180 degrees.</summary>
 	static float Needle(Pesare pesare) => (pesare.m_point.transform.localEulerAngles.z % 360 + 540) % 360 - 180;
-
-	static bool Shown(string button) => MakeScenes.Button(button).activeSelf;
-
-	static void Click(string button)
-	{
-		Host.Click(MakeScenes.Button(button));
-		Host.Run(0.6f);
-	}
 
 	Freezer Freezer => m_freeze.m_freezer.GetComponent<Freezer>();
 
@@ -251,12 +208,12 @@ public class GummyMakeTests
 	public void Freeze_TheSwitchFreezesTheSyrupAndATapInTimeTakesTheMouldOut()
 	{
 		Open(3);
-		Assert.Equal(Enumerable.Repeat("ccats/gummycandy/flavor/syrup/2/graph3.png", 4), Urls(Foods(m_freeze.m_module)));
+		Assert.Equal(Enumerable.Repeat("ccats/gummycandy/flavor/syrup/2/graph3.png", 4), FoodUrls(m_freeze.m_module));
 		Host.Tap(Freezer.m_switch.transform.position);
 		Assert.False(m_freeze.m_progress.activeSelf);	// the switch waits for the door
 		CloseAndSwitchOn();
 		Assert.True(m_freeze.m_progress.activeSelf);
-		Assert.Equal(4, Urls(Foods(m_freeze.m_module)).Count(u => u == "ccats/gummycandy/candy/before/2/3.png"));
+		Assert.Equal(4, FoodUrls(m_freeze.m_module).Count(u => u == "ccats/gummycandy/candy/before/2/3.png"));
 		Host.Run(7.1f);
 		Assert.Equal(1f, Freezer.m_glass.GetComponent<SpriteRenderer>().color.a, 2);
 		Host.Tap(Freezer.m_switch.transform.position);
@@ -315,10 +272,10 @@ public class GummyMakeTests
 		Assert.Equal(3, Foods(m_add.m_spoon).childCount);
 		Host.DragSprite(m_add.m_spoon, m_box.transform.Find("BoxCol").position);
 		Host.Run(2.5f);
-		Assert.Equal(Enumerable.Repeat("ccats/gummycandy/candy/after/2/3.png", 3), Urls(Foods(m_box)));
+		Assert.Equal(Enumerable.Repeat("ccats/gummycandy/candy/after/2/3.png", 3), FoodUrls(m_box));
 		Assert.All(Foods(m_box).Cast<Transform>(), c => Assert.True(c.position.y > m_box.transform.position.y - 1));	// resting in the box
 		Assert.True(Shown(GameUIManager.sNext));
-		Click(GameUIManager.sNext);
+		ClickHud(GameUIManager.sNext);
 		Host.Run(0.5f);
 		Assert.Equal(6, m_page.Step());
 	}
@@ -333,7 +290,7 @@ public class GummyMakeTests
 		Assert.Equal("Weak", pesare.m_tip.GetComponent<Text>().text);
 		Assert.Equal(-3 * 180f / 40, Needle(pesare), 1);
 		Assert.True(Shown(GameUIManager.sNext) && Shown(GameUIManager.sBack));
-		Click(GameUIManager.sBack);
+		ClickHud(GameUIManager.sBack);
 		Assert.Equal(5, m_page.Step());
 		Assert.Equal(new Vector3(-0.89f, -2.06f, 0), m_box.transform.position);
 	}
@@ -347,7 +304,7 @@ public class GummyMakeTests
 		Host.Run(0.5f);
 		Assert.True(Shown(GameUIManager.sEat) && Shown(GameUIManager.sServe));
 		Assert.True(m_box.transform.Find("Slice1").gameObject.activeSelf);
-		Click(serve ? GameUIManager.sServe : GameUIManager.sEat);
+		ClickHud(serve ? GameUIManager.sServe : GameUIManager.sEat);
 		Host.Run(0.5f);
 		Assert.Equal(serve ? 9 : 8, m_page.Step());
 		GameObject served = GameDatas.Instance.m_serveFood;
@@ -377,11 +334,11 @@ public class GummyMakeTests
 			Assert.False(candy.activeSelf);
 		}
 		Assert.True(Shown(GameUIManager.sEatAgain) && Shown(GameUIManager.sNext));
-		Click(GameUIManager.sEatAgain);
+		ClickHud(GameUIManager.sEatAgain);
 		Assert.True(m_box.activeSelf);
 		Assert.Equal(candies, Foods(m_box).Cast<Transform>().Select(c => c.gameObject));
 		Assert.All(candies, c => Assert.True(c.activeSelf));
-		Click(GameUIManager.sNext);
+		ClickHud(GameUIManager.sNext);
 		Assert.Equal("ChooseScene", GameScenes.LastScene);
 	}
 
@@ -396,7 +353,7 @@ public class GummyMakeTests
 		Host.Tap(Freezer.m_switch.transform.position);
 		Host.Run(6f);
 		Assert.Equal(3, m_page.Step());
-		Assert.Equal(Enumerable.Repeat("ccats/gummycandy/flavor/syrup/2/graph3.png", 4), Urls(Foods(m_freeze.m_module)));
+		Assert.Equal(Enumerable.Repeat("ccats/gummycandy/flavor/syrup/2/graph3.png", 4), FoodUrls(m_freeze.m_module));
 		Assert.Equal(0f, Freezer.m_glass.GetComponent<SpriteRenderer>().color.a);
 		Assert.True(Freezer.m_door.GetComponent<BoxCollider2D>().enabled);
 		CloseAndSwitchOn();
@@ -417,7 +374,7 @@ public class GummyMakeTests
 		Host.Run(2.5f);
 		Assert.Equal(candies, Foods(m_box).childCount);
 		Assert.Equal(label, m_weigh.m_pesare.GetComponent<Pesare>().m_tip.GetComponent<Text>().text);
-		Click(GameUIManager.sNext);
+		ClickHud(GameUIManager.sNext);
 		Assert.Equal(7, m_page.Step());
 	}
 

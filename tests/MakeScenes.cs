@@ -1,7 +1,9 @@
 // The host's part for the make scenes: the prefabs every page loads, and a page as its scene holds it (the HUD,
 // the /GameLayer root with the page driver, and the layers in order, each built with its tools under it).
 using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -108,6 +110,129 @@ static class MakeScenes
 		go.AddComponent<SortLayerManager>();
 		return go;
 	}
+
+	/// <summary>An empty object under a parent, at a local position.</summary>
+	public static GameObject Child(string name, Transform parent, Vector3 local = default(Vector3))
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		go.transform.localPosition = local;
+		return go;
+	}
+
+	/// <summary>A picture (a sprite shown by path) under a parent, at a local position.</summary>
+	public static GameObject Picture(string name, Transform parent, Vector3 local = default(Vector3))
+	{
+		var go = Child(name, parent, local);
+		go.AddComponent<SpriteRenderer>();
+		go.AddComponent<DynamicAsset>();
+		return go;
+	}
+
+	/// <summary>A world sprite shown by path whose tap calls <paramref name="onClick"/>.</summary>
+	public static GameObject Touchable(string name, Transform parent, Vector3 position, UnityAction onClick, float size = 1f)
+	{
+		var go = Sprite(name, parent, position, size);
+		go.AddComponent<DynamicAsset>();
+		go.AddComponent<SpriteTouch>().onClick.AddListener(onClick);
+		return go;
+	}
+
+	public static GameObject Hidden(GameObject go)
+	{
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>Makes <paramref name="go"/> pour into the target (its PourIngredient, tipped at the offset, and its spout).</summary>
+	public static GameObject Pourer(GameObject go, GameObject target, Vector3 offset = default(Vector3), Vector3 spout = default(Vector3))
+	{
+		var pour = go.AddComponent<PourIngredient>();
+		pour.target = target;
+		pour.targetOffset = offset;
+		pour.triggle = Child("Spout", go.transform, spout);
+		return go;
+	}
+
+	/// <summary>A draggable tool shown by path that pours into its target when dropped on it.</summary>
+	public static GameObject PourTool(string name, Transform parent, Vector3 position, GameObject target, int tag,
+		Vector3 offset = default(Vector3), Vector3 spout = default(Vector3))
+	{
+		var go = Tool(name, parent, position, target.transform, tag);
+		go.AddComponent<DynamicAsset>();
+		return Pourer(go, target, offset, spout);
+	}
+
+	/// <summary>A UI effect sliding the object in from a side (by itself at start when <paramref name="auto"/>).</summary>
+	public static GameObject Slide(GameObject go, UIEffect.AppearDirection from, bool auto = false)
+	{
+		var effect = go.AddComponent<UIEffect>();
+		effect.appearDirection = from;
+		effect.autoShow = auto;
+		return go;
+	}
+
+	/// <summary>A hidden progress bar (its bar the first child) that slides in, under a parent (the canvas when null).</summary>
+	public static GameObject Progress(string name, Transform parent = null, UIEffect.AppearDirection from = UIEffect.AppearDirection.None)
+	{
+		var bar = GameScenes.Ui(name, parent ?? Canvas);
+		GameScenes.Ui("Bar", bar.transform).AddComponent<Image>();
+		bar.AddComponent<Progress>();
+		return Hidden(Slide(bar, from));
+	}
+
+	/// <summary>
+	/// A freezer under a parent at a local position, as the scenes hold it: the door and the switch wired to it in the
+	/// scene (a tap closes the door, a tap turns it on), the glass and bad-ice pictures clear; it slides and stays active
+	/// when it slides out.
+	/// </summary>
+	public static Freezer Freezer(Transform parent, Vector3 local)
+	{
+		var freezer = Picture("Freezer", parent, local).AddComponent<Freezer>();
+		freezer.gameObject.AddComponent<UIEffect>().disAppearAffterEffect = false;
+		Vector3 at = freezer.transform.position;
+		freezer.m_door = Touchable("Door", freezer.transform, at, freezer.OnDoorMoveEnd, 2f);
+		freezer.m_switch = Touchable("Switch", freezer.transform, at + new Vector3(1.8f, 0, 0), freezer.OnSwitchClick, 0.4f);
+		freezer.m_glass = Picture("Glass", freezer.transform);
+		freezer.m_glass2 = Picture("Glass2", freezer.transform);
+		freezer.m_badIce = Picture("BadIce", freezer.transform);
+		foreach (var go in new[] { freezer.m_glass, freezer.m_glass2, freezer.m_badIce })
+			go.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
+		return freezer;
+	}
+
+	/// <summary>The cell prefab of the item bars (registered at <paramref name="path"/>), with what <paramref name="add"/> adds.</summary>
+	public static GameObject Cell(string path, Action<GameObject> add = null)
+	{
+		Host.RegisterPrefab(path, () =>
+		{
+			var cell = GameScenes.Ui("Cell", null);
+			cell.AddComponent<Image>();
+			cell.AddComponent<DynamicAsset>();
+			cell.AddComponent<BaseObject>();
+			add?.Invoke(cell);
+			return cell;
+		});
+		return Resources.Load<GameObject>(path);
+	}
+
+	public static Transform Canvas => GameObject.Find("/Canvas").transform;
+
+	/// <summary>The pictures' paths in a container's food, in order.</summary>
+	public static string[] FoodUrls(GameObject container) =>
+		container.GetComponent<Container>().foodRoot.transform.Cast<Transform>().Select(c => c.GetComponent<DynamicAsset>().url).ToArray();
+
+	/// <summary>A HUD button tapped, and the time its answer takes.</summary>
+	public static void ClickHud(string name)
+	{
+		Host.Click(Button(name));
+		Host.Run(0.6f);
+	}
+
+	public static bool Shown(string button) => Button(button).activeSelf;
+
+	public static void Near(Vector3 expected, Vector3 actual) =>
+		Xunit.Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"expected {expected}, was {actual}");
 
 	/// <summary>The step the page is on now.</summary>
 	public static int Step(this GamePageManager page) => page.m_curIndex;

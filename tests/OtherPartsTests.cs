@@ -6,27 +6,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static MakeScenes;
 
 public class OtherPartsTests
 {
 	// ---- the juice sub-scene ----
-
-	static GameObject Node(string name, Transform parent, Vector3 local = default(Vector3))
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.transform.localPosition = local;
-		return go;
-	}
-
-	/// <summary>A picture shown by path.</summary>
-	static GameObject Child(string name, Transform parent, Vector3 local = default(Vector3))
-	{
-		var go = Node(name, parent, local);
-		go.AddComponent<SpriteRenderer>();
-		go.AddComponent<DynamicAsset>();
-		return go;
-	}
 
 	/// <summary>A finger down at a point, rubbed back and forth, then up.</summary>
 	static void Rub(Vector3 at, int moves)
@@ -46,8 +30,8 @@ public class OtherPartsTests
 			go.AddComponent<BoxCollider2D>().size = new Vector2(2, 2);
 			go.AddComponent<SpriteMask>().maskSize = new Rect(-1, -1, 2, 2);
 			var machine = go.AddComponent<JuiceMachine>();
-			machine.m_juice = Child("Juice", go.transform, new Vector3(0, -1, 0));
-			machine.m_lid = Child("Lid", go.transform, new Vector3(0, 1, 0));
+			machine.m_juice = Picture("Juice", go.transform, new Vector3(0, -1, 0));
+			machine.m_lid = Picture("Lid", go.transform, new Vector3(0, 1, 0));
 			machine.m_minY = -1;
 			return go;
 		});
@@ -61,10 +45,10 @@ public class OtherPartsTests
 			mask.maskMaterials = new[] { Resources.Load<Material>("ccats/Material/BlenderCup0") };
 			mask.maskMaterials[0].name = "BlenderCup0";
 			var cup = go.AddComponent<BlenderCup>();
-			cup.m_juice = Child("Juice", go.transform);
-			cup.m_triggle = Child("Triggle", go.transform, new Vector3(-0.5f, 0.6f, 0));
-			cup.m_lid = Child("Lid", go.transform, new Vector3(0, 0.6f, 0));
-			cup.m_knife = Child("Knife", go.transform);
+			cup.m_juice = Picture("Juice", go.transform);
+			cup.m_triggle = Picture("Triggle", go.transform, new Vector3(-0.5f, 0.6f, 0));
+			cup.m_lid = Picture("Lid", go.transform, new Vector3(0, 0.6f, 0));
+			cup.m_knife = Picture("Knife", go.transform);
 			return go;
 		});
 	}
@@ -82,7 +66,7 @@ public class OtherPartsTests
 			GameScenes.Ui("Page" + (i + 1), pages.content).transform.localPosition = new Vector3(600 * i, 0, 0);
 		view.SetActive(false);
 		layer.m_scrollView = view;
-		layer.m_cup = Node("CupPlace", layer.transform, new Vector3(4, -2, 0));
+		layer.m_cup = Child("CupPlace", layer.transform, new Vector3(4, -2, 0));
 		layer.m_cup.AddComponent<UIEffect>();
 		return layer;
 	}
@@ -135,33 +119,29 @@ public class OtherPartsTests
 				var go = new GameObject("Blender");
 				var blender = go.AddComponent<Blender>();
 				blender.m_autoWork = !handle;
-				blender.m_body = Child("Body", go.transform);
+				blender.m_body = Picture("Body", go.transform);
 				blender.m_switch = MakeScenes.Sprite("Switch", go.transform, new Vector3(1.5f, -1, 0), 0.6f);
 				blender.m_switch.AddComponent<SpriteTouch>().enabled = false;
 				blender.m_cup = MakeScenes.Sprite("Cup", go.transform, new Vector3(0, 1, 0), 1.5f);
 				blender.m_cup.AddComponent<SpriteDrag>();
 				var cup = blender.m_cup.AddComponent<BlenderCup>();
-				cup.m_knife = Child("Knife", blender.m_cup.transform);
-				cup.m_lid = Child("Lid", blender.m_cup.transform);
+				cup.m_knife = Picture("Knife", blender.m_cup.transform);
+				cup.m_lid = Picture("Lid", blender.m_cup.transform);
 				return go;
 			});
 		}
-		Host.RegisterPrefab("ccats/Prefab/ice", () => Child("ice", null));
-		Host.RegisterPrefab("ccats/Prefab/fruit1_0", () => Child("fruit", null));
+		Host.RegisterPrefab("ccats/Prefab/ice", () => Picture("ice", null));
+		Host.RegisterPrefab("ccats/Prefab/fruit1_0", () => Picture("fruit", null));
 	}
 
 	static BaseLayer BlenderCrash(Transform root)
 	{
 		var layer = MakeScenes.Layer<BlenderCrashLayer>(root);
-		layer.m_blenderNode = Node("BlenderNode", layer.transform);
+		layer.m_blenderNode = Child("BlenderNode", layer.transform);
 		var slide = layer.m_blenderNode.AddComponent<UIEffect>();
 		slide.autoShow = true;
 		slide.appearDirection = UIEffect.AppearDirection.Left;
-		layer.m_progress = Node("Progress", layer.transform);
-		Child("Bar", layer.m_progress.transform);
-		layer.m_progress.AddComponent<Progress>();
-		layer.m_progress.AddComponent<UIEffect>();
-		layer.m_progress.SetActive(false);
+		layer.m_progress = MakeScenes.Progress("Progress", layer.transform);
 		return layer;
 	}
 
@@ -203,7 +183,7 @@ public class OtherPartsTests
 	public void ChooseBlender_AFreeBlenderHidesThePanelAndIsReportedALockedOneIsNot()
 	{
 		MakeScenes.Open(0, MakeScenes.Empty);
-		var panel = GameScenes.Ui("ChooseBlender", GameObject.Find("/Canvas").transform);
+		var panel = GameScenes.Ui("ChooseBlender", MakeScenes.Canvas);
 		panel.AddComponent<UIEffect>().tweenTimeDisappear = 0.5f;
 		var items = new List<GameObject>();
 		for (int i = 0; i < 3; i++)
@@ -240,21 +220,11 @@ public class OtherPartsTests
 		return Resources.Load<GameObject>(path);
 	}
 
-	static GameObject Cell(string path, System.Action<GameObject> add = null) => Prefab(path, () =>
-	{
-		var cell = GameScenes.Ui("Cell", null);
-		cell.AddComponent<Image>();
-		cell.AddComponent<DynamicAsset>();
-		cell.AddComponent<BaseObject>();
-		add?.Invoke(cell);
-		return cell;
-	});
-
 	[Fact]
 	public void CupScrollView_ListsTheSodaCupsWithLocksAndReportsATappedFreeCup()
 	{
 		MakeScenes.Open(0, MakeScenes.Empty);
-		var view = GameScenes.Ui("CupScrollView", GameObject.Find("/Canvas").transform);
+		var view = GameScenes.Ui("CupScrollView", MakeScenes.Canvas);
 		view.AddComponent<ScrollRect>().vertical = false;
 		view.AddComponent<RewardManager>().m_utils = new List<GameObject>();
 		var cups = view.AddComponent<CupScrollView>();
@@ -286,15 +256,15 @@ public class OtherPartsTests
 		var machine = go.AddComponent<CreamMachine>();
 		machine.m_pathPre = "icecream/machine";
 		machine.m_streamPathPre = "icecream/";
-		machine.m_Body = Child("Body", go.transform);
+		machine.m_Body = Picture("Body", go.transform);
 		machine.m_handleButton = MakeScenes.Sprite("Handle", go.transform, new Vector3(1, 2, 0));
 		machine.m_handleButton.AddComponent<DynamicAsset>();
 		machine.m_handleButton.AddComponent<SpriteTouch>().onClick.AddListener(machine.OnHandleDown);
-		machine.m_handleDown = Child("HandleDown", go.transform, new Vector3(1, 1.5f, 0));
+		machine.m_handleDown = Picture("HandleDown", go.transform, new Vector3(1, 1.5f, 0));
 		machine.m_handleDown.SetActive(false);
 		machine.m_newButton = MakeScenes.Sprite("New", go.transform, new Vector3(-2, -2, 0));
 		machine.m_newButton.AddComponent<SpriteTouch>().onClick.AddListener(machine.OnNewButtonClick);
-		machine.m_stream = Child("Stream", go.transform, new Vector3(0, 1, 0));
+		machine.m_stream = Picture("Stream", go.transform, new Vector3(0, 1, 0));
 		// the caller: a pull starts the cream, "new" is counted
 		int news = 0;
 		machine.OnJuiceHandleDown = m => machine.DoStartAddCream();
@@ -324,13 +294,13 @@ public class OtherPartsTests
 
 	static Drink BuildDrink(Transform parent)
 	{
-		var go = Node("Drink", parent);
+		var go = Child("Drink", parent);
 		var drink = go.AddComponent<Drink>();
 		drink.m_pathPre = "drink/";
-		drink.m_cup = Child("Cup", go.transform).AddComponent<UICup>();
+		drink.m_cup = Picture("Cup", go.transform).AddComponent<UICup>();
 		drink.m_cup.m_pathPre = "drink/cup/cup";
-		drink.m_juice = Node("Juice", go.transform);
-		drink.m_top = Node("Top", go.transform);
+		drink.m_juice = Child("Juice", go.transform);
+		drink.m_top = Child("Top", go.transform);
 		drink.m_minY = -0.5f;
 		drink.m_drainV = 0.1f;
 		return drink;
@@ -366,7 +336,7 @@ public class OtherPartsTests
 	static BaseLayer DecorateDrink(Transform root)
 	{
 		var layer = MakeScenes.Layer<DecorateBaseLayer>(root);
-		var canvas = GameObject.Find("/Canvas").transform;
+		var canvas = MakeScenes.Canvas;
 		GameObject Bar(string name)
 		{
 			var bar = GameScenes.Ui(name, canvas);
@@ -388,18 +358,18 @@ public class OtherPartsTests
 
 		Drink drink = BuildDrink(layer.transform);
 		layer.m_food = drink.gameObject;
-		layer.m_foodShapCol = Child("Shape", drink.transform);
+		layer.m_foodShapCol = Picture("Shape", drink.transform);
 		layer.m_foodShapCol.transform.localScale = Vector3.one * 3;
 		layer.m_spoon = MakeScenes.Tool("Spoon", layer.transform, new Vector3(3, -2, 0), null);
 		layer.m_spoon.AddComponent<DynamicAsset>();
 		layer.m_spoon.AddComponent<UIEffect>();
-		layer.m_decorations = Node("Decorations", drink.transform).transform;
-		layer.m_capture = Node("milkshake", layer.transform).AddComponent<ScreenCaptureRect>();
+		layer.m_decorations = Child("Decorations", drink.transform).transform;
+		layer.m_capture = Child("milkshake", layer.transform).AddComponent<ScreenCaptureRect>();
 		layer.m_capture.m_leftTop = new Vector3(-1.5f, 1.5f, 0);
 		layer.m_capture.m_rightBottom = new Vector3(1.5f, -1.5f, 0);
-		layer.m_recipy = Node("Recipe", layer.transform);
+		layer.m_recipy = Child("Recipe", layer.transform);
 		var recipe = layer.m_recipy.AddComponent<RecipeLayer>();
-		recipe.m_recipe = Child("Card", layer.m_recipy.transform);
+		recipe.m_recipe = Picture("Card", layer.m_recipy.transform);
 		recipe.m_pathPre = "recipe/recipe";
 		return layer;
 	}
@@ -411,6 +381,10 @@ public class OtherPartsTests
 		{
 			GameDatas.Instance.m_cupIndex = 3;
 			GameDatas.Instance.m_packageIndex = 2;
+			// the drink version's inspector gives the tables a spoon row and a spoon button
+			DecorationConfig config = DecorationConfig.Instance;
+			config.m_decorationsStr = config.m_decorationsStr.Append("spoon,1,6,3,spoon").ToArray();
+			config.m_commonTypeStr = config.m_commonTypeStr.Append("spoon,btn_spoon").ToArray();
 		}, DecorateDrink, MakeScenes.Empty);
 		Host.Run(1.5f);
 		var layer = Object.FindObjectOfType<DecorateBaseLayer>();
@@ -425,6 +399,13 @@ public class OtherPartsTests
 		Host.Run(2.1f);
 		Assert.Equal(1, layer.m_decorations.childCount);
 		Assert.Equal("decoration/candy/5.png", layer.m_decorations.GetChild(0).GetComponent<SpriteRenderer>().sprite.texture.name);
+		// a spoon picked
+		Host.Click(layer.m_typeScrollView.GetComponent<TypeScrollViewController>().m_content.transform.Find("spoon").gameObject);
+		Host.Click(layer.m_decorateionScrollView.GetComponent<ScrollViewController>().m_content.transform.GetChild(2).gameObject);
+		Host.Run(1.1f);
+		Assert.Equal(2, GameDatas.Instance.m_spoonIndex);
+		Assert.Equal("decoration/spoon/3.png", layer.m_spoon.GetComponent<SpriteRenderer>().sprite.texture.name);
+		Assert.Equal(1, layer.m_decorations.childCount);
 
 		Host.Click(MakeScenes.Button(GameUIManager.sNext));
 		Host.Run(0.6f);
@@ -457,7 +438,7 @@ public class OtherPartsTests
 	{
 		var layer = MakeScenes.Layer<SpreedIcecreamLayer>(root);
 		Transform t = layer.transform;
-		layer.m_stand = Child("Stand", t, new Vector3(0, 1.5f, 0));
+		layer.m_stand = Picture("Stand", t, new Vector3(0, 1.5f, 0));
 		Effect(layer.m_stand, false, false);
 		layer.m_cake = MakeScenes.Sprite("Cake", layer.m_stand.transform, new Vector3(0, 0, 0), 2f);
 		layer.m_plate = MakeScenes.Sprite("Plate", t, new Vector3(4, -2, 0), 1.5f);
@@ -471,21 +452,21 @@ public class OtherPartsTests
 		layer.m_pan = MakeScenes.Sprite("Pan", t, new Vector3(0, -1.5f, 0), 2f);
 		layer.m_pan.AddComponent<Container>();
 		layer.m_pan.SetActive(false);
-		layer.m_plasticwrapBox = Child("WrapBox", t, new Vector3(0, 2.5f, 0));
+		layer.m_plasticwrapBox = Picture("WrapBox", t, new Vector3(0, 2.5f, 0));
 		Effect(layer.m_plasticwrapBox, false, false);
 		layer.m_plasticwrap = MakeScenes.Tool("Wrap", layer.m_plasticwrapBox.transform, new Vector3(0.05f, 2.5f, 0), layer.m_pan.transform);
 		layer.m_plasticwrap.GetComponent<SpriteDrag>().enabled = false;
 		layer.m_plasticwrapBox.SetActive(false);
-		layer.m_cream = Child("Tub", t, new Vector3(-3, -2, 0)).AddComponent<Drink>();
+		layer.m_cream = Picture("Tub", t, new Vector3(-3, -2, 0)).AddComponent<Drink>();
 		layer.m_cream.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
 		Effect(layer.m_cream.gameObject, true, true);
-		layer.m_cream.m_top = Node("Top", layer.m_cream.transform);
+		layer.m_cream.m_top = Child("Top", layer.m_cream.transform);
 		for (int i = 0; i < 3; i++)
-			Child("cream" + i, layer.m_cream.m_top.transform).SetActive(false);
+			Picture("cream" + i, layer.m_cream.m_top.transform).SetActive(false);
 		layer.m_cream.gameObject.SetActive(false);
 		layer.m_spoon = MakeScenes.Tool("Spoon", t, new Vector3(-4, 1, 0), layer.m_cream.transform);
 		Effect(layer.m_spoon, true, true);
-		Child("Cream", layer.m_spoon.transform).SetActive(false);
+		Picture("Cream", layer.m_spoon.transform).SetActive(false);
 		layer.m_spoon.SetActive(false);
 		layer.m_stick = MakeScenes.Tool("Stick", t, new Vector3(3, 1, 0), layer.m_pan.transform);
 		Effect(layer.m_stick, true, false);
@@ -557,18 +538,18 @@ public class OtherPartsTests
 
 	static OvenFrame Dials(Transform oven)
 	{
-		var go = Child("Frame", oven, new Vector3(2, 1, 0));
+		var go = Picture("Frame", oven, new Vector3(2, 1, 0));
 		go.transform.localScale = Vector3.one * 0.5f;
 		var frame = go.AddComponent<OvenFrame>();
 		frame.m_temp = MakeScenes.Sprite("Temp", go.transform, Vector3.zero);
 		frame.m_temp.transform.localPosition = new Vector3(-2, 0, 0);
 		frame.m_time = MakeScenes.Sprite("Time", go.transform, Vector3.zero);
 		frame.m_time.transform.localPosition = new Vector3(2, 0, 0);
-		frame.m_tempPoint = Child("TempPoint", frame.m_temp.transform);
-		frame.m_timePoint = Child("TimePoint", frame.m_time.transform);
+		frame.m_tempPoint = Picture("TempPoint", frame.m_temp.transform);
+		frame.m_timePoint = Picture("TimePoint", frame.m_time.transform);
 		frame.m_grayLayer = new GameObject[3];
 		for (int i = 0; i < 3; i++)
-			frame.m_grayLayer[i] = Child("Gray" + i, frame.m_temp.transform);
+			frame.m_grayLayer[i] = Picture("Gray" + i, frame.m_temp.transform);
 		return frame;
 	}
 
@@ -580,7 +561,7 @@ public class OtherPartsTests
 		go.AddComponent<DynamicAsset>();
 		var oven = go.AddComponent<Oven>();
 		go.AddComponent<SpriteTouch>().onClick.AddListener(oven.OnOvenClick);
-		oven.m_door = Child("Door", go.transform, new Vector3(0, 1, 0));
+		oven.m_door = Picture("Door", go.transform, new Vector3(0, 1, 0));
 		oven.m_door.AddComponent<AnimationHelp>();
 		oven.m_frame = Dials(go.transform).gameObject;
 		var doors = new List<bool>();
@@ -623,7 +604,7 @@ public class OtherPartsTests
 	public void BakeUtil_CrossFadesTheRawPictureIntoTheBakedOne()
 	{
 		MakeScenes.Open(0, MakeScenes.Empty);
-		var cake = Child("Cake", GameObject.Find("/GameLayer").transform);
+		var cake = Picture("Cake", GameObject.Find("/GameLayer").transform);
 		cake.GetComponent<DynamicAsset>().url = "bake/cake_raw.png";
 		var bake = cake.AddComponent<BakeUtil>();
 		bake.m_pathPre = "bake/";
@@ -648,7 +629,7 @@ public class OtherPartsTests
 	{
 		MakeScenes.Open(0, MakeScenes.Empty);
 		var hints = new GameObject("Indicators").AddComponent<Indicators>();
-		hints.tipsPrefab = Prefab("op/ToolTips", () => Child("Arrow", null).AddComponent<ToolTips>().gameObject).GetComponent<ToolTips>();
+		hints.tipsPrefab = Prefab("op/ToolTips", () => Picture("Arrow", null).AddComponent<ToolTips>().gameObject).GetComponent<ToolTips>();
 		Indicators.Instance.showIndicator(new Vector3(-2, 1, 0), "pot");
 		Indicators.Instance.showIndicator(new Vector3(2, 0, 0), "cup", ToolTips.Direction.FACE_TOP);
 		Transform pot = hints.transform.Find("pot");
@@ -672,7 +653,7 @@ public class OtherPartsTests
 	public void ItemCellAndTextureLoad_TheirCallsChangeWhatTheyShowAndCount()
 	{
 		MakeScenes.Open(0, MakeScenes.Empty);
-		var cell = GameScenes.Ui("Cell", GameObject.Find("/Canvas").transform).AddComponent<ItemCell>();
+		var cell = GameScenes.Ui("Cell", MakeScenes.Canvas).AddComponent<ItemCell>();
 		cell.m_Bg = GameScenes.Ui("Bg", cell.transform);
 		cell.m_Bg_h = GameScenes.Ui("Bg_h", cell.transform);
 		cell.m_Lock = GameScenes.Ui("Lock", cell.transform);

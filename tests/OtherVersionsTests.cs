@@ -7,21 +7,11 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static MakeScenes;
 
 public class OtherVersionsTests
 {
 	// ---- the layers as their scenes hold them ----
-
-	/// <summary>A picture (sprite shown by path) under a parent, at a local position.</summary>
-	static GameObject Child(string name, Transform parent, Vector3 local)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.transform.localPosition = local;
-		go.AddComponent<SpriteRenderer>();
-		go.AddComponent<DynamicAsset>();
-		return go;
-	}
 
 	/// <summary>A tool in front of the others (drawn on top, so a touch takes it first), sliding in and out.</summary>
 	static GameObject Tool(string name, Transform parent, Vector3 position, Transform targets, int tag = 0)
@@ -33,28 +23,6 @@ public class OtherVersionsTests
 		return go;
 	}
 
-	static void Pourer(GameObject go, GameObject target, Vector3 offset)
-	{
-		var pour = go.AddComponent<PourIngredient>();
-		pour.target = target;
-		pour.targetOffset = offset;
-		pour.triggle = new GameObject("Mouth");
-		pour.triggle.transform.SetParent(go.transform, false);
-	}
-
-	static GameObject Progress(string name)
-	{
-		var bar = GameScenes.Ui(name, GameObject.Find("/Canvas").transform);
-		GameScenes.Ui("Bar", bar.transform).AddComponent<Image>();
-		bar.AddComponent<Progress>();
-		bar.AddComponent<UIEffect>();
-		bar.SetActive(false);
-		return bar;
-	}
-
-	static string[] Food(GameObject container) =>
-		container.GetComponent<Container>().foodRoot.transform.Cast<Transform>().Select(c => c.GetComponent<DynamicAsset>().url).ToArray();
-
 	static bool Near(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 0.01f;
 
 	/// <summary>Yogurt: the bowl, heavy cream and the yogurt spoon (both pour into it), the board, knife and fruit
@@ -65,7 +33,7 @@ public class OtherVersionsTests
 		{
 			var fruit = new GameObject("CreamFruit");
 			for (int k = 0; k <= 3; k++)
-				Child(k.ToString(), fruit.transform, new Vector3(0.3f * k - 0.45f, 0, 0));
+				Picture(k.ToString(), fruit.transform, new Vector3(0.3f * k - 0.45f, 0, 0));
 			return fruit;
 		});
 		var layer = MakeScenes.Layer<YogurtPage.MixCreamLayer>(root);
@@ -77,16 +45,14 @@ public class OtherVersionsTests
 		layer.m_mixCollider = MakeScenes.Sprite("MixArea", layer.m_bowl.transform, layer.m_bowl.transform.position, 1.5f);
 		layer.m_haveCream = Tool("HeavyCream", t, new Vector3(-4, 2, 0), layer.m_bowl.transform, 1);
 		Pourer(layer.m_haveCream, layer.m_bowl, new Vector3(-1, 1.5f, 0));
-		layer.m_yogurt = Child("Yogurt", t, new Vector3(4, 2.5f, 0));
+		layer.m_yogurt = Picture("Yogurt", t, new Vector3(4, 2.5f, 0));
 		layer.m_yogurt.AddComponent<UIEffect>();
 		layer.m_yogurtSpoon = Tool("YogurtSpoon", t, new Vector3(4, 1, 0), layer.m_bowl.transform, 0);
 		Pourer(layer.m_yogurtSpoon, layer.m_bowl, new Vector3(1, 1.5f, 0));
 
-		layer.m_board = Child("Board", t, new Vector3(0, -1, 0));
+		layer.m_board = Picture("Board", t, new Vector3(0, -1, 0));
 		layer.m_board.AddComponent<UIEffect>();
-		layer.m_fruits = new GameObject("Fruits");
-		layer.m_fruits.transform.SetParent(t, false);
-		layer.m_fruits.transform.localPosition = new Vector3(0, -0.8f, 0);
+		layer.m_fruits = Child("Fruits", t, new Vector3(0, -0.8f, 0));
 		layer.m_fruits.AddComponent<BoxCollider2D>().size = new Vector2(2, 1.5f);
 		layer.m_knife = Tool("Knife", t, new Vector3(4, 1, 0), layer.m_fruits.transform, 3);
 		foreach (var go in new[] { layer.m_board, layer.m_fruits, layer.m_knife })
@@ -96,8 +62,8 @@ public class OtherVersionsTests
 		layer.m_mixToolElectricIcon = Tool("MixerIcon", t, new Vector3(3.5f, 1.5f, 0), layer.m_mixCollider.transform, 5);
 		layer.m_mixToolNormal = Tool("Whisk", t, new Vector3(-2.5f, 2.5f, 0), layer.m_mixCollider.transform, 4);
 		layer.m_mixToolElectric = Tool("Mixer", t, new Vector3(2.5f, 2.5f, 0), layer.m_mixCollider.transform, 5);
-		layer.m_mixToolElectric.AddComponent<Agitator>().m_stick = Child("Stick", layer.m_mixToolElectric.transform, new Vector3(0, -0.5f, 0));
-		layer.m_progress = Progress("MixProgress");
+		layer.m_mixToolElectric.AddComponent<Agitator>().m_stick = Picture("Stick", layer.m_mixToolElectric.transform, new Vector3(0, -0.5f, 0));
+		layer.m_progress = MakeScenes.Progress("MixProgress");
 		return layer;
 	}
 
@@ -107,9 +73,9 @@ public class OtherVersionsTests
 		var layer = MakeScenes.Layer<YogurtPage.PourMixLayer>(root);
 		var t = layer.transform;
 		layer.m_machine = MakeScenes.Sprite("Machine", t, new Vector3(0, 0, 0), 3f);
-		layer.m_syrup = Child("Syrup", layer.m_machine.transform, new Vector3(0, 0.3f, 0));
+		layer.m_syrup = Picture("Syrup", layer.m_machine.transform, new Vector3(0, 0.3f, 0));
 		layer.m_syrup.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
-		layer.m_cover = Child("Cover", layer.m_machine.transform, new Vector3(0, 1.5f, 0));
+		layer.m_cover = Picture("Cover", layer.m_machine.transform, new Vector3(0, 1.5f, 0));
 		layer.m_switch = MakeScenes.Sprite("Switch", layer.m_machine.transform, new Vector3(1.2f, -1.2f, 0), 0.5f);
 		layer.m_switch.GetComponent<SpriteRenderer>().sortingOrder = 5;
 		layer.m_switch.AddComponent<DynamicAsset>();
@@ -130,13 +96,13 @@ public class OtherVersionsTests
 		layer.m_utilsPos = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			layer.m_utilsPos[i] = Child("Place" + i, machine.transform, new Vector3(0, 1 - i, 0));
+			layer.m_utilsPos[i] = Picture("Place" + i, machine.transform, new Vector3(0, 1 - i, 0));
 			layer.m_utilsPos[i].GetComponent<SpriteRenderer>().enabled = false;
 		}
 		layer.m_utils = new GameObject[5];
 		for (int i = 0; i < 5; i++)
 			layer.m_utils[i] = Tool("Part" + i, t, new Vector3(-4 + 2 * i, -2.8f, 0), machine.transform, i);
-		new GameObject("Light").transform.SetParent(layer.m_utils[0].transform, false);
+		Child("Light", layer.m_utils[0].transform);
 		layer.m_utils[0].transform.GetChild(0).gameObject.SetActive(false);
 		return layer;
 	}
@@ -146,23 +112,11 @@ public class OtherVersionsTests
 	{
 		var layer = MakeScenes.Layer<FreezeWaterLayer>(root);
 		var t = layer.transform;
-		var freezer = Child("Freezer", t, new Vector3(-1, 0, 0)).AddComponent<Freezer>();
-		freezer.gameObject.AddComponent<UIEffect>().disAppearAffterEffect = false;
-		freezer.m_door = MakeScenes.Sprite("Door", freezer.transform, freezer.transform.position, 2f);
-		freezer.m_door.AddComponent<SpriteTouch>().onClick.AddListener(freezer.OnDoorMoveEnd);
-		freezer.m_switch = MakeScenes.Sprite("Switch", freezer.transform, new Vector3(0.8f, 0, 0), 0.4f);
-		freezer.m_switch.AddComponent<SpriteTouch>().onClick.AddListener(freezer.OnSwitchClick);
-		freezer.m_switch.AddComponent<DynamicAsset>();
-		freezer.m_glass = Child("Glass", freezer.transform, Vector3.zero);
-		freezer.m_glass2 = Child("Glass2", freezer.transform, Vector3.zero);
-		freezer.m_badIce = Child("BadIce", freezer.transform, Vector3.zero);
-		foreach (var go in new[] { freezer.m_glass, freezer.m_glass2, freezer.m_badIce })
-			go.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
-		layer.m_freezer = freezer.gameObject;
-		layer.m_model = Child("Mould", t, new Vector3(-1, -0.3f, 0));
+		layer.m_freezer = MakeScenes.Freezer(t, new Vector3(-1, 0, 0)).gameObject;
+		layer.m_model = Picture("Mould", t, new Vector3(-1, -0.3f, 0));
 		layer.m_model.AddComponent<Container>();
 		layer.m_model.AddComponent<UIEffect>().disAppearAffterEffect = false;
-		layer.m_progress = Progress("FreezeProgress");
+		layer.m_progress = MakeScenes.Progress("FreezeProgress");
 		return layer;
 	}
 
@@ -185,16 +139,8 @@ public class OtherVersionsTests
 	/// <summary>The list of ice moulds (water_module) on the canvas and its tick.</summary>
 	static BaseLayer ChooseWaterModule(Transform root)
 	{
-		Host.RegisterPrefab("test/MouldItem", () =>
-		{
-			var item = GameScenes.Ui("Item", null);
-			item.AddComponent<Image>();
-			item.AddComponent<DynamicAsset>();
-			item.AddComponent<BaseObject>();
-			return item;
-		});
 		var layer = MakeScenes.Layer<ChooseWaterModuleLayer>(root);
-		var canvas = GameObject.Find("/Canvas").transform;
+		var canvas = MakeScenes.Canvas;
 		var view = GameScenes.Ui("MouldScrollView", canvas);
 		var scroll = view.AddComponent<ScrollRect>();
 		scroll.viewport = (RectTransform)GameScenes.Ui("Viewport", view.transform).transform;
@@ -202,7 +148,7 @@ public class OtherVersionsTests
 		view.AddComponent<UIEffect>().appearDirection = UIEffect.AppearDirection.down;
 		var bar = view.AddComponent<ScrollViewController>();
 		bar.m_content = GameScenes.Ui("Content", scroll.viewport);
-		bar.m_itemPrefab = Resources.Load<GameObject>("test/MouldItem");
+		bar.m_itemPrefab = Cell("test/MouldItem");
 		bar.m_decType = "water_module";
 		bar.m_pathPre = "soltevan/tool/module/mold/";
 		bar.m_autoLoad = true;
@@ -218,19 +164,17 @@ public class OtherVersionsTests
 	{
 		for (int f = 1; f <= 11; f++)
 			for (int even = 0; even < 2; even++)
-				Host.RegisterPrefab("soltevan/Prefab/fruit" + f + "_" + even, () => Child("FruitPiece", null, Vector3.zero));
+				Host.RegisterPrefab("soltevan/Prefab/fruit" + f + "_" + even, () => Picture("FruitPiece", null));
 		var layer = MakeScenes.Layer<CandyApplePage.CutFruitLayer>(root);
 		var t = layer.transform;
 		layer.m_fruitPath = "juice_machine/fruits/fruit";
-		layer.m_board = Child("Board", t, new Vector3(0, -1, 0));
+		layer.m_board = Picture("Board", t, new Vector3(0, -1, 0));
 		layer.m_board.AddComponent<UIEffect>();
-		layer.m_fruits = new GameObject("Fruits");
-		layer.m_fruits.transform.SetParent(t, false);
-		layer.m_fruits.transform.localPosition = new Vector3(0, -0.8f, 0);
+		layer.m_fruits = Child("Fruits", t, new Vector3(0, -0.8f, 0));
 		layer.m_fruits.AddComponent<BoxCollider2D>().size = new Vector2(2, 1.5f);
 		layer.m_fruits.AddComponent<UIEffect>();
 		layer.m_knife = Tool("Knife", t, new Vector3(4, 1, 0), layer.m_fruits.transform);
-		layer.m_bowl = Child("Bowl", t, new Vector3(-3, -2, 0));
+		layer.m_bowl = Picture("Bowl", t, new Vector3(-3, -2, 0));
 		layer.m_bowl.AddComponent<Container>();
 		layer.m_bowl.AddComponent<UIEffect>();
 		foreach (var go in new[] { layer.m_board, layer.m_fruits, layer.m_knife, layer.m_bowl })
@@ -250,7 +194,7 @@ public class OtherVersionsTests
 		Host.Run(2.5f);
 		Host.DragSprite(layer.m_yogurtSpoon, layer.m_bowl.transform.position);
 		Host.Run(3f);
-		Assert.Equal(new[] { "ccats/Ingredient/inbowl/heavy_cream1.png", "ccats/Ingredient/inbowl/yogurt2.png" }, Food(layer.m_bowl));
+		Assert.Equal(new[] { "ccats/Ingredient/inbowl/heavy_cream1.png", "ccats/Ingredient/inbowl/yogurt2.png" }, FoodUrls(layer.m_bowl));
 		Assert.Equal("ccats/Ingredient/yogurt_spoon0.png", layer.m_yogurtSpoon.GetComponent<DynamicAsset>().url);
 		Assert.True(layer.m_knife.activeSelf);
 		Assert.False(layer.m_bowl.activeSelf);
@@ -277,7 +221,7 @@ public class OtherVersionsTests
 		Host.Run(0.3f);
 		Assert.Equal(1, page.Step());
 		Host.PointerUp(layer.m_mixCollider.transform.position);
-		Assert.Equal("ccats/make_cream/stir/1_3.png", Food(layer.m_bowl).Last());
+		Assert.Equal("ccats/make_cream/stir/1_3.png", FoodUrls(layer.m_bowl).Last());
 		Assert.Equal(1f, layer.m_progress.transform.Find("Bar").localScale.x, 3);
 	}
 
@@ -300,7 +244,7 @@ public class OtherVersionsTests
 		});
 		SceneManager.LoadScene("IceCreamMachineScene", LoadSceneMode.Additive);
 		Host.Run(1f);
-		Assert.Equal(new[] { "ccats/make_cream/stir/3_3.png" }, Food(layer.m_bowl));
+		Assert.Equal(new[] { "ccats/make_cream/stir/3_3.png" }, FoodUrls(layer.m_bowl));
 		DynamicAsset machineSwitch = layer.m_switch.GetComponent<DynamicAsset>();
 		Host.Tap(layer.m_switch.transform.position);
 		Assert.Null(machineSwitch.url);	// the switch waits for the mixture
@@ -365,7 +309,7 @@ public class OtherVersionsTests
 		var layer = (FreezeWaterLayer)page.m_layers[1];
 		var freezer = layer.m_freezer.GetComponent<Freezer>();
 		Assert.Equal("ccats/tool/module/mold/6.png", layer.m_model.GetComponent<DynamicAsset>().url);
-		Assert.Equal(Enumerable.Range(1, 5).Select(i => "ccats/tool/module/6/water" + i + ".png"), Food(layer.m_model));
+		Assert.Equal(Enumerable.Range(1, 5).Select(i => "ccats/tool/module/6/water" + i + ".png"), FoodUrls(layer.m_model));
 		Host.Tap(freezer.m_switch.transform.position);
 		Assert.False(layer.m_progress.activeSelf);	// the switch waits for the door
 		CloseAndSwitchOn(freezer);
@@ -373,7 +317,7 @@ public class OtherVersionsTests
 		Host.Run(7.1f);
 		Host.Tap(freezer.m_switch.transform.position);
 		Host.Run(2.3f);
-		Assert.Equal(Enumerable.Range(1, 5).Select(i => "ccats/tool/module/6/ice" + i + ".png"), Food(layer.m_model));
+		Assert.Equal(Enumerable.Range(1, 5).Select(i => "ccats/tool/module/6/ice" + i + ".png"), FoodUrls(layer.m_model));
 		Assert.Equal(1, page.Step());
 		Host.Run(0.4f);
 		Assert.Equal(2, page.Step());
@@ -390,7 +334,7 @@ public class OtherVersionsTests
 		Host.Tap(freezer.m_switch.transform.position);
 		Host.Run(6f);
 		Assert.Equal(1, page.Step());
-		Assert.Equal(Enumerable.Range(1, 4).Select(i => "ccats/tool/module/1/water" + i + ".png"), Food(layer.m_model));
+		Assert.Equal(Enumerable.Range(1, 4).Select(i => "ccats/tool/module/1/water" + i + ".png"), FoodUrls(layer.m_model));
 		Assert.Equal(0f, freezer.m_glass.GetComponent<SpriteRenderer>().color.a);
 		Assert.True(freezer.m_door.GetComponent<BoxCollider2D>().enabled);
 	}
@@ -406,9 +350,9 @@ public class OtherVersionsTests
 		{
 			Host.DragSprite(layer.m_water, layer.m_model.transform.position);
 			Host.Run(2.5f);
-			Assert.Equal(i, Food(layer.m_model).Length);
+			Assert.Equal(i, FoodUrls(layer.m_model).Length);
 		}
-		Assert.Equal(Enumerable.Range(1, 4).Select(i => "ccats/soltevan/tool/module/2/water" + i + ".png"), Food(layer.m_model));
+		Assert.Equal(Enumerable.Range(1, 4).Select(i => "ccats/soltevan/tool/module/2/water" + i + ".png"), FoodUrls(layer.m_model));
 		Assert.Equal(1, page.Step());
 		Host.Run(0.5f);
 		Assert.Equal(2, page.Step());

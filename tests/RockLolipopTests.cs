@@ -9,6 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Lolly = LolipopPage;
 using Rock = RockCandyPage;
+using static MakeScenes;
 
 public class RockLolipopTests
 {
@@ -28,70 +29,17 @@ public class RockLolipopTests
 
 	// ---- the pieces of the scenes ----
 
-	static GameObject Child(string name, Transform parent, Vector3 local)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.transform.localPosition = local;
-		return go;
-	}
-
-	static GameObject Picture(string name, Transform parent, Vector3 local)
-	{
-		var go = Child(name, parent, local);
-		go.AddComponent<SpriteRenderer>();
-		go.AddComponent<DynamicAsset>();
-		return go;
-	}
-
-	static GameObject Slides(GameObject go, bool auto = true)
-	{
-		var effect = go.AddComponent<UIEffect>();
-		effect.autoShow = auto;
-		effect.appearDirection = UIEffect.AppearDirection.Right;
-		return go;
-	}
-
-	static GameObject Touchable(string name, Transform parent, Vector3 position, UnityAction onClick)
-	{
-		var go = MakeScenes.Sprite(name, parent, position);
-		go.AddComponent<DynamicAsset>();
-		go.AddComponent<SpriteTouch>().onClick.AddListener(onClick);
-		return go;
-	}
+	static GameObject Slides(GameObject go, bool auto = true) => Slide(go, UIEffect.AppearDirection.Right, auto);
 
 	// a tool that tips over the target to pour from its spout
-	static GameObject Pourer(string name, Transform parent, Vector3 position, GameObject target, int tag)
-	{
-		var go = MakeScenes.Tool(name, parent, position, target.transform, tag);
-		go.AddComponent<DynamicAsset>();
-		var pour = go.AddComponent<PourIngredient>();
-		pour.target = target;
-		pour.targetOffset = new Vector3(0.8f, 1.2f, 0);
-		pour.triggle = Child("Spout", go.transform, new Vector3(-0.3f, 0.3f, 0));
-		return go;
-	}
+	static GameObject Pourer(string name, Transform parent, Vector3 position, GameObject target, int tag) =>
+		PourTool(name, parent, position, target, tag, new Vector3(0.8f, 1.2f, 0), new Vector3(-0.3f, 0.3f, 0));
 
 	static GameObject Pot(Transform parent)
 	{
 		var pot = MakeScenes.Sprite("Pot", parent, new Vector3(0, -1.5f, 0), 2f);
 		pot.AddComponent<Container>();
 		return pot;
-	}
-
-	static GameObject Bar(Transform parent)
-	{
-		var bar = Child("Progress", parent, new Vector3(0, 2.5f, 0));
-		bar.AddComponent<Progress>().m_bar = Child("Bar", bar.transform, Vector3.zero);
-		Slides(bar, false);
-		bar.SetActive(false);
-		return bar;
-	}
-
-	static GameObject Hidden(GameObject go)
-	{
-		go.SetActive(false);
-		return go;
 	}
 
 	// the jar bar under the canvas; its cells are CandyBottles
@@ -132,12 +80,10 @@ public class RockLolipopTests
 	static GameObject FlavorBottle(Transform parent, GameObject pot, UnityAction onTap)
 	{
 		var bottle = Touchable("FlavorBottle", parent, new Vector3(-2, 1.5f, 0), onTap);
-		var pour = bottle.AddComponent<PourIngredient>();
-		pour.target = pot;
-		pour.triggle = Child("Spout", bottle.transform, new Vector3(0, 0.5f, 0));
+		MakeScenes.Pourer(bottle, pot, Vector3.zero, new Vector3(0, 0.5f, 0));
 		Picture("Cap", bottle.transform, new Vector3(0, 0.6f, 0));
 		Child("cappos", bottle.transform, new Vector3(0, 0.5f, 0));
-		Picture("Candy", bottle.transform, Vector3.zero);
+		Picture("Candy", bottle.transform);
 		return Hidden(bottle);
 	}
 
@@ -174,7 +120,7 @@ public class RockLolipopTests
 		layer.m_lemonButton = Hidden(Touchable("LemonButton", t, new Vector3(1.5f, 1, 0), layer.OnLemonClick));
 		layer.m_lemonButton.AddComponent<SpriteTouchScale>();
 		layer.m_spoon = Spoon(t, layer.m_pot);
-		layer.m_progress = Bar(t);
+		layer.m_progress = MakeScenes.Progress("Progress", t, UIEffect.AppearDirection.Right);
 		return layer;
 	}
 
@@ -191,7 +137,7 @@ public class RockLolipopTests
 		layer.m_lemonButton = Hidden(Touchable("LemonButton", t, new Vector3(1.5f, 1, 0), layer.OnLemonClick));
 		layer.m_lemonButton.AddComponent<SpriteTouchScale>();
 		layer.m_spoon = Spoon(t, layer.m_pot);
-		layer.m_progress = Bar(t);
+		layer.m_progress = MakeScenes.Progress("Progress", t, UIEffect.AppearDirection.Right);
 		return layer;
 	}
 
@@ -212,7 +158,7 @@ public class RockLolipopTests
 		layer.m_plate = Slides(MakeScenes.Sprite("SugarPlate", layer.transform, new Vector3(0, -1.5f, 0), 2f), false);
 		layer.m_stick = Slides(MakeScenes.Tool("Stick", layer.transform, new Vector3(-3.5f, 1, 0), layer.m_plate.transform));
 		layer.m_stick.AddComponent<DynamicAsset>();
-		layer.m_candy = Picture("Coating", layer.m_stick.transform, Vector3.zero);
+		layer.m_candy = Picture("Coating", layer.m_stick.transform);
 		return layer;
 	}
 
@@ -224,18 +170,18 @@ public class RockLolipopTests
 		layer.m_bottle.AddComponent<Container>();
 		layer.m_stick = Slides(MakeScenes.Tool("Stick", t, new Vector3(-3.5f, 1, 0), layer.m_bottle.transform, 0));
 		layer.m_stick.AddComponent<DynamicAsset>();
-		layer.m_stickCandy2 = Picture("Crystals", layer.m_bottle.transform, Vector3.zero);
+		layer.m_stickCandy2 = Picture("Crystals", layer.m_bottle.transform);
 		layer.m_stickCandy2.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
 		layer.m_clamp = Hidden(Slides(MakeScenes.Tool("Clamp", t, new Vector3(3.5f, 1, 0), layer.m_bottle.transform, 1)));
 		layer.m_tool = Hidden(Slides(MakeScenes.Tool("Hammer", t, new Vector3(3.5f, -2, 0), layer.m_bottle.transform, 2)));
-		layer.m_toolParticle = Child("ToolParticle", t, Vector3.zero);
+		layer.m_toolParticle = Child("ToolParticle", t);
 		layer.m_toolParticle.AddComponent<Particle2DSystem>();
 		layer.m_drop = Picture("Drop", t, new Vector3(0, -1, 0));
 		var clock = Slides(Child("SandClock", t, new Vector3(3, 2, 0))).AddComponent<SandClock>();
-		clock.m_body = Picture("Body", clock.transform, Vector3.zero);
-		clock.m_up = Picture("Up", clock.transform, Vector3.zero);
-		clock.m_down = Picture("Down", clock.transform, Vector3.zero);
-		clock.m_particle = Child("Sand", clock.transform, Vector3.zero);
+		clock.m_body = Picture("Body", clock.transform);
+		clock.m_up = Picture("Up", clock.transform);
+		clock.m_down = Picture("Down", clock.transform);
+		clock.m_particle = Child("Sand", clock.transform);
 		clock.m_particle.AddComponent<Particle2DSystem>();
 		clock.m_upMaxY = 0.3f;
 		clock.m_downMinY = -0.5f;
@@ -250,7 +196,7 @@ public class RockLolipopTests
 		Transform found = root.Find("Capture");
 		if (found != null)
 			return found.GetComponent<ScreenCaptureRect>();
-		var capture = Child("Capture", root, Vector3.zero).AddComponent<ScreenCaptureRect>();
+		var capture = Child("Capture", root).AddComponent<ScreenCaptureRect>();
 		capture.m_leftTop = new Vector3(-2, 2, 0);
 		capture.m_rightBottom = new Vector3(2, -2, 0);
 		return capture;
@@ -259,7 +205,7 @@ public class RockLolipopTests
 	static BaseLayer Display(Transform root)
 	{
 		var layer = MakeScenes.Layer<Rock.DisplayLayer>(root);
-		layer.m_candy = Child("Candy", layer.transform, Vector3.zero);
+		layer.m_candy = Child("Candy", layer.transform);
 		layer.m_candy.AddComponent<Container>();
 		layer.m_capture = Capture(root);
 		layer.m_capture.m_target = layer.m_candy;
@@ -269,10 +215,10 @@ public class RockLolipopTests
 	static BaseLayer Eat(Transform root)
 	{
 		var layer = MakeScenes.Layer<Rock.EatLayer>(root);
-		layer.m_foodRender = Child("Food", layer.transform, Vector3.zero).AddComponent<RenderTexturePainter>();
+		layer.m_foodRender = Child("Food", layer.transform).AddComponent<RenderTexturePainter>();
 		layer.m_stick = Picture("Stick", layer.transform, new Vector3(0, -1.7f, 0));
 		layer.m_tapEat = Slides(Child("TapToEat", layer.transform, new Vector3(0, 2, 0)), false);
-		layer.m_drop = Hidden(Picture("Drop", layer.transform, Vector3.zero));
+		layer.m_drop = Hidden(Picture("Drop", layer.transform));
 		layer.m_capture = Capture(root);
 		layer.m_capture.m_painter = layer.m_foodRender;
 		return layer;
@@ -282,21 +228,16 @@ public class RockLolipopTests
 	{
 		var layer = MakeScenes.Layer<Lolly.FreezeLayer>(root);
 		Transform t = layer.transform;
-		var box = Child("Freezer", t, new Vector3(-1, 0, 0));
-		var freezer = box.AddComponent<Freezer>();
-		freezer.m_door = Touchable("Door", box.transform, new Vector3(-1, 0, 0), freezer.OnDoorMoveEnd);
-		freezer.m_switch = Touchable("Switch", box.transform, new Vector3(2.5f, 2, 0), freezer.OnSwitchClick);
-		freezer.m_glass = Picture("Glass", box.transform, Vector3.zero);
-		freezer.m_glass2 = Picture("Glass2", box.transform, Vector3.zero);
-		freezer.m_badIce = Picture("BadIce", box.transform, Vector3.zero);
+		var slide = MakeScenes.Freezer(t, new Vector3(-1, 0, 0)).GetComponent<UIEffect>();
+		slide.autoShow = true;
+		slide.appearDirection = UIEffect.AppearDirection.Right;
 		// both come back after a late freeze, so they stay active when they slide out
-		Slides(box).GetComponent<UIEffect>().disAppearAffterEffect = false;
-		layer.m_freezer = box;
+		layer.m_freezer = slide.gameObject;
 		layer.m_module = Slides(Picture("Mould", t, new Vector3(-1, -0.5f, 0)), false);
 		layer.m_module.GetComponent<UIEffect>().disAppearAffterEffect = false;
 		layer.m_module.AddComponent<Container>();
-		layer.m_decorations = Child("Decorations", t, Vector3.zero);
-		layer.m_progress = Bar(t);
+		layer.m_decorations = Child("Decorations", t);
+		layer.m_progress = MakeScenes.Progress("Progress", t, UIEffect.AppearDirection.Right);
 		return layer;
 	}
 
@@ -332,15 +273,6 @@ public class RockLolipopTests
 		for (int i = 0; i < frames; i++)
 			Host.PointerMove(at + new Vector3(i % 2 == 0 ? 0.3f : -0.3f, 0, 0));
 		Host.PointerUp(at);
-	}
-
-	static void Near(Vector3 expected, Vector3 actual) =>
-		Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"expected {expected}, was {actual}");
-
-	static void ClickHud(string name)
-	{
-		Host.Click(MakeScenes.Button(name));
-		Host.Run(0.6f);
 	}
 
 	// ---- Rock Candy: one test a step ----

@@ -78,6 +78,61 @@ public class ShopTests
 		Assert.Equal(skipped, UnlockManager.instance.Islocked(UnlockManager.UnlockContent.None, UnlockManager.UnLockType.UnLockVideo, UnlockManager.UnLockTime.UnLockInTime, "gummy_flavor1"));
 	}
 
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void InterstitialUnlock_AnAdShownAndClosedUnlocksNoAdLeavesItLocked(bool noAd)
+	{
+		Host.Reset();
+		PluginManager.Instance.IsAdRemovedByIAP = noAd;
+		GameScenes.Open("GummyCandyMakeScene");
+		RewardManager bar = GameScenes.LockedBar(ads: RewardManager.AdsType.InterstitialAds);
+		LockIcon icon = GameScenes.LockOn(bar.m_utils[1]);
+		Assert.Equal(UnlockManager.UnLockType.UnLockInterstitial, icon.unlockType);
+		Assert.True(bar.Requeset(bar.m_utils[1]));
+		Host.Step();
+		Assert.Equal(new[] { (int)AdType.ADTYPE_INTERSTITIAL }, PluginManager.Instance.adsPlugin.askedAds);
+		Assert.Equal(!noAd, PluginManager.Instance.CheckScreenAdIsShowed());
+		PluginManager.Instance.OnAdsCollapsed("{\"ad_type\":\"2722\"}");
+		Host.Step();
+		Assert.Null(UnityEngine.Object.FindObjectOfType<InterstitialAds>());
+		Assert.Equal(noAd, icon.isLocked);
+		Assert.Equal(noAd, icon.lockImg != null);
+	}
+
+	[Fact]
+	public void MiniShopUnlock_UnpaidStaysLockedAPurchaseTheStoreReportsUnlocks()
+	{
+		Host.Reset();
+		GameScenes.Open("GummyCandyMakeScene");
+		// an item whose scene holds a mini-shop lock
+		GameObject item = MakeScenes.Child("Item1", GameObject.Find("/GameLayer").transform);
+		var icon = MakeScenes.Child("rewardIcon", item.transform).AddComponent<LockIcon>();
+		icon.unlockType = UnlockManager.UnLockType.FreeUnlock;
+		icon.unlockContent = UnlockManager.UnlockContent.UnlockDecoration;
+		icon.id = "gummy_module1";
+		icon.isLocked = true;
+		icon.lockSprite = Resources.Load<Sprite>("soltevan/Texture/lock");
+		Host.Step();
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.True(icon.Requeset());
+			Host.Step();
+			MiniShopLayer shop = UnityEngine.Object.FindObjectOfType<MiniShopLayer>();
+			Assert.Equal("Canvas", shop.transform.parent.name);
+			Host.Click(shop.m_buyBtn);
+			PluginManager.Instance.StoreAnswerPurchase(i == 1);
+			if (i == 0)
+				Host.Click(shop.m_closeBtn);
+			Host.Step();
+			Assert.True(shop == null);
+			Assert.Equal(i == 0, icon.isLocked);
+			Assert.Equal(i == 0, icon.lockImg != null);
+		}
+		Assert.Equal(new[] { AppConfigs.Iapid_decoration, AppConfigs.Iapid_decoration }, PluginManager.Instance.purchaseRequests);
+		Assert.True(UnlockManager.instance.isDecorationUnlocked);
+	}
+
 	[Fact]
 	public void UnlockFor24h_IsLockedAgainAfter24h()
 	{
