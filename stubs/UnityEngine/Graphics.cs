@@ -7,16 +7,12 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 	public enum SpriteDrawMode { Simple, Sliced, Tiled }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; protected set; }
 		public virtual int height { get; protected set; }
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public sealed class Texture2D : Texture
@@ -45,25 +41,8 @@ namespace UnityEngine
 		{
 			for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
 		}
-		public Color32[] GetPixels32() => m_pixels.Select(c => (Color32)c).ToArray();
-		public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
-		public void Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			// the screen holds no picture: what is read is opaque white
-			for (int j = 0; j < (int)source.height; j++) for (int i = 0; i < (int)source.width; i++) SetPixel(destX + i, destY + j, Color.white);
-		}
-		public byte[] EncodeToPNG() => new byte[0];
-		public bool LoadImage(byte[] data) => true;
-	}
-
-	public sealed class RenderTexture : Texture
-	{
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-		public static RenderTexture active { get; set; }
-		public void Release() { }
 	}
 
 	public sealed class Sprite : Object
@@ -72,7 +51,6 @@ namespace UnityEngine
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100;
-		public Rect textureRect => rect;
 		public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit),
 			new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100);
@@ -98,31 +76,15 @@ namespace UnityEngine
 		}
 		Material() { }
 		public Shader shader { get; set; }
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public int renderQueue { get; set; }
-		public string[] shaderKeywords => m_keywords.ToArray();
 		public void SetTexture(string n, Texture t) => m_props[n] = t;
-		public Texture GetTexture(string n) => m_props.TryGetValue(n, out var v) ? v as Texture : null;
-		public void SetFloat(string n, float f) => m_props[n] = f;
-		public float GetFloat(string n) => m_props.TryGetValue(n, out var v) && v is float f ? f : 0;
-		public void SetInt(string n, int i) => m_props[n] = (float)i;
-		public void SetColor(string n, Color c) => m_props[n] = c;
-		public Color GetColor(string n) => m_props.TryGetValue(n, out var v) && v is Color c ? c : Color.white;
 		public void SetVector(string n, Vector4 v) => m_props[n] = v;
-		public Vector4 GetVector(string n) => m_props.TryGetValue(n, out var v) && v is Vector4 x ? x : default;
-		public bool HasProperty(string n) => true;
 		public void EnableKeyword(string k) => m_keywords.Add(k);
-		public void DisableKeyword(string k) => m_keywords.Remove(k);
-		public bool IsKeywordEnabled(string k) => m_keywords.Contains(k);
-		public void CopyPropertiesFromMaterial(Material m) { foreach (var p in m.m_props) m_props[p.Key] = p.Value; }
 	}
 
 	public static class SortingLayer
 	{
 		static readonly string[] s_layers = { "MakeBack", "Default", "Make", "MakeFront", "Tool", "UI", "Guide" };
 		public static int GetLayerValueFromName(string name) => Math.Max(0, Array.IndexOf(s_layers, name));
-		public static int NameToID(string name) => GetLayerValueFromName(name);
 	}
 
 	public class Renderer : Component
@@ -131,16 +93,13 @@ namespace UnityEngine
 		Material m_material;
 		public bool enabled { get => m_enabled; set => m_enabled = value; }
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get => SortingLayer.NameToID(sortingLayerName); set { } }
 		public int sortingOrder { get; set; }
 		public bool isVisible => m_enabled && gameObject.activeInHierarchy;
-		public Material sharedMaterial { get => m_material; set => m_material = value; }
 		public Material material
 		{
 			get => m_material;
 			set => m_material = value;
 		}
-		public Material[] materials { get => m_material == null ? new Material[0] : new[] { m_material }; set => m_material = value.FirstOrDefault(); }
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 
@@ -171,18 +130,11 @@ namespace UnityEngine
 
 	public sealed class MeshRenderer : Renderer { }
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public sealed class Camera : Behaviour
 	{
 		internal static Camera s_main;
 		public bool orthographic = true;
 		public float orthographicSize = 3.84f;
-		public float depth;
-		public Color backgroundColor = Color.black;
-		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
-		public RenderTexture targetTexture;
 
 		/// <summary>The first enabled camera; when the scene has none, a default orthographic one at z = -10.</summary>
 		public static Camera main
@@ -201,9 +153,6 @@ namespace UnityEngine
 				return s_main;
 			}
 		}
-		public float aspect => (float)Screen.width / Screen.height;
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 		float UnitsPerPixel => orthographicSize * 2 / Screen.height;
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
@@ -216,8 +165,6 @@ namespace UnityEngine
 			return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
 		}
 		public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
-		public Vector3 WorldToViewportPoint(Vector3 p) { Vector3 s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
 		public void Render() { }
 	}
 }

@@ -147,7 +147,7 @@ namespace UnityEngine
 		/// <summary>What the EventSystem sends for a click on a UI object: pointer down, up and click.</summary>
 		public static void Click(GameObject ui)
 		{
-			var data = new PointerEventData(null) { position = Camera.main.WorldToScreenPoint(ui.transform.position) };
+			var data = new PointerEventData() { position = Camera.main.WorldToScreenPoint(ui.transform.position) };
 			data.pressPosition = data.position;
 			data.pointerPress = Execute<IPointerDownHandler>(ui, h => h.OnPointerDown(data));
 			Execute<IPointerUpHandler>(ui, h => h.OnPointerUp(data));
@@ -159,7 +159,7 @@ namespace UnityEngine
 		{
 			Vector3 from = ui.transform.position;
 			var cam = Camera.main;
-			var data = new PointerEventData(null) { position = cam.WorldToScreenPoint(from) };
+			var data = new PointerEventData() { position = cam.WorldToScreenPoint(from) };
 			data.pressPosition = data.position;
 			data.pointerPress = Execute<IPointerDownHandler>(ui, h => h.OnPointerDown(data));
 			Step(FrameTime);
@@ -557,7 +557,6 @@ namespace UnityEngine
 				if (type == typeof(Sprite)) placeholder = Sprite.Create(new Texture2D(4, 4) { name = name }, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 				else if (type == typeof(Material)) placeholder = new Material((Shader)null);
 				else if (type == typeof(AudioClip)) placeholder = AudioClip.Create(name, 44100, 1, 44100, false);
-				else if (type == typeof(TextAsset)) placeholder = new TextAsset("");
 				else placeholder = new Texture2D(4, 4);
 				placeholder.name = name;
 				s_assets[key] = placeholder;
@@ -598,10 +597,9 @@ namespace UnityEngine
 				catch { co.m_done = true; s_coroutines.Remove(co); throw; }
 				if (!more) { co.m_stack.Pop(); continue; }
 				object cur = top.Current;
-				if (cur is IEnumerator nested && !(cur is CustomYieldInstruction)) { co.m_stack.Push(nested); continue; }
+				if (cur is IEnumerator nested) { co.m_stack.Push(nested); continue; }
 				co.m_wait = cur;
 				if (cur is WaitForSeconds w) co.m_waitUntil = Time.time + w.m_seconds;
-				if (cur is WaitForSecondsRealtime wr) co.m_waitUntil = Time.unscaledTime + wr.m_seconds;
 				return;
 			}
 			co.m_done = true;
@@ -618,9 +616,7 @@ namespace UnityEngine
 				switch (co.m_wait)
 				{
 					case WaitForSeconds _: ready = Time.time >= co.m_waitUntil - 1e-5f; break;
-					case WaitForSecondsRealtime _: ready = Time.unscaledTime >= co.m_waitUntil - 1e-5f; break;
 					case Coroutine other: ready = other.m_done; break;
-					case CustomYieldInstruction y: ready = !y.keepWaiting; break;
 					case AsyncOperation op: ready = op.isDone; break;
 					default: ready = true; break;
 				}

@@ -10,7 +10,6 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum HideFlags { None, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -20,7 +19,6 @@ namespace UnityEngine
 		readonly int m_id = s_nextId++;
 
 		public virtual string name { get => m_name; set => m_name = value ?? ""; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => m_id;
 
 		public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.m_destroyed;
@@ -97,7 +95,6 @@ namespace UnityEngine
 		public Scene scene => m_scene;
 		public bool activeSelf => m_active;
 		public bool activeInHierarchy => !m_destroyed && !m_isAsset && m_active && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy);
-		public bool isStatic { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -125,7 +122,6 @@ namespace UnityEngine
 			Host.ComponentAdded(c);
 			return c;
 		}
-		internal void ReplaceTransform(Transform t) { m_components[m_components.IndexOf(m_transform)] = t; m_transform = t; }
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type)
@@ -176,10 +172,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var mb in GetComponentsInChildren<MonoBehaviour>()) Host.Call(mb, methodName, value, true);
-		}
 
 		public static GameObject Find(string name)
 		{
@@ -200,10 +192,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) =>
-			Host.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}
 
 	public class Component : Object
@@ -229,7 +217,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => m_gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null) => m_gameObject.BroadcastMessage(methodName, value);
 	}
 
 	public class Behaviour : Component
@@ -252,8 +239,6 @@ namespace UnityEngine
 	{
 		internal bool m_awoken, m_started, m_enableCalled;
 
-		public bool useGUILayout { get; set; }
-
 		public static void print(object message) => Debug.Log(message);
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine, null);
@@ -268,10 +253,8 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c.m_methodName == methodName);
 		public void StopCoroutine(IEnumerator routine) => Host.StopCoroutines(this, c => c.m_root == routine);
 		public void StopCoroutine(Coroutine routine) => Host.StopCoroutines(this, c => c == routine);
-		public void StopAllCoroutines() => Host.StopCoroutines(this, c => true);
 
 		public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time, -1);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.AddInvoke(this, methodName, time, repeatRate);
 		public void CancelInvoke() => Host.CancelInvoke(this, null);
 		public void CancelInvoke(string methodName) => Host.CancelInvoke(this, methodName);
 		public bool IsInvoking() => Host.IsInvoking(this, null);
@@ -297,34 +280,4 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
 
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float m_seconds;
-		public WaitForSecondsRealtime(float seconds) { m_seconds = seconds; }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public void Reset() { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_predicate;
-		public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-		public override bool keepWaiting => !m_predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_predicate;
-		public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-		public override bool keepWaiting => m_predicate();
-	}
 }

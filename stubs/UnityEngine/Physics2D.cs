@@ -7,7 +7,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-	public enum ForceMode2D { Force, Impulse }
 
 	public class Collider2D : Behaviour
 	{
@@ -55,9 +54,6 @@ namespace UnityEngine
 	public sealed class PolygonCollider2D : Collider2D
 	{
 		public Vector2[] points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-		public int pathCount => 1;
-		public Vector2[] GetPath(int i) => points;
-		public void SetPath(int i, Vector2[] path) => points = path;
 		Vector2[] World => points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray();
 		public override Bounds bounds => Box(World.Select(p => (Vector3)p), transform.position.z);
 		public override bool OverlapPoint(Vector2 p)
@@ -70,29 +66,15 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class EdgeCollider2D : Collider2D
-	{
-		public Vector2[] points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
-		public override Bounds bounds => Box(points.Select(p => transform.TransformPoint(p + offset)), transform.position.z);
-	}
-
 	public sealed class Rigidbody2D : Component
 	{
 		public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
 		public float gravityScale = 1;
-		public float mass = 1;
 		public float drag;
 		public float angularDrag = 0.05f;
-		public float angularVelocity;
 		public Vector2 velocity;
 		public bool simulated = true;
-		public bool freezeRotation;
-		public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
 		public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) => velocity += force / mass * (mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime);
-		public void MovePosition(Vector2 p) => position = p;
-		public void Sleep() => velocity = Vector2.zero;
-		public void WakeUp() { }
 	}
 
 	public struct RaycastHit2D
@@ -108,7 +90,6 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
 		public GameObject gameObject => collider.gameObject;
 		public Transform transform => collider.transform;
 		public Rigidbody2D rigidbody => collider.attachedRigidbody;
@@ -132,12 +113,6 @@ namespace UnityEngine
 				.ThenByDescending(c => { var r = c.GetComponent<Renderer>(); return r ? r.sortingOrder : 0; });
 
 		public static Collider2D OverlapPoint(Vector2 p, int mask = DefaultRaycastLayers) => PointHits(p, mask).FirstOrDefault();
-		public static Collider2D[] OverlapPointAll(Vector2 p, int mask = DefaultRaycastLayers) => PointHits(p, mask).ToArray();
-		public static Collider2D[] OverlapCircleAll(Vector2 p, float r, int mask = DefaultRaycastLayers) =>
-			All().Where(c => InMask(c, mask) && Intersects(c.bounds, new Bounds(p, new Vector3(r * 2, r * 2)))).ToArray();
-		public static Collider2D OverlapCircle(Vector2 p, float r, int mask = DefaultRaycastLayers) => OverlapCircleAll(p, r, mask).FirstOrDefault();
-		public static Collider2D[] OverlapBoxAll(Vector2 p, Vector2 size, float angle, int mask = DefaultRaycastLayers) =>
-			All().Where(c => InMask(c, mask) && Intersects(c.bounds, new Bounds(p, size))).ToArray();
 
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int mask = DefaultRaycastLayers)
 		{
@@ -155,8 +130,6 @@ namespace UnityEngine
 					if (seen.Add(c)) hits.Add(new RaycastHit2D { collider = c, point = origin + d * t, distance = t });
 			return hits.ToArray();
 		}
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int mask = DefaultRaycastLayers) =>
-			RaycastAll(origin, direction, distance, mask).FirstOrDefault();
 
 		static bool Intersects(Bounds a, Bounds b) =>
 			a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y;
@@ -213,8 +186,8 @@ namespace UnityEngine
 			}
 			else
 			{
-				if (pair.a) pair.a.gameObject.SendMessage("OnCollision" + phase + "2D", new Collision2D { collider = pair.b, otherCollider = pair.a }, SendMessageOptions.DontRequireReceiver);
-				if (pair.b) pair.b.gameObject.SendMessage("OnCollision" + phase + "2D", new Collision2D { collider = pair.a, otherCollider = pair.b }, SendMessageOptions.DontRequireReceiver);
+				if (pair.a) pair.a.gameObject.SendMessage("OnCollision" + phase + "2D", new Collision2D { collider = pair.b }, SendMessageOptions.DontRequireReceiver);
+				if (pair.b) pair.b.gameObject.SendMessage("OnCollision" + phase + "2D", new Collision2D { collider = pair.a }, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 

@@ -10,27 +10,19 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup => unscaledTime;
-		public static float timeSinceLevelLoad => time;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1;
-		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; }
+		internal static void Reset() { time = deltaTime = unscaledTime = 0; timeScale = 1; }
 		internal static void Advance(float dt)
 		{
-			unscaledDeltaTime = dt; unscaledTime += dt;
+			unscaledTime += dt;
 			deltaTime = dt * timeScale; time += deltaTime;
-			frameCount++;
 		}
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None, Escape = 27, Space = 32, Mouse0 = 323 }
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public TouchPhase phase;
@@ -47,8 +39,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => button == 0 && s_down;
 		public static bool GetMouseButtonUp(int button) => button == 0 && s_up;
 		public static bool GetMouseButton(int button) => button == 0 && (s_held || s_down);
-		public static bool GetKeyDown(KeyCode key) => false;
-		public static bool GetKey(KeyCode key) => false;
 		public static int touchCount => s_down || s_held || s_up ? 1 : 0;
 		public static Touch GetTouch(int index) => new Touch
 		{
@@ -72,13 +62,9 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1024;
 		public static int height { get; set; } = 768;
-		public static float dpi => 160;
-		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; }
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-	public enum SystemLanguage { English = 10, Unknown = 43 }
 
 	public static class Application
 	{
@@ -88,14 +74,8 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool isPlaying => true;
 		public static bool isEditor => platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor;
-		public static bool runInBackground { get; set; }
-		public static string persistentDataPath => System.IO.Path.GetTempPath();
-		public static string streamingAssetsPath => "StreamingAssets";
-		public static string dataPath => "Assets";
 		public static string version => "1.0";
-		public static SystemLanguage systemLanguage => SystemLanguage.English;
 		public static void OpenURL(string url) => OpenedURLs.Add(url);
-		public static void Quit() { }
 		internal static void Reset() { OpenedURLs.Clear(); platform = RuntimePlatform.Android; targetFrameRate = -1; }
 	}
 
@@ -103,13 +83,10 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
 		public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => s_values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) => s_values[key] = value;
-		public static void SetFloat(string key, float value) => s_values[key] = value;
 		public static void SetString(string key, string value) => s_values[key] = value;
 		public static bool HasKey(string key) => s_values.ContainsKey(key);
-		public static void DeleteKey(string key) => s_values.Remove(key);
 		public static void DeleteAll() => s_values.Clear();
 		public static void Save() { }
 	}
@@ -120,13 +97,9 @@ namespace UnityEngine
 	{
 		/// <summary>Not Unity: where log lines go (null: nowhere).</summary>
 		public static Action<LogType, string> Sink;
-		public static bool isDebugBuild => false;
 		public static void Log(object message) => Sink?.Invoke(LogType.Log, message?.ToString());
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Sink?.Invoke(LogType.Warning, message?.ToString());
 		public static void LogError(object message) => Sink?.Invoke(LogType.Error, message?.ToString());
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-		public static void LogException(Exception e) => Sink?.Invoke(LogType.Exception, e.ToString());
 		public static void DrawLine(Vector3 a, Vector3 b) { }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 		public static void Assert(bool condition) { }
@@ -137,27 +110,15 @@ namespace UnityEngine
 		public static Object Load(string path) => Host.LoadAsset(path, null);
 		public static Object Load(string path, Type type) => Host.LoadAsset(path, type);
 		public static T Load<T>(string path) where T : Object => Host.LoadAsset(path, typeof(T)) as T;
-		public static void UnloadUnusedAssets() { }
-		public static void UnloadAsset(Object asset) { }
-	}
-
-	public class TextAsset : Object
-	{
-		public TextAsset() { }
-		public TextAsset(string text) { this.text = text; }
-		public string text { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute(int lines = 3) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-	[AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 
 	public sealed class AudioClip : Object
@@ -175,15 +136,11 @@ namespace UnityEngine
 		float m_playStart = -1;
 		public AudioClip clip;
 		public float volume = 1;
-		public float pitch = 1;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake = true;
 		public float time => isPlaying ? Time.unscaledTime - m_playStart : 0;
 		public bool isPlaying => m_playStart >= 0 && clip != null && gameObject.activeInHierarchy && (loop || Time.unscaledTime - m_playStart < clip.length);
 		public void Play() { m_playStart = Time.unscaledTime; }
 		public void Play(ulong delay) => Play();
-		public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
 		public void Stop() { m_playStart = -1; }
 		public void Pause() { m_playStart = -1; }
 	}

@@ -8,29 +8,17 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
 	public sealed class Canvas : Behaviour
 	{
-		public RenderMode renderMode = RenderMode.ScreenSpaceCamera;
-		public Camera worldCamera;
 		public string sortingLayerName = "UI";
 		public int sortingOrder;
-		public bool overrideSorting;
-	}
-
-	public sealed class CanvasGroup : Behaviour
-	{
-		public float alpha = 1;
-		public bool interactable = true;
-		public bool blocksRaycasts = true;
 	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; private set; }
 		public float progress => isDone ? 1 : 0;
-		public bool allowSceneActivation { get; set; } = true;
 		public event Action<AsyncOperation> completed;
 		internal void Finish() { isDone = true; completed?.Invoke(this); }
 	}
@@ -65,72 +53,33 @@ namespace UnityEngine.Assertions
 {
 	public static class Assert
 	{
-		public static void IsTrue(bool condition) { }
-		public static void IsNotNull(object value) { }
 	}
 }
 
 namespace UnityEngine.EventSystems
 {
-	public enum PointerInputButton { Left, Right, Middle }
 
-	public class BaseEventData
-	{
-		public BaseEventData(EventSystem eventSystem) { }
-		public bool used { get; private set; }
-		public void Use() => used = true;
-	}
-
-	public class RaycastResult
-	{
-		public GameObject gameObject;
-		public Vector3 worldPosition;
-	}
-
-	public class PointerEventData : BaseEventData
+	public class PointerEventData
 	{
 		public enum InputButton { Left, Right, Middle }
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public Vector2 position;
 		public Vector2 pressPosition;
 		public Vector2 delta;
-		public int pointerId;
-		public int clickCount = 1;
 		public InputButton button;
 		public GameObject pointerPress;
 		public GameObject pointerDrag;
-		public GameObject pointerEnter;
-		public GameObject rawPointerPress;
-		public bool dragging;
-		public Camera pressEventCamera => Camera.main;
-		public Camera enterEventCamera => Camera.main;
-		public RaycastResult pointerCurrentRaycast = new RaycastResult();
-		public RaycastResult pointerPressRaycast = new RaycastResult();
 	}
 
 	public interface IEventSystemHandler { }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-	public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
-	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-
-	public class EventSystem : Behaviour
-	{
-		public static EventSystem current => Object.FindObjectOfType<EventSystem>();
-		public bool IsPointerOverGameObject() => false;
-		public bool IsPointerOverGameObject(int pointerId) => false;
-		public void RaycastAll(PointerEventData data, List<RaycastResult> results) { }
-	}
 
 	public abstract class UIBehaviour : MonoBehaviour { }
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, BeginDrag, EndDrag }
 }
 
 namespace UnityEngine.UI
@@ -143,72 +92,37 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform => transform as RectTransform ?? (RectTransform)gameObject.AddComponent(typeof(RectTransform));
 		public Canvas canvas => GetComponentInParent<Canvas>();
 		public virtual void SetNativeSize() { }
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
-		public virtual void SetAllDirty() { }
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-		public bool maskable = true;
-	}
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 		public Sprite sprite;
-		public Sprite overrideSprite { get => sprite; set => sprite = value; }
 		public Type type;
-		public FillMethod fillMethod;
 		public float fillAmount = 1;
-		public bool preserveAspect;
 		public override void SetNativeSize()
 		{
 			if (sprite) rectTransform.sizeDelta = sprite.rect.size;
 		}
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
 		public Texture texture;
-		public Rect uvRect = new Rect(0, 0, 1, 1);
 		public override void SetNativeSize()
 		{
 			if (texture) rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
 		}
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public string text = "";
-		public int fontSize = 14;
-		public bool supportRichText = true;
-	}
-
-	public class Selectable : UIBehaviour
-	{
-		public bool interactable = true;
-		public Graphic targetGraphic;
-	}
-
-	public class Button : Selectable, IPointerClickHandler
-	{
-		public class ButtonClickedEvent : UnityEvent { }
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
-		public void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
-	}
-
-	public class Toggle : Selectable
-	{
-		public bool isOn;
 	}
 
 	public class Mask : UIBehaviour
 	{
-		public bool showMaskGraphic = true;
 	}
-
-	public class RectMask2D : UIBehaviour { }
 
 	public class ScrollRect : UIBehaviour
 	{
@@ -216,13 +130,7 @@ namespace UnityEngine.UI
 		public RectTransform viewport;
 		public bool horizontal = true;
 		public bool vertical = true;
-		public bool inertia = true;
-		public float elasticity = 0.1f;
-		public Vector2 normalizedPosition;
-		public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
-		public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
 		public Vector2 velocity;
-		public void StopMovement() => velocity = Vector2.zero;
 	}
 
 	public class RectOffset
@@ -241,17 +149,10 @@ namespace UnityEngine.UI
 
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 		public Vector2 cellSize = new Vector2(100, 100);
 		public Vector2 spacing;
-		public Constraint constraint;
-		public int constraintCount = 2;
 	}
 
-	public class HorizontalLayoutGroup : LayoutGroup { public float spacing; }
-	public class VerticalLayoutGroup : LayoutGroup { public float spacing; }
-
-	public class ContentSizeFitter : UIBehaviour { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -266,8 +167,6 @@ namespace UnityEngine.SceneManagement
 		public int buildIndex => m_data?.buildIndex ?? -1;
 		public int handle => m_data?.handle ?? 0;
 		public bool isLoaded => m_data != null && m_data.loaded;
-		public bool IsValid() => m_data != null;
-		public int rootCount => GetRootGameObjects().Length;
 		public GameObject[] GetRootGameObjects() => m_data == null ? new GameObject[0] : Host.SceneRoots(m_data);
 		public static bool operator ==(Scene a, Scene b) => a.m_data == b.m_data;
 		public static bool operator !=(Scene a, Scene b) => a.m_data != b.m_data;
@@ -280,7 +179,6 @@ namespace UnityEngine.SceneManagement
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static int sceneCount => Host.s_scenes.Count;
 		public static Scene GetActiveScene() => new Scene(Host.s_activeScene);
-		public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; Host.s_activeScene = scene.m_data; return true; }
 		public static Scene GetSceneAt(int index) => new Scene(Host.s_scenes[index]);
 		public static Scene GetSceneByName(string name) => new Scene(Host.s_scenes.FirstOrDefault(s => s.name == name));
 		public static void LoadScene(string sceneName) => Host.RequestLoad(sceneName, LoadSceneMode.Single);
