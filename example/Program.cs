@@ -18,6 +18,7 @@ static class Program
 		{
 			new GameObject("LaunchPage").AddComponent<LaunchPageManager>();
 			new GameObject("LoadData").AddComponent<LoadDataManager>();
+			new GameObject("GlobalManager").AddComponent<MyGlobalManager>();
 		}, 1);
 		Host.RegisterScene(MySceneManager.TransitionScene, () => new GameObject("Transition").AddComponent<TransitionSceneManager>(), 2);
 		Host.RegisterScene("HomeScene", () =>

@@ -21,6 +21,7 @@ static class GameScenes
 		{
 			new GameObject("LaunchPage").AddComponent<LaunchPageManager>().bgVolume = 0.5f;
 			new GameObject("LoadData").AddComponent<LoadDataManager>();
+			new GameObject("GlobalManager").AddComponent<MyGlobalManager>();
 		}, 1);
 		Host.RegisterScene(MySceneManager.TransitionScene, () => new GameObject("Transition").AddComponent<TransitionSceneManager>(), 2);
 		Host.RegisterScene("HomeScene", BuildHome, 3);
