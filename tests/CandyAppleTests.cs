@@ -453,7 +453,7 @@ public class CandyAppleTests
 		Assert.Equal(6, page.Step());
 	}
 
-	static GamePageManager OpenDecorate(int fruit = 0) => OpenAt(6, Entered(fruit, 2, 3), Decorate, Eat);
+	static GamePageManager OpenDecorate(int fruit = 0) => OpenAt(6, Entered(fruit, 2, 3), Decorate, Eat, MakeScenes.Serve);
 
 	// picks a category and an item of the decorate bars
 	static void Pick(DecorateLayer layer, int type, int item)
@@ -555,7 +555,7 @@ public class CandyAppleTests
 	[InlineData(true, 7)]
 	public void Display_TheFinishedAppleWithEatOrServe(bool serve, int step)
 	{
-		var page = OpenAt(5, Entered(0, 6, 1), Display, MakeScenes.Empty);
+		var page = OpenAt(5, Entered(0, 6, 1), Display, MakeScenes.Empty, MakeScenes.Serve);
 		var layer = (DisplayLayer)page.m_layers[5];
 		Assert.Equal("ccats/candyapple/flavor/fruit/1/2.png", layer.m_candy.GetComponent<Container>().foodRoot.GetComponentInChildren<DynamicAsset>().url);
 		Assert.Equal("ccats/candyapple/dec/stick/7.png", layer.m_candy.transform.Find("stick").GetComponent<DynamicAsset>().url);

@@ -459,7 +459,7 @@ public class DonutTests
 
 	static D.DecorateLayer OpenDecorate(out GamePageManager page)
 	{
-		page = MakeScenes.Open(7, () => GameDatas.Instance.m_shapeIndex = 1, E, E, E, E, E, E, E, Decorate, Eat, E);
+		page = MakeScenes.Open(7, () => GameDatas.Instance.m_shapeIndex = 1, E, E, E, E, E, E, E, Decorate, Eat, Serve);
 		Host.Run(1.5f);
 		return (D.DecorateLayer)page.m_layers[7];
 	}

@@ -31,7 +31,7 @@ public class GummyMakeTests
 	GamePageManager Open(int start, int candies = 0)
 	{
 		m_page = MakeScenes.Open(start, root => Earlier(root, candies), MakeScenes.Empty, MakeScenes.Empty,
-			FreezeStep, SpreadStep, AddStep, WeighStep, DisplayStep, EatStep, MakeScenes.Empty);
+			FreezeStep, SpreadStep, AddStep, WeighStep, DisplayStep, EatStep, MakeScenes.Serve);
 		return m_page;
 	}
 
@@ -298,7 +298,7 @@ public class GummyMakeTests
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void Display_EatMovesOnAndServeKeepsACopyOfTheBoxForTheServeStep(bool serve)
+	public void Display_EatMovesOnAndServeShowsACopyOfTheBoxAtTheServeStepWhoseNextGoesToChoose(bool serve)
 	{
 		Open(7, 3);
 		Host.Run(0.5f);
@@ -311,9 +311,13 @@ public class GummyMakeTests
 		Assert.Equal(serve, served != null);
 		if (serve)
 		{
-			Assert.False(served.activeSelf);
+			Assert.True(served.activeSelf && served.transform.parent == null);
 			Assert.Equal(0, Foods(served).childCount);	// the copy is emptied
 			Assert.Equal(3, Foods(m_box).childCount);
+			Assert.True(Shown(GameUIManager.sNext));
+			ClickHud(GameUIManager.sNext);
+			Host.Run(1f);
+			Assert.Equal("ChooseScene", GameScenes.LastScene);
 		}
 	}
 

@@ -89,6 +89,9 @@ static class MakeScenes
 	/// <summary>An empty layer holding a place in the page's order.</summary>
 	public static BaseLayer Empty(Transform root) => Layer<BaseLayer>(root, "Step");
 
+	/// <summary>The serve step, where each page's Serve leads.</summary>
+	public static BaseLayer Serve(Transform root) => Layer<ServeLayer>(root);
+
 	/// <summary>A world sprite with a box collider of the given size, under a parent.</summary>
 	public static GameObject Sprite(string name, Transform parent, Vector3 position, float size = 1f)
 	{

@@ -385,14 +385,14 @@ public class RockLolipopTests
 	[Fact]
 	public void Display_ServeKeepsAHiddenCopyOfTheCandyAndAsksForStep7()
 	{
-		var page = MakeScenes.Open(5, Left(1, 2), Other, Other, Other, Other, Other, Display, Eat, Other);
+		var page = MakeScenes.Open(5, Left(1, 2), Other, Other, Other, Other, Other, Display, Eat, MakeScenes.Serve);
 		Host.Run(1f);
 		Assert.True(MakeScenes.Button(GameUIManager.sEat).activeSelf);
 		ClickHud(GameUIManager.sServe);
-		Host.Run(0.5f);
-		Assert.Equal(7, page.Step());
 		GameObject copy = GameDatas.Instance.m_serveFood;
 		Assert.False(copy.activeSelf);
+		Host.Run(0.5f);
+		Assert.Equal(7, page.Step());
 		Assert.NotNull(copy.transform.Find("stick"));
 		// the copy shows the picture (a copy keeps no url: Instantiate copies serialized fields only)
 		Sprite food = copy.transform.Find("foodmask/foodRoot").GetChild(0).GetComponent<SpriteRenderer>().sprite;
@@ -402,7 +402,7 @@ public class RockLolipopTests
 	[Fact]
 	public void Eat_TheCapturedCandyIsBittenUntil60PercentIsLeft_NextGoesToChoose()
 	{
-		var page = MakeScenes.Open(5, Left(1, 2), Other, Other, Other, Other, Other, Display, Eat, Other);
+		var page = MakeScenes.Open(5, Left(1, 2), Other, Other, Other, Other, Other, Display, Eat, MakeScenes.Serve);
 		var layer = (Rock.EatLayer)page.m_layers[6];
 		Host.Run(1f);
 		ClickHud(GameUIManager.sEat);
