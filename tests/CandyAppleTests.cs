@@ -419,9 +419,9 @@ public class CandyAppleTests
 		Host.Run(1.2f);
 		Host.PointerDown(layer.m_spoon.transform.position);
 		Host.PointerMove(layer.m_pot.transform.position);
-		Host.Run(5f);
+		Host.Run(10f);
 		Assert.InRange(layer.m_progress.transform.GetChild(0).localScale.x, 0.45f, 0.55f);
-		Host.Run(5.1f);
+		Host.Run(10.1f);
 		Host.PointerUp(layer.m_pot.transform.position);
 		Assert.Equal(1f, layer.m_progress.transform.GetChild(0).localScale.x);
 		Assert.Equal(4, page.Step());
@@ -446,7 +446,9 @@ public class CandyAppleTests
 		Assert.Equal("ccats/candyapple/flavor/fruit/" + coated, coat.url);
 		Assert.Equal(1f, coat.GetComponent<SpriteRenderer>().color.a, 2);
 		Assert.Equal(raw, layer.m_pan.GetComponent<SpriteMask2>().maskRenderer);
+		Host.DragSprite(layer.m_stickFood, layer.m_pan.transform.position);
 		Host.Run(1.2f);
+		Assert.Single(layer.m_stickFood.transform.Cast<Transform>(), c => c.GetComponent<DynamicAsset>().url == coat.url);
 		Assert.All(raw, r => Assert.Equal(0f, r.color.a, 2));
 		Assert.Equal(5, page.Step());
 		Host.Run(0.4f);

@@ -496,6 +496,19 @@ public class DonutTests
 	}
 
 	[Fact]
+	public void Decorate_TheExtraSprinklePiecesLandWhereTheDonutIsTapped()
+	{
+		var layer = OpenDecorate(out _);
+		layer.m_fruit.transform.position = new Vector3(1, 0);
+		Host.Click(layer.m_typeScrollView.GetComponent<TypeScrollViewController>().m_content.transform.Find("sprinkle").gameObject);
+		Host.Click(layer.m_decorateionScrollView.GetComponent<ScrollViewController>().m_content.transform.GetChild(5).gameObject);
+		var at = new Vector3(1.2f, 0.2f);
+		Host.Tap(at);
+		Assert.Equal(3, layer.m_decorations.childCount);
+		Assert.All(layer.m_decorations.Cast<Transform>(), d => Assert.InRange(Vector3.Distance(d.position, at), 0, 0.6f));
+	}
+
+	[Fact]
 	public void Eat_BitesUntilHalfIsGoneThenEatAgainAndNextBackToChoose()
 	{
 		var layer = OpenDecorate(out var page);
@@ -571,5 +584,28 @@ public class DonutTests
 		Drop(layer.m_salt, layer.m_bowl);
 		Assert.Equal(2, Foods(layer.m_bowl));
 		Assert.True(layer.m_egg0.activeSelf);
+	}
+
+	[Fact]
+	public void MixFlavor_AColourReleasedOffTheNextBowlLeavesTheTiltOff()
+	{
+		var page = MakeScenes.Open(1, E, MixFlavor, E, E);
+		var layer = (D.MixFlavorLayer)page.m_layers[1];
+		var bowls = layer.m_smallBowls.transform;
+		for (int i = 0; i < 5; i++)
+			Drop(layer.m_bowl, bowls.GetChild(i).gameObject);
+		var bar = layer.m_flavorScrollview.GetComponent<DragItemScrollViewController>();
+		Host.Run(1.5f);
+		Host.DragUI(bar.GetItem(2), bowls.GetChild(0).position);
+		Host.Tap(layer.m_flavorBottle.transform.position);
+		Host.Run(3.3f);
+		Hold(layer.m_spoon, bowls.GetChild(0).position, 7f);
+		Host.Run(1.5f);
+		Host.DragUI(bar.GetItem(0), new Vector3(0, 0.5f));
+		Host.Tilt(new Vector3(-0.6f, 0, 0));
+		Host.Step();
+		Host.Tilt(Vector3.zero);
+		Host.Run(3.3f);
+		Assert.Equal(1, Foods(bowls.GetChild(1).gameObject));
 	}
 }

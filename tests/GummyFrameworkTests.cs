@@ -111,14 +111,6 @@ public class GummyFrameworkTests
 		return MakeScenes.Empty(root);
 	};
 
-	/// <summary>A later step with a Back button (as WeighCandyLayer and EatLayer have).</summary>
-	class BackStep : BaseLayer
-	{
-		protected override void OnStart() { m_gameUI.onClick += OnClick; m_gameUI.ShowButton(GameUIManager.sBack, true); }
-		protected override void OnEnd() { m_gameUI.onClick -= OnClick; }
-		void OnClick(GameObject go) { if (go.name == GameUIManager.sBack) GoBack(); }
-	}
-
 	static DragItemScrollViewController Bar(MakeSyrupLayer layer) => layer.m_flavorScrollView.GetComponent<DragItemScrollViewController>();
 
 	// ---- the jobs ----
@@ -248,7 +240,7 @@ public class GummyFrameworkTests
 	[Fact]
 	public void GoBack_ReturnsToTheStepBeforeWhichStartsAgain()
 	{
-		var page = MakeScenes.Open(1, MakeScenes.Empty, Moulds, root => MakeScenes.Layer<BackStep>(root));
+		var page = MakeScenes.Open(1, MakeScenes.Empty, Moulds, MakeScenes.Back);
 		var layer = (ChooseModuleLayer)page.m_layers[1];
 		Host.Run(1f);
 		Host.Click(layer.m_scrollview.m_content.transform.GetChild(0).gameObject);
@@ -263,5 +255,42 @@ public class GummyFrameworkTests
 		Host.Click(MakeScenes.Button(GameUIManager.sNext));
 		Host.Run(1.1f);
 		Assert.Equal(2, page.Step());
+	}
+
+	[Fact]
+	public void ItemBar_AVerticalBarIsSizedForItsItemsAndHoldsThemInside()
+	{
+		MakeScenes.Open(0, MakeScenes.Empty);
+		var bar = GameScenes.Ui("Bar", MakeScenes.Canvas);
+		bar.AddComponent<ScrollRect>().horizontal = false;
+		var scroll = bar.AddComponent<DragItemScrollViewController>();
+		scroll.m_content = GameScenes.Ui("Content", bar.transform);
+		scroll.m_actionTarget = bar;
+		scroll.m_decType = "gummy_flavor";
+		scroll.m_cellSize = new Vector2(1.2f, 1.2f);
+		scroll.m_spacing = new Vector2(0.2f, 0.2f);
+		scroll.m_autoLoad = true;
+		Host.Step();
+		Vector2 size = scroll.m_content.GetComponent<RectTransform>().sizeDelta;
+		Assert.Equal(scroll.GetItemList().Count * 1.4f, size.y, 3);
+		Assert.All(scroll.GetItemList(), item =>
+		{
+			Assert.InRange(item.transform.localPosition.x, 0, size.x);
+			Assert.InRange(item.transform.localPosition.y, -size.y, 0);
+		});
+	}
+
+	[Fact]
+	public void Mix_TheScheduleReportsEachQuarterOfTheStirInTurn()
+	{
+		Host.Reset();
+		MixMananger mix = MixMananger.Instance;
+		mix.Reset();
+		mix.m_mixNumbs = 3;
+		var steps = new List<int>();
+		mix.onScheduleCallbackEvent = steps.Add;
+		for (int i = 0; i < 300; i++)
+			mix.DoMix(false);
+		Assert.Equal(new[] { 1, 2, 3, 4 }, steps);
 	}
 }

@@ -327,6 +327,8 @@ public class GummyMakeTests
 		Open(8, 3);
 		Host.Run(0.6f);
 		Host.Tap(m_box.transform.position + new Vector3(0, 0.7f, 0));
+		var tear = Resources.Load<AudioClip>(SoundConifgs.Sound_paper_tear);
+		Assert.Single(AudioManager.Instance.GetComponents<AudioSource>(), s => s.clip == tear && s.isPlaying);
 		Host.Run(2f);
 		Assert.False(m_box.activeSelf);
 		var candies = m_eat.transform.Cast<Transform>().Where(c => c.CompareTag("Enemy")).Select(c => c.gameObject).ToList();

@@ -89,6 +89,16 @@ static class MakeScenes
 	/// <summary>An empty layer holding a place in the page's order.</summary>
 	public static BaseLayer Empty(Transform root) => Layer<BaseLayer>(root, "Step");
 
+	/// <summary>A later step with a Back button (as WeighCandyLayer and EatLayer have).</summary>
+	class BackStep : BaseLayer
+	{
+		protected override void OnStart() { m_gameUI.onClick += OnClick; m_gameUI.ShowButton(GameUIManager.sBack, true); }
+		protected override void OnEnd() { m_gameUI.onClick -= OnClick; }
+		void OnClick(GameObject go) { if (go.name == GameUIManager.sBack) GoBack(); }
+	}
+
+	public static BaseLayer Back(Transform root) => Layer<BackStep>(root);
+
 	/// <summary>The serve step, where each page's Serve leads.</summary>
 	public static BaseLayer Serve(Transform root) => Layer<ServeLayer>(root);
 

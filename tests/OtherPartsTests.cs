@@ -391,6 +391,8 @@ public class OtherPartsTests
 		Drink drink = layer.m_food.GetComponent<Drink>();
 		Assert.Equal("drink/cup/cup4.png", drink.m_cup.GetComponent<SpriteRenderer>().sprite.texture.name);
 		Assert.True(MakeScenes.Button(GameUIManager.sNext).activeSelf);
+		Host.Tap(new Vector3(0.5f, 0.5f, 0));
+		Assert.Equal(0, layer.m_decorations.childCount);
 
 		Host.Click(layer.m_typeScrollView.GetComponent<TypeScrollViewController>().m_content.transform.Find("candy").gameObject);
 		Host.Click(layer.m_decorateionScrollView.GetComponent<ScrollViewController>().m_content.transform.GetChild(4).gameObject);
@@ -547,6 +549,7 @@ public class OtherPartsTests
 		frame.m_time.transform.localPosition = new Vector3(2, 0, 0);
 		frame.m_tempPoint = Picture("TempPoint", frame.m_temp.transform);
 		frame.m_timePoint = Picture("TimePoint", frame.m_time.transform);
+		MakeScenes.Sprite("Knob", frame.m_time.transform, Vector3.zero).transform.localPosition = new Vector3(0, -2.5f, 0);
 		frame.m_grayLayer = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 			frame.m_grayLayer[i] = Picture("Gray" + i, frame.m_temp.transform);
@@ -580,7 +583,7 @@ public class OtherPartsTests
 		var frame = oven.m_frame.GetComponent<OvenFrame>();
 		Rub(frame.m_temp.transform.position, 60);
 		Assert.Equal(0, frameOk);
-		Rub(frame.m_time.transform.position, 45);
+		Rub(frame.m_time.transform.Find("Knob").position, 45);
 		Assert.Equal(1, frameOk);
 		Assert.Equal(-56f, frame.m_tempPoint.transform.localEulerAngles.z - 360, 1);
 
@@ -592,12 +595,19 @@ public class OtherPartsTests
 		Host.Run(0.5f);
 		Assert.Equal(new[] { true, false }, doors);
 		Assert.Equal("ccats/tool/oven/door1.png", oven.m_door.GetComponent<SpriteRenderer>().sprite.texture.name);
+		Assert.Equal(10, oven.m_door.GetComponent<SpriteRenderer>().sortingOrder);
 		oven.DoBake(3f);
 		Host.Run(2.9f);
 		Assert.Equal(0, baked);
 		Host.Run(0.2f);
 		Assert.Equal(1, baked);
 		Assert.Equal("ccats/tool/oven/oven2.png", go.GetComponent<SpriteRenderer>().sprite.texture.name);
+		// the door opened again goes back behind what is put in
+		oven.SetOvenTouchEnable();
+		Host.Tap(go.transform.position);
+		Host.Run(0.5f);
+		Assert.Equal(new[] { true, false, true }, doors);
+		Assert.Equal(0, oven.m_door.GetComponent<SpriteRenderer>().sortingOrder);
 	}
 
 	[Fact]
@@ -668,5 +678,47 @@ public class OtherPartsTests
 		load.Add();
 		load.Remove();
 		Assert.Equal(1, load.count);
+	}
+
+	[Fact]
+	public void GuideManager_AGuideShownBesideOthersAfterOneIsRemovedTakesAFreePlace()
+	{
+		MakeScenes.Open(0, MakeScenes.Empty);
+		GuideManager guides = GuideManager.Instance;
+		Host.Run(0.2f);
+		guides.ShowGuideTouch(new Vector3(-1, 0, 0), false);
+		guides.ShowGuideTouch(new Vector3(1, 0, 0), false);
+		guides.RemoveGuideTouch(0);
+		guides.ShowGuideTouch(new Vector3(0, 1, 0), false);
+		Host.Step();
+		Assert.Equal(2, guides.transform.Cast<Transform>().Count(c => c.name == "finger_touch"));
+	}
+
+	[Fact]
+	public void UIEffect_SetToLeaveByTheOppositeSideSlidesOutThere()
+	{
+		MakeScenes.Open(0, MakeScenes.Empty);
+		GameObject panel = Slide(Hidden(Child("Panel", MakeScenes.Canvas)), UIEffect.AppearDirection.Left);
+		var effect = panel.GetComponent<UIEffect>();
+		effect.disAppearType = UIEffect.DisAppearType.OppositeAppearPoint;
+		panel.SetActive(true);
+		Host.Step();
+		float shown = panel.transform.position.x;
+		effect.disAppear(true);
+		Host.Run(1.1f);
+		Assert.Equal(shown + 1, panel.transform.position.x, 3);
+		Assert.False(panel.activeSelf);
+	}
+
+	[Fact]
+	public void Container_ShowShadowHidesTheShadowAndPassesOverAContainerWithoutOne()
+	{
+		MakeScenes.Open(0, MakeScenes.Empty);
+		var pot = MakeScenes.Sprite("Pot", GameObject.Find("/GameLayer").transform, Vector3.zero).AddComponent<Container>();
+		Host.Step();
+		pot.showShadow(false);
+		pot.AddShadow("pot/shadow.png");
+		pot.showShadow(false);
+		Assert.False(pot.transform.Find("shadow").gameObject.activeSelf);
 	}
 }

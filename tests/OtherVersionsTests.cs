@@ -164,7 +164,8 @@ public class OtherVersionsTests
 	{
 		for (int f = 1; f <= 11; f++)
 			for (int even = 0; even < 2; even++)
-				Host.RegisterPrefab("soltevan/Prefab/fruit" + f + "_" + even, () => Picture("FruitPiece", null));
+				foreach (string kind in new[] { "fruit", "2fruit" })
+					Host.RegisterPrefab("soltevan/Prefab/" + kind + f + "_" + even, () => Picture("FruitPiece", null));
 		var layer = MakeScenes.Layer<CandyApplePage.CutFruitLayer>(root);
 		var t = layer.transform;
 		layer.m_fruitPath = "juice_machine/fruits/fruit";
@@ -401,5 +402,32 @@ public class OtherVersionsTests
 		Assert.Equal(1, page.Step());
 		Host.Run(0.4f);
 		Assert.Equal(2, page.Step());
+	}
+
+	[Fact]
+	public void JuiceCutFruit_StartedAgainForTheOtherGroupLaysItsFruitOutAfresh()
+	{
+		var page = MakeScenes.Open(1, () =>
+		{
+			GameDatas.Instance.m_flavorIndex = 1;
+			GameDatas.Instance.m_juiceMachineGroup = 1;
+		}, MakeScenes.Empty, CutJuiceFruit, MakeScenes.Back);
+		var layer = (CandyApplePage.CutFruitLayer)page.m_layers[1];
+		Assert.Equal("juice_machine/fruits2/fruit2_0.png", layer.m_fruits.transform.GetChild(0).Find("main").GetComponent<DynamicAsset>().url);
+		for (int i = 0; i < 3; i++)
+		{
+			Host.DragSprite(layer.m_knife, layer.m_fruits.transform.position);
+			Host.Run(1.2f);
+		}
+		Host.Run(5f);
+		Assert.Equal(2, page.Step());
+
+		GameDatas.Instance.m_flavorIndex = 9;
+		GameDatas.Instance.m_juiceMachineGroup = 0;
+		ClickHud(GameUIManager.sBack);
+		Assert.Equal(1, page.Step());
+		Assert.Equal("juice_machine/fruits/fruit10_0.png", layer.m_fruits.transform.GetChild(0).Find("main").GetComponent<DynamicAsset>().url);
+		Near(new Vector3(0, -0.8f, 0), layer.m_fruits.transform.localPosition);
+		Assert.Equal(0f, layer.m_fruits.transform.eulerAngles.z, 3);
 	}
 }

@@ -536,4 +536,23 @@ public class RockLolipopTests
 		Host.DragSprite(layer.m_Lemon, layer.m_pot.transform.position);
 		Assert.True(layer.m_lemonButton.activeSelf);
 	}
+
+	[Theory]
+	[InlineData(false, 450)]
+	[InlineData(true, 200)]
+	public void Lemon_SqueezedWhileTheKettlePoursTheSpoonComesOnceAndStirsAtItsRate(bool lolly, int halfBar)
+	{
+		var page = MakeScenes.Open(0, lolly ? LollySyrup : RockSyrup, Other);
+		dynamic layer = page.m_layers[0];
+		GameObject pot = layer.m_pot, lemon = layer.m_lemonButton;
+		AddFlavour(layer.m_flavorScrollView, pot, 0);
+		Host.DragSprite(layer.m_Lemon, pot.transform.position);
+		Host.DragSprite(layer.m_water, pot.transform.position);
+		Host.Tap(lemon.transform.position);
+		Host.Tap(lemon.transform.position);
+		Host.Run(2.5f);
+		GameObject progress = layer.m_progress;
+		Rub(layer.m_spoon, pot, halfBar + 2);
+		Assert.InRange(progress.GetComponent<Progress>().m_bar.transform.localScale.x, 0.45f, 0.55f);
+	}
 }

@@ -185,4 +185,18 @@ public class ShopTests
 		Assert.Equal(1, Time.timeScale);
 		Assert.Null(GameObject.Find("/Canvas/BlockLayer"));
 	}
+
+	[Fact]
+	public void Foreground_TheAdClosedByTheSdkStartsTheGameAndItsSoundAgain()
+	{
+		Host.Reset();
+		GameScenes.Open("ChooseScene");
+		MyGlobalManager global = MyGlobalManager.Instance;
+		Host.Step();
+		global.SendMessage("OnApplicationWillEnterForeground");
+		Assert.True(AudioListener.pause);
+		PluginManager.Instance.OnAdsCollapsed("{\"ad_type\":\"2722\"}");
+		Assert.Equal(1, Time.timeScale);
+		Assert.False(AudioListener.pause);
+	}
 }

@@ -352,7 +352,8 @@ public class Container : MonoBehaviour {
 	public void showShadow(bool show = true) {
 		CheckExit (name);
 		var childList = m_allChildList.Find (obj => obj.name.Equals ("shadow"));
-		childList.SetActive (show);
+		if (childList != null)
+			childList.SetActive (show);
 	}
 
 	#endregion Dynamic Food

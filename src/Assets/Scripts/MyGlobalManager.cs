@@ -144,7 +144,7 @@ public class MyGlobalManager : MonoBehaviour
 
 	public void SendEnterGame()
 	{
-		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
+		if (Application.platform == RuntimePlatform.Android)
 		{
 			using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			{

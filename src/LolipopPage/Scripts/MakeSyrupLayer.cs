@@ -437,7 +437,7 @@ namespace LolipopPage
 
 			if (m_lemonAddCount == 2)
 			{
-				m_addCount++;
+				bool last = ++m_addCount == 3;
 
 				//add stage
 				m_lemonButton.GetComponent<SpriteTouch>().enabled = false;
@@ -449,7 +449,7 @@ namespace LolipopPage
 				t_sequence.Append(m_lemonButton.transform.DOMove(new Vector3(12, 0, 0), 1.0f));
 				t_sequence.AppendCallback(delegate()
 				{
-					if (m_addCount == 3)
+					if (last)
 					{
 						AudioManager.Instance.PlaySoundEffect(SoundConifgs.Vo_great);
 						FinishAddIngredient(1);

@@ -205,7 +205,7 @@ public class UIEffect : Effect
 		}
 		else
 		{
-			effectTarget.DOMove(m_targetPos, tweenTime).OnComplete(delegate ()
+			effectTarget.DOMove(m_targetPos, tweenTime).SetEase(easeShow).OnComplete(delegate ()
 			{
 				if (sd != null)
 				{
@@ -219,7 +219,7 @@ public class UIEffect : Effect
 	//直接消失
 	public void disAppear(bool animation = true)
 	{
-		Vector3 appearPos = m_appearPos;
+		Vector3 appearPos = inited ? getDisAppearPosition(m_appearPos, m_targetPos) : m_appearPos;
 
 		if (animation)
 		{
@@ -240,6 +240,7 @@ public class UIEffect : Effect
 		else
 		{
 			effectTarget.transform.position = appearPos;
+			disAppearEnd();
 			if (disAppearAffterEffect)
 			{
 				effectTarget.gameObject.SetActive(false);

@@ -92,6 +92,7 @@ namespace CandyApplePage
         void OnDragActionTrigger(SpriteDrag dragSprite, CollisionSpriteTool tool)
         {
             GuideManager.Instance.RemoveAllGuides();
+            dragSprite.canDrag = false;
             var base_go = dragSprite.gameObject.GetComponent<BaseObject>();
             m_stickFood.GetComponent<SortLayerManager>().SetSortLayer("Default");
             Sequence seq = DOTween.Sequence();

@@ -113,6 +113,8 @@ public class GuideManager : MonoBehaviour {
                 count++;
             }
         }
+        while (m_guidesListCommon.ContainsKey(name + count))
+            count++;
         return count;
     }
 
@@ -350,6 +352,10 @@ public class GuideManager : MonoBehaviour {
             guide.GetComponent<SpriteRenderer>().enabled = true;
             Debug.Log("===========ShowGuideTouch======" + seq.id);
         });
+        if (delay > 0)
+        {
+            seq.PrependInterval(delay);
+        }
         seq.SetLoops(-1);
         
         if (clean)
@@ -481,6 +487,10 @@ public class GuideManager : MonoBehaviour {
             cirlce.GetComponent<SpriteRenderer>().enabled = true;
         });
         sequence.AppendInterval(2.5f);
+        if (delay > 0)
+        {
+            sequence.PrependInterval(delay);
+        }
         sequence.SetLoops(-1);
         if (clean)
         {
@@ -559,6 +569,10 @@ public class GuideManager : MonoBehaviour {
             guide.GetComponent<SpriteRenderer>().enabled = true;
             guide.transform.position = pos;
         });
+        if (delay > 0)
+        {
+            sequence.PrependInterval(delay);
+        }
         sequence.SetLoops(-1);
         if (clean)
         {

@@ -133,6 +133,8 @@ namespace DonutPage
 		{
             m_scrollview.SetActive(true);
             m_scrollview.GetComponent<UIEffect>().show();
+            m_scrollview.transform.Find("Viewport").gameObject.GetComponent<Mask>().enabled = false;
+            m_scrollview.GetComponent<DragItemScrollViewController>().scrollEnable = true;
             m_donutGilter.SetActive(false);
 		}
 
@@ -164,12 +166,14 @@ namespace DonutPage
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_pour_cereal);
                 particle.transform.position = m_bottle.GetComponent<PourIngredient>().triggle.transform.position;
                 particle.GetComponent<Particle2DSystem>().Play();
+                m_donutGilter.SetActive(true);
                 m_donutGilter.GetComponent<DynamicAsset>().url = "ccats/donut/cake/gilter/" + (m_shapeIndex+1) + "/" + (m_gilterIndex + 1) + ".png";
             };
             pour.onPourFinish = () =>
             {
                 m_isPour = false;
                 particle.GetComponent<Particle2DSystem>().Stop();
+                Destroy(particle, 2f);
                 OnNextStep();
             };
             pour.DoPourIngredient();

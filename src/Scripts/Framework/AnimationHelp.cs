@@ -72,7 +72,7 @@ public class AnimationHelp : MonoBehaviour
 
 	private void LoadFrames(IEnumerable<string> paths, ResourceType type)
 	{
-		m_frames.Clear();
+		m_frames = new List<Sprite>();
 		foreach (string path in paths)
 		{
 			if (type == ResourceType.Resources)

@@ -113,7 +113,7 @@ public class DragItemScrollViewController : MonoBehaviour {
 			{//横滑栏
 				pos = new Vector2((m_spacing.x + m_cellSize.x * (i+1)),-m_spacing.y- m_cellSize.y/2);
 			}else{//竖滑栏
-				pos = new Vector2(-m_spacing.x- m_cellSize.x/2,(m_spacing.y+m_cellSize.y*(i+1)));
+				pos = new Vector2(m_spacing.x+ m_cellSize.x/2,-(m_spacing.y+m_cellSize.y*(i+1)));
 			}
 
 			GameObject go = Instantiate(m_prefab);
@@ -159,8 +159,9 @@ public class DragItemScrollViewController : MonoBehaviour {
 		
 		}
 		//设置滚动栏content层的大小
-		float contWidth = m_cellCount * (m_cellSize.x + m_spacing.x);
-		float contHeight = m_spacing.y*2 + m_cellSize.y;
+		bool horizontal = gameObject.GetComponent<ScrollRect>().horizontal;
+		float contWidth = horizontal ? m_cellCount * (m_cellSize.x + m_spacing.x) : m_spacing.x*2 + m_cellSize.x;
+		float contHeight = horizontal ? m_spacing.y*2 + m_cellSize.y : m_cellCount * (m_cellSize.y + m_spacing.y);
 		m_content.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,contWidth);
 		m_content.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical,contHeight);
 		

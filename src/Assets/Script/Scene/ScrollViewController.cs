@@ -87,7 +87,7 @@ public class ScrollViewController : MonoBehaviour
 		ScrollRect scrollRect = gameObject.GetComponent<ScrollRect>();
 		if (grid != null && scrollRect != null && scrollRect.vertical)
 		{
-			float height = (m_cellCount + m_col_row - 1) / m_col_row * (grid.cellSize.y + grid.spacing.y) + grid.spacing.x + grid.padding.top;
+			float height = (m_cellCount + m_col_row - 1) / m_col_row * (grid.cellSize.y + grid.spacing.y) + grid.spacing.y + grid.padding.top;
 			float width = 1.2f * (grid.cellSize.x + grid.spacing.x) * m_col_row;
 			grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
 			grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);

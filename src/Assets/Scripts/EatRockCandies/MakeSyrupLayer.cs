@@ -367,7 +367,7 @@ namespace RockCandyPage
             }
             if (m_lemonAddCount == 2)
             {
-                m_addCount++;
+                bool last = ++m_addCount == 3;
                 m_lemonButton.GetComponent<SpriteTouch>().enabled = false;
                 m_lemonButton.GetComponent<SpriteTouchScale>().enabled = false;
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.GoodJob());
@@ -376,7 +376,7 @@ namespace RockCandyPage
                 sequence.Append(m_lemonButton.transform.DOMove(new Vector3(12, 0, 0), 1));
                 sequence.AppendCallback(() =>
                     {
-                        if (m_addCount == 3)
+                        if (last)
                         {
                             AudioManager.Instance.PlaySoundEffect(SoundConifgs.Vo_great);
                             FinishAddIngredient(1);

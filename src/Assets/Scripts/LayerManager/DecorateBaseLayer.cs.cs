@@ -17,7 +17,7 @@ public class DecorateBaseLayer : BaseLayer {
 	public GameObject m_recipy;
 
 	private DecorationUtil m_curUtil;
-	private int m_curIndex;
+	private int m_curIndex = -1;
 	private bool m_canTouchDec;
 	private bool[] m_guidesShow = new bool[6];
 
@@ -125,10 +125,10 @@ public class DecorateBaseLayer : BaseLayer {
 
 						GameObject objC = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
 						objC.name = m_curUtil.typeName;
-						objC.transform.position = touchPos + new Vector3(i*0.5f - 0.3f +  Random.Range(1,10) * 0.02f,-0.3f +  Random.Range(1,10) * 0.05f,0);
 						objC.transform.localRotation = Quaternion.Euler(new Vector3(0,0,-20 + Random.Range(1,20) * 2));
 						objC.GetComponent<DynamicAsset>().url = pathC;
 						objC.transform.SetParent(m_decorations.transform,false);
+						objC.transform.position = touchPos + new Vector3(i*0.5f - 0.3f +  Random.Range(1,10) * 0.02f,-0.3f +  Random.Range(1,10) * 0.05f,0);
 						objC.GetComponent<SpriteRenderer>().sortingOrder = 10;
 				}
 			}else{

@@ -216,7 +216,7 @@ public class Drink : MonoBehaviour {
 		objTemp.transform.SetParent(transform,false);
 		objTemp.transform.localPosition = m_stickPosition;
 		objTemp.GetComponent<SpriteRenderer>().sortingOrder = m_straw.GetComponent<SpriteRenderer>().sortingOrder;
-		objTemp.GetComponent<DynamicAsset>().url = m_pathStrawPre+"straw"+(m_strawIndex+1)+".png";
+		objTemp.GetComponent<DynamicAsset>().url = m_pathStrawPre+(m_strawIndex+1)+".png";
 		
 		Sequence zoomPackSeq = DOTween.Sequence();
 		objTemp.transform.DOLocalRotate(new Vector3(0,0,-20),1);

@@ -113,9 +113,9 @@ namespace DonutPage{
                         string tempPath = "decoration/"+m_curUtil.typePath+"/"+(m_curUtil.beginIndex+m_curIndex)+"_"+(i+1)+".png";
                         GameObject temp = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
                         temp.GetComponent<DynamicAsset>().url = tempPath;
-                        temp.transform.position = pos+new Vector3(i*0.5f-0.3f+Random.Range(1,10)*0.02f,-0.3f+Random.Range(1,10)*0.05f,0);
                         temp.transform.localRotation = Quaternion.Euler(new Vector3(0,0,-20+Random.Range(1,20)*2));
                         temp.transform.SetParent(m_decorations.transform,false);
+                        temp.transform.position = pos+new Vector3(i*0.5f-0.3f+Random.Range(1,10)*0.02f,-0.3f+Random.Range(1,10)*0.05f,0);
                         temp.GetComponent<SpriteRenderer> ().sortingOrder = 30;
                         temp.transform.localScale = Vector3.one * 2f;
                         temp.GetComponent<SpriteRenderer> ().sortingLayerName = "Make";

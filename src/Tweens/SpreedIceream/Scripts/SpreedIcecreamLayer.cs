@@ -241,6 +241,7 @@ public class SpreedIcecreamLayer : BaseLayer {
 
             if (m_step == Step.eStepCutCake)
             {
+                drag.enabled = false;
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_drag_corn);
 
                 drag.transform.SetParent(m_plate.transform);
@@ -589,6 +590,7 @@ public class SpreedIcecreamLayer : BaseLayer {
         }
 
         AudioManager.Instance.StopMusicByPath(SoundConifgs.Sound_pouring_sauce);
+        AudioManager.Instance.StopMusicByPath(SoundConifgs.Sound_rubbing);
     }
 
 }

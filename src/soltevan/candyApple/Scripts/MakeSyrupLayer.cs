@@ -178,8 +178,8 @@ namespace CandyApplePage
 		{
 			CollisionSpriteTool spoonTool = m_spoon.GetComponent<CollisionSpriteTool> ();
 			//=============event
-			spoonTool.m_onHoverCollisions += OnToolHoverCollision;
-			spoonTool.m_onHoverOutCollisions += OnToolHoverOutCollision;
+			spoonTool.m_onHoverCollisions = OnToolHoverCollision;
+			spoonTool.m_onHoverOutCollisions = OnToolHoverOutCollision;
 			m_spoon.GetComponent<SpriteDrag> ().OnEndDragAction += OnSpriteDragToolEnd;
 
 			MixMananger.Instance.Reset();

@@ -48,7 +48,7 @@ public class CandyBoxScrollViewController : ScrollViewController
         GridLayoutGroup grid = m_content.GetComponent<GridLayoutGroup>();
         if (gameObject.GetComponent<ScrollRect>().vertical)
         {
-            float height = (m_cellCount + m_col_row - 1) / m_col_row * (grid.cellSize.y + grid.spacing.y) + grid.spacing.x + grid.padding.top;
+            float height = (m_cellCount + m_col_row - 1) / m_col_row * (grid.cellSize.y + grid.spacing.y) + grid.spacing.y + grid.padding.top;
             float width = 1.2f * (grid.cellSize.x + grid.spacing.x) * m_col_row;
 
             grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
@@ -95,7 +95,7 @@ public class CandyBoxScrollViewController : ScrollViewController
         GridLayoutGroup grid = m_content.GetComponent<GridLayoutGroup>();
         if (gameObject.GetComponent<ScrollRect>().vertical)
         {
-            float height = (m_cellCount + m_newAddCount + m_col_row - 1) / m_col_row * (grid.cellSize.y + grid.spacing.y) + grid.spacing.x + grid.padding.top;
+            float height = (m_cellCount + m_newAddCount + m_col_row - 1) / m_col_row * (grid.cellSize.y + grid.spacing.y) + grid.spacing.y + grid.padding.top;
             float width = 1.2f * (grid.cellSize.x + grid.spacing.x) * m_col_row;
 
             grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);

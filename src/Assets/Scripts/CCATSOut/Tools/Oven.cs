@@ -53,9 +53,6 @@ public class Oven : MonoBehaviour {
 		if (open) {
 			anim.SetAnimationList ("ccats/tool/oven/door", 1, 4,true);
 			anim.PlayAnimation ();
-			anim.finishCallback = () => {
-				gameObject.GetComponentInChildren<SpriteRenderer>().sortingOrder = 0;
-			};
 
 		} else {
 			m_door.GetComponentInChildren<SpriteRenderer>().sortingOrder = 10;
@@ -63,6 +60,8 @@ public class Oven : MonoBehaviour {
 			anim.PlayAnimation ();
 		}
 		anim.finishCallback = () => {
+			if(open)
+				m_door.GetComponentInChildren<SpriteRenderer>().sortingOrder = 0;
 			if(onDoorState!=null)
 				onDoorState(open);
 			AudioManager.Instance.PlaySoundEffect(SoundConifgs.Vo_great);

@@ -116,7 +116,6 @@ public class OvenFrame : MonoBehaviour {
 					m_timePoint.transform.localRotation = Quaternion.Euler (0, 0, m_timeRotate - m_timeCount);
 					break;
 				}
-				break;
 			}
 		}
 	}

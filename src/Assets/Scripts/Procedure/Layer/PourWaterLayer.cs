@@ -109,7 +109,7 @@ public class PourWaterLayer : BaseLayer
             else
             {
                 go.GetComponent<SpriteDrag>().BackPosition(true);
-                go.GetComponent<SpriteDrag>().OnTweenBackAction += (obj) =>
+                go.GetComponent<SpriteDrag>().OnTweenBackAction = (obj) =>
                 {
                     go.GetComponent<SpriteDrag>().enabled = true;
                     go.GetComponent<SpriteDrag>().canDrag=true;

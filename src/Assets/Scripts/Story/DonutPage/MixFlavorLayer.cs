@@ -75,7 +75,7 @@ namespace DonutPage
 
             m_flavorScrollview.GetComponent<DragItemScrollViewController>().m_onDragEnd += delegate (GameObject go)
             {
-                if (m_flavorBottle.activeSelf)
+                if (m_flavorBottle.activeSelf && m_curFlavorBottle != null)
                 {
                     m_accEnable = true;
 

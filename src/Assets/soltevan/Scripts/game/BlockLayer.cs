@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public class BlockLayer
 {
 	private static GameObject m_layer;
+	private static bool m_paused;
 
 	public static void Show()
 	{
@@ -23,7 +24,7 @@ public class BlockLayer
 		m_layer.transform.SetAsLastSibling();
 	}
 
-	//pause: 暂停游戏和声音
+	//pause: 暂停游戏和声音，Remove时恢复
 	public static void Show(bool pause, Action onShown)
 	{
 		Show();
@@ -31,6 +32,7 @@ public class BlockLayer
 		{
 			Time.timeScale = 0;
 			AudioListener.pause = true;
+			m_paused = true;
 		}
 		if (onShown != null)
 			onShown();
@@ -43,6 +45,12 @@ public class BlockLayer
 
 	public static void Remove(float delay)
 	{
+		if (m_paused)
+		{
+			Time.timeScale = 1;
+			AudioListener.pause = false;
+			m_paused = false;
+		}
 		if (m_layer != null)
 			UnityEngine.Object.Destroy(m_layer, delay);
 		m_layer = null;

@@ -54,7 +54,7 @@ namespace GummyCandyPage
 
                 trans.gameObject.GetComponent<SpriteDrag>().enabled = false;
 
-                m_box.GetComponent<SpriteDrag>().OnEndDragAction += (obj) =>
+                m_box.GetComponent<SpriteDrag>().OnEndDragAction = (obj) =>
                 {
                     GuideManager.Instance.RemoveAllGuides();
 
@@ -168,6 +168,7 @@ namespace GummyCandyPage
             }
 
             m_box.GetComponent<SpriteRenderer>().enabled = true;
+            m_box.GetComponent<BoxCollider2D>().isTrigger = false;
             m_box.transform.Find("Col").GetComponent<PolygonCollider2D>().isTrigger = false;
         }
 

@@ -191,7 +191,7 @@ public class MixMananger : MonoBehaviour
 		}
 		if (m_count % (m_mixSpeed * m_mixNumbs / m_scheduleSegment) == 0 && onScheduleCallbackEvent != null)
 		{
-			onScheduleCallbackEvent(m_count / (m_mixSpeed * m_scheduleSegment / m_mixNumbs));
+			onScheduleCallbackEvent(m_count / (m_mixSpeed * m_mixNumbs / m_scheduleSegment));
 		}
 		if (m_count % m_mixSpeed != 0)
 		{

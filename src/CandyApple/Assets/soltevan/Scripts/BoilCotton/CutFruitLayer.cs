@@ -58,6 +58,7 @@ namespace CandyApplePage
             m_board.transform.eulerAngles = Vector3.zero;
             m_knife.GetComponent<UIEffect>().disAppear(false);
             m_fruits.GetComponent<UIEffect>().disAppear(false);
+            m_fruits.transform.eulerAngles = Vector3.zero;
 
             foreach (GameObject fruit in m_fruitsList)
             {
@@ -137,7 +138,7 @@ namespace CandyApplePage
                 }
 
             }else if (m_group == 1) {
-                m_fruitPath = "juice_machine/fruits2/fruit";
+                string fruitPath = "juice_machine/fruits2/fruit";
                 if (m_flavorIndex == 1)
                 {
                     pieceCount = 3;
@@ -150,7 +151,7 @@ namespace CandyApplePage
                         CutFruit cutFruit = fruit.GetComponent<CutFruit>();
                         cutFruit.m_cutStep = 1;
                         cutFruit.m_fruitType = CutFruit.FruitType.Single;
-                        cutFruit.m_pathPre = m_fruitPath + (m_flavorIndex + 1) + "_";
+                        cutFruit.m_pathPre = fruitPath + (m_flavorIndex + 1) + "_";
                         cutFruit.m_colSize = m_fruits.GetComponent<BoxCollider2D>().size;
                         cutFruit.onCutFinishCallback = OnCutFinishCallback;
                         m_fruitsList.Add(fruit);
@@ -162,7 +163,7 @@ namespace CandyApplePage
                     fruit.transform.SetParent(m_fruits.transform, false);
                     fruit.transform.localPosition = new Vector3(0, 0, 0);
                     CutFruit cutFruit = fruit.GetComponent<CutFruit>();
-                    cutFruit.m_pathPre = m_fruitPath + (m_flavorIndex + 1) + "_";
+                    cutFruit.m_pathPre = fruitPath + (m_flavorIndex + 1) + "_";
                     cutFruit.m_cutStep = 3;
                     cutFruit.m_fruitType = CutFruit.FruitType.HalveSingle;
                     cutFruit.m_colSize = m_fruits.GetComponent<BoxCollider2D>().size;
