@@ -319,14 +319,21 @@ public class DonutTests
 		Assert.Equal(1, page.Step());
 	}
 
+	/// <summary>Opens the colour step and pours the batter from the big bowl into the five small ones.</summary>
+	static D.MixFlavorLayer OpenMixFlavorPoured(out GamePageManager page)
+	{
+		page = MakeScenes.Open(1, E, MixFlavor, E, E);
+		var layer = (D.MixFlavorLayer)page.m_layers[1];
+		for (int i = 0; i < 5; i++)
+			Drop(layer.m_bowl, layer.m_smallBowls.transform.GetChild(i).gameObject);
+		return layer;
+	}
+
 	[Fact]
 	public void MixFlavor_FiveBowlsEachColouredAndStirredThenTheNextStep()
 	{
-		var page = MakeScenes.Open(1, E, MixFlavor, E, E);
-		var layer = (D.MixFlavorLayer)page.m_layers[1];
+		var layer = OpenMixFlavorPoured(out var page);
 		var bowls = layer.m_smallBowls.transform;
-		for (int i = 0; i < 5; i++)
-			Drop(layer.m_bowl, bowls.GetChild(i).gameObject);
 		Assert.False(layer.m_bowl.activeSelf);
 		Assert.All(Enumerable.Range(0, 5), i => Assert.Equal(1, Foods(bowls.GetChild(i).gameObject)));
 		var bar = layer.m_flavorScrollview.GetComponent<DragItemScrollViewController>();
@@ -589,11 +596,8 @@ public class DonutTests
 	[Fact]
 	public void MixFlavor_AColourReleasedOffTheNextBowlLeavesTheTiltOff()
 	{
-		var page = MakeScenes.Open(1, E, MixFlavor, E, E);
-		var layer = (D.MixFlavorLayer)page.m_layers[1];
+		var layer = OpenMixFlavorPoured(out _);
 		var bowls = layer.m_smallBowls.transform;
-		for (int i = 0; i < 5; i++)
-			Drop(layer.m_bowl, bowls.GetChild(i).gameObject);
 		var bar = layer.m_flavorScrollview.GetComponent<DragItemScrollViewController>();
 		Host.Run(1.5f);
 		Host.DragUI(bar.GetItem(2), bowls.GetChild(0).position);
