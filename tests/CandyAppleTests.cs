@@ -1,4 +1,4 @@
-// Issue 7: the Candy Apple page (CandyAppleMakeScene): each step through the page driver and the player's input,
+// The Candy Apple page (CandyAppleMakeScene): each step through the page driver and the player's input,
 // entered with GameDatas as the earlier steps leave it; then the rules (a missed tap drops the decoration, the eaten
 // percentage shows Next).
 using System;

@@ -1,4 +1,4 @@
-// Issue 3: the Choose screen, the HUD buttons and scene changes.
+// The Choose screen, the HUD buttons and scene changes.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 8: the Donut page (DonutMakeScene), its layers in their steps, and its rules.
+// The Donut page (DonutMakeScene), its layers in their steps, and its rules.
 using System;
 using System.Collections.Generic;
 using System.Linq;

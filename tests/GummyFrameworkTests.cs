@@ -1,4 +1,4 @@
-// Issue 5: the make-scene framework (page driver, layers, drag tools, bars, pour, mix, progress) through
+// The make-scene framework (page driver, layers, drag tools, bars, pour, mix, progress) through
 // GummyCandyMakeScene steps 0-2: the flavour syrup, the mould, the pour into the mould.
 using System;
 using System.Collections.Generic;

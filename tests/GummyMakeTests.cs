@@ -1,4 +1,4 @@
-// Issue 6: GummyCandyMakeScene steps 3-8: the freezer, the sugar, the candy box, the scale, the display and the eating,
+// GummyCandyMakeScene steps 3-8: the freezer, the sugar, the candy box, the scale, the display and the eating,
 // each entered with GameDatas as steps 0-2 leave it (flavour, mould), then the freezer's, the scale's and the bag's rules.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 11: screens and parts from other versions of the game (juice, blender, drinks, ice-cream cake, bakery, hints).
+// Screens and parts from other versions of the game (juice, blender, drinks, ice-cream cake, bakery, hints).
 // No route reaches them: each test builds what would hold it, as its scene would, and drives its job once.
 using System.Collections.Generic;
 using System.Linq;

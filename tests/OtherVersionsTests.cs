@@ -1,4 +1,4 @@
-// Issue 10: screens from other versions of the game (yogurt, ice cream, ice cubes, juice cutter). No route reaches
+// Screens from other versions of the game (yogurt, ice cream, ice cubes, juice cutter). No route reaches
 // them: each test builds the scene that would hold the screen, enters it with GameDatas as the scene before leaves it,
 // and drives its job once through the page driver and the player's input.
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 9: the Rock Candy page (RockCandyMakeScene) and the Lollipop page (LolipopMakeScene): each step through the
+// The Rock Candy page (RockCandyMakeScene) and the Lollipop page (LolipopMakeScene): each step through the
 // page driver and the player's input, entered with GameDatas as the earlier steps (and the choosers that are not in
 // the code) leave it; then the rules (the lemon needs both taps, the pot takes no second ingredient while one pours).
 using System;

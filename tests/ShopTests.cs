@@ -1,4 +1,4 @@
-// Issue 4: the shop, locked items and unlocking.
+// The shop, locked items and unlocking.
 using System;
 using UnityEngine;
 using Xunit;

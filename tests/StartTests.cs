@@ -1,4 +1,4 @@
-// Issue 2: boot → Launch → Home.
+// Boot → Launch → Home.
 using System.Linq;
 using UnityEngine;
 using Xunit;
