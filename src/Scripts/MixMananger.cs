@@ -61,8 +61,8 @@ public class MixMananger : MonoBehaviour
 		{
 			if (m_instance == null)
 			{
-				GameObject gameObject = new GameObject("[MixMananger]");
-				return gameObject.AddComponent<MixMananger>();
+				GameObject go = new GameObject("[MixMananger]");
+				return go.AddComponent<MixMananger>();
 			}
 			return m_instance;
 		}
@@ -110,11 +110,11 @@ public class MixMananger : MonoBehaviour
 
 	public GameObject ChangeImage(int index)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("soltevan/Prefab/SpriteDynamic") as GameObject);
-		gameObject.name = "mixture";
-		gameObject.AddComponent<SpriteRenderer>();
+		GameObject mixtureImage = UnityEngine.Object.Instantiate(Resources.Load("soltevan/Prefab/SpriteDynamic") as GameObject);
+		mixtureImage.name = "mixture";
+		mixtureImage.AddComponent<SpriteRenderer>();
         Debug.Log("=========="+m_mixPath+(m_mixStartIndex + index)+".png");
-		gameObject.GetComponent<DynamicAsset>().url = m_mixPath+(m_mixStartIndex + index)+".png";
+		mixtureImage.GetComponent<DynamicAsset>().url = m_mixPath+(m_mixStartIndex + index)+".png";
 		if (m_Type == AnimationType.None)
 		{
 			foreach (Transform item in m_mixture.transform)
@@ -124,10 +124,9 @@ public class MixMananger : MonoBehaviour
 		}
 		else
 		{
-				foreach (Transform item2 in m_mixture.transform)
+				foreach (Transform trans in m_mixture.transform)
 				{
-					Transform trans = item2;
-					if ((bool)trans.GetComponent<SpriteRenderer>())
+					if (trans.GetComponent<SpriteRenderer>())
 					{
 						trans.GetComponent<SpriteRenderer>().DOFade(0f, 0.5f).OnComplete(
 							() =>
@@ -140,27 +139,27 @@ public class MixMananger : MonoBehaviour
 						UnityEngine.Object.Destroy(trans.gameObject);
 					}
 				}
-				Color color = gameObject.GetComponent<SpriteRenderer>().color;
+				Color color = mixtureImage.GetComponent<SpriteRenderer>().color;
 				color.a = 0f;
-				gameObject.GetComponent<SpriteRenderer>().color = color;
-				gameObject.GetComponent<SpriteRenderer>().DOFade(1f, 0.3f);
+				mixtureImage.GetComponent<SpriteRenderer>().color = color;
+				mixtureImage.GetComponent<SpriteRenderer>().DOFade(1f, 0.3f);
 			}
-		gameObject.transform.SetParent(m_mixture.transform, false);
-		gameObject.transform.localPosition = m_mixPos;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.GetComponent<SpriteRenderer>().sortingLayerName = m_mixtureOrderLayer;
-		gameObject.GetComponent<SpriteRenderer>().sortingOrder = m_mixtureOrder;
-		if ((bool)m_material)
+		mixtureImage.transform.SetParent(m_mixture.transform, false);
+		mixtureImage.transform.localPosition = m_mixPos;
+		mixtureImage.transform.localScale = Vector3.one;
+		mixtureImage.GetComponent<SpriteRenderer>().sortingLayerName = m_mixtureOrderLayer;
+		mixtureImage.GetComponent<SpriteRenderer>().sortingOrder = m_mixtureOrder;
+		if (m_material)
 		{
-			SpriteRenderer component = gameObject.GetComponent<SpriteRenderer>();
-			component.material = m_material;
+			SpriteRenderer sprite = mixtureImage.GetComponent<SpriteRenderer>();
+			sprite.material = m_material;
 		}
-		if ((bool)m_mixture.transform.parent.GetComponent<SpriteMask2>())
+		if (m_mixture.transform.parent.GetComponent<SpriteMask2>())
 		{
 			m_mixture.transform.parent.GetComponent<SpriteMask2>().maskRenderer.Clear();
-			m_mixture.transform.parent.GetComponent<SpriteMask2>().maskRenderer.Add(gameObject.GetComponent<SpriteRenderer>());
+			m_mixture.transform.parent.GetComponent<SpriteMask2>().maskRenderer.Add(mixtureImage.GetComponent<SpriteRenderer>());
 		}
-		return gameObject;
+		return mixtureImage;
 	}
 
 	public void DoMix(bool changeImage = true)
@@ -170,12 +169,12 @@ public class MixMananger : MonoBehaviour
 			return;
 		}
 		m_count++;
-		int num = m_count / m_mixSpeed;
+		int mixStep = m_count / m_mixSpeed;
 		if (m_finish)
 		{
 			return;
 		}
-		if ((bool)m_mixture)
+		if (m_mixture)
 		{
 			if (m_mixRotateSpeed == 0)
 			{
@@ -199,20 +198,20 @@ public class MixMananger : MonoBehaviour
 		}
 		if (onMixCallbackEvent != null)
 		{
-			onMixCallbackEvent(num);
+			onMixCallbackEvent(mixStep);
 		}
-		if (changeImage && num <= m_mixNumbs)
+		if (changeImage && mixStep <= m_mixNumbs)
 		{
-			ChangeImage(num);
+			ChangeImage(mixStep);
 		}
-		if (num >= m_mixNumbs)
+		if (mixStep >= m_mixNumbs)
 		{
 			m_finish = true;
 			if (changeImage)
 			{
 				m_mixture.transform.localScale = new Vector3(1f, 1f, 1f);
 			}
-			Debug.Log("========mixStep=====" + num);
+			Debug.Log("========mixStep=====" + mixStep);
 			Debug.Log("========m_count=====" + m_count);
 			if (onMixFinishEvent != null)
 			{
