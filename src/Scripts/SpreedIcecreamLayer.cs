@@ -341,25 +341,25 @@ public class SpreedIcecreamLayer : BaseLayer {
 
                 seq.AppendCallback(() =>
                 {
-                    Transform tt = m_cream.m_top.transform.Find("cream" + (2 - m_addCount));
-                    if (tt)
+                    Transform creamScoop = m_cream.m_top.transform.Find("cream" + (2 - m_addCount));
+                    if (creamScoop)
                     {
-                        tt.gameObject.SetActive(false);
+                        creamScoop.gameObject.SetActive(false);
                     }
 
                     AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_spoon_icecream);
 
                     if (m_spoon.transform.Find("Cream"))
                     {
-                        GameObject kk = m_spoon.transform.Find("Cream").gameObject;
-                        kk.GetComponent<DynamicAsset>().url = "ccats/cake/cream/icecream" + (m_creamStep + 1) + "_1.png";
-                        kk.SetActive(true);
-                        kk.GetComponent<SpriteRenderer>().sortingLayerName = m_spoon.GetComponent<SpriteRenderer>().sortingLayerName;
-                        kk.GetComponent<SpriteRenderer>().sortingOrder = 20;
-                        Color c = kk.GetComponent<SpriteRenderer>().color;
+                        GameObject spoonCream = m_spoon.transform.Find("Cream").gameObject;
+                        spoonCream.GetComponent<DynamicAsset>().url = "ccats/cake/cream/icecream" + (m_creamStep + 1) + "_1.png";
+                        spoonCream.SetActive(true);
+                        spoonCream.GetComponent<SpriteRenderer>().sortingLayerName = m_spoon.GetComponent<SpriteRenderer>().sortingLayerName;
+                        spoonCream.GetComponent<SpriteRenderer>().sortingOrder = 20;
+                        Color c = spoonCream.GetComponent<SpriteRenderer>().color;
                         c.a = 0;
-                        kk.GetComponent<SpriteRenderer>().color = c;
-                        kk.GetComponent<SpriteRenderer>().DOFade(1, 0.5f);
+                        spoonCream.GetComponent<SpriteRenderer>().color = c;
+                        spoonCream.GetComponent<SpriteRenderer>().DOFade(1, 0.5f);
                     }
 
                 });
@@ -394,10 +394,10 @@ public class SpreedIcecreamLayer : BaseLayer {
 
                 Vector3 offset = new Vector3(-0.7f + m_addCount * 0.7f, -0.3f + UnityEngine.Random.value);
 
-				Transform trans1 = transform.Find ("eat_particle");
+				Transform particleTrans = transform.Find ("eat_particle");
 				GameObject particle = null;
-				if (trans1 != null) {
-					particle = trans1.gameObject;
+				if (particleTrans != null) {
+					particle = particleTrans.gameObject;
 				} else {
 					particle = GameObject.Instantiate (Resources.Load ("ccats/Prefab/Win") as GameObject);
 					particle.name = "eat_particle";
@@ -561,7 +561,7 @@ public class SpreedIcecreamLayer : BaseLayer {
                     c.a = (0.3f + 1f * m_alpha / alphaConst / 255f);
                     m_curIcecream.GetComponent<SpriteRenderer>().color = c;
                    
-                    m_curIcecream.transform.DOScale((Vector3.one) * (float)m_alpha / (float)alphaConst * 0.01f, 0.5f);
+                    m_curIcecream.transform.DOScale((Vector3.one) * (float)m_alpha / alphaConst * 0.01f, 0.5f);
                 }
 
                 if (c.a == 0.5f)
