@@ -60,8 +60,8 @@ public class BlenderCrashLayer : BaseLayer {
 		 m_progress.SetActive(true);
 		m_progress.GetComponent<UIEffect>().show();
 		m_blender.onCrashingCallback =  (crashCount)=>{
-			float dt = m_blender.m_crushNum*m_blender.m_speed;
-			m_progress.GetComponent<Progress>().UpdateManualPercent(100f*crashCount/dt);
+			float totalCount = m_blender.m_crushNum*m_blender.m_speed;
+			m_progress.GetComponent<Progress>().UpdateManualPercent(100f*crashCount/totalCount);
 		};
 	}
 
@@ -99,17 +99,17 @@ public class BlenderCrashLayer : BaseLayer {
 			fruitNum = 1;
 		}
 		for (int i = 0; i < (fruitNum); i++) {
-			var rand =0;
+			var variant =0;
 			if(m_group ==1){
 				if(flavorIndex == 1)
 				{
-					 rand = i % 2;
+					 variant = i % 2;
 				}
 			}else if(m_group ==0)
 			{
 				if (flavorIndex == 4||flavorIndex == 10)
 				{
-					 rand = i %2;
+					 variant = i %2;
 				}
 			}
 
@@ -117,10 +117,10 @@ public class BlenderCrashLayer : BaseLayer {
 			var fruitPath=string.Empty;
 			if (m_group == 1)
 			{
-				fruitPath = "ccats/Prefab/2fruit"+(flavorIndex+1) +"_"+rand;
+				fruitPath = "ccats/Prefab/2fruit"+(flavorIndex+1) +"_"+variant;
 			}else if(m_group == 0)
 			{
-				fruitPath = "ccats/Prefab/fruit"+(flavorIndex+1) +"_"+rand;
+				fruitPath = "ccats/Prefab/fruit"+(flavorIndex+1) +"_"+variant;
 			}
 			Debug.Log(fruitPath);
 			var obj = Instantiate<GameObject>(Resources.Load(fruitPath) as GameObject);
