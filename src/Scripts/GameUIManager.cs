@@ -114,18 +114,18 @@ public class GameUIManager : MonoBehaviour {
 		case sHomeStart:
 			AudioManager.Instance.PlaySoundEffect (SoundConifgs.Sound_shop_door_bell , 0f, 1f);
 			m_btnEnable = false;
-			GameObject obj11 = GameObject.Instantiate(Resources.Load("soltevan/Prefab/Win") as GameObject) as GameObject;
-			obj11.transform.SetParent (go.transform,false);
-			obj11.GetComponent<Particle2DSystem> ().sortingLayerName = "UI";
-			obj11.GetComponent<Particle2DSystem> ().sortingOrder = 5;
-			obj11.GetComponent<Particle2DSystem> ().Play ();
-			obj11.GetComponent<Particle2DSystem> ().transform.localScale=Vector3.one;
-			obj11.GetComponent<Particle2DSystem> ().transform.localPosition=Vector3.zero;
+			GameObject winEffect = GameObject.Instantiate(Resources.Load("soltevan/Prefab/Win") as GameObject);
+			winEffect.transform.SetParent (go.transform,false);
+			winEffect.GetComponent<Particle2DSystem> ().sortingLayerName = "UI";
+			winEffect.GetComponent<Particle2DSystem> ().sortingOrder = 5;
+			winEffect.GetComponent<Particle2DSystem> ().Play ();
+			winEffect.GetComponent<Particle2DSystem> ().transform.localScale=Vector3.one;
+			winEffect.GetComponent<Particle2DSystem> ().transform.localPosition=Vector3.zero;
 
 			MySceneManager.Instance.ReplaceScene ("ChooseScene",1,false);
 			break;
 		case sHomeShop:
-			GameObject obj = GameObject.Instantiate (Resources.Load ("soltevan/Prefab/ShopLayer") as GameObject) as GameObject;
+			GameObject obj = GameObject.Instantiate (Resources.Load ("soltevan/Prefab/ShopLayer") as GameObject);
 			obj.transform.SetParent (this.transform.parent, false);
 			break;
 		case sHomeRate:
