@@ -31,15 +31,15 @@ public class Indicators : MonoBehaviour
 		{
 			return;
 		}
-		ToolTips toolTips2 = UnityEngine.Object.Instantiate(toolTips);
-		toolTips2.transform.SetParent(base.transform, false);
+		ToolTips indicator = UnityEngine.Object.Instantiate(toolTips);
+		indicator.transform.SetParent(base.transform, false);
 		if (dire == ToolTips.Direction.FACE_DEFAULT)
 		{
-			toolTips2.showIndicator(pos, name);
+			indicator.showIndicator(pos, name);
 		}
 		else
 		{
-			toolTips2.showIndicator(pos, dire, name);
+			indicator.showIndicator(pos, dire, name);
 		}
 	}
 
@@ -47,8 +47,8 @@ public class Indicators : MonoBehaviour
 	{
 		for (int i = 0; i < base.transform.childCount; i++)
 		{
-			GameObject gameObject = base.transform.GetChild(i).gameObject;
-			UnityEngine.Object.Destroy(gameObject);
+			GameObject child = base.transform.GetChild(i).gameObject;
+			UnityEngine.Object.Destroy(child);
 		}
 	}
 
@@ -56,10 +56,10 @@ public class Indicators : MonoBehaviour
 	{
 		for (int i = 0; i < base.transform.childCount; i++)
 		{
-			GameObject gameObject = base.transform.GetChild(i).gameObject;
-			if (gameObject.name.Equals(indicatorName))
+			GameObject child = base.transform.GetChild(i).gameObject;
+			if (child.name.Equals(indicatorName))
 			{
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(child);
 				break;
 			}
 		}
