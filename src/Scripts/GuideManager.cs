@@ -106,9 +106,9 @@ public class GuideManager : MonoBehaviour {
     {
         int count = 0;
 
-        foreach (string name1 in m_guidesListCommon.Keys)
+        foreach (string key in m_guidesListCommon.Keys)
         {
-            if (name1.IndexOf(name) >= 0)
+            if (key.IndexOf(name) >= 0)
             {
                 count++;
             }
@@ -126,21 +126,21 @@ public class GuideManager : MonoBehaviour {
     {
         if (index >= 0)
         {
-            string name1 = name + index;
-            if (m_guidesListCommon.ContainsKey(name1))
+            string key = name + index;
+            if (m_guidesListCommon.ContainsKey(key))
             {
-                if (m_sequenceList.ContainsKey(name1))
+                if (m_sequenceList.ContainsKey(key))
                 {
-                    Sequence s = m_sequenceList[name1];
+                    Sequence s = m_sequenceList[key];
                     s.Pause().Kill(false);
-                    DOTween.Kill(name1);
-                    m_sequenceList.Remove(name1);
-                    Debug.Log("=======Remove sequenece======" + name1);
+                    DOTween.Kill(key);
+                    m_sequenceList.Remove(key);
+                    Debug.Log("=======Remove sequenece======" + key);
                 }
-                Debug.Log("=======RemoveGuide======" + name1);
-                GameObject guide = m_guidesListCommon[name1];
-                Destroy(m_guidesListCommon[name1]);
-                m_guidesListCommon.Remove(name1);
+                Debug.Log("=======RemoveGuide======" + key);
+                GameObject guide = m_guidesListCommon[key];
+                Destroy(m_guidesListCommon[key]);
+                m_guidesListCommon.Remove(key);
             }
         }
         else
@@ -161,24 +161,24 @@ public class GuideManager : MonoBehaviour {
             List<string> removenames = new List<string>();
             foreach (KeyValuePair<string, GameObject> kv in m_guidesListCommon)
             {
-                string name2 = kv.Key;
-                if (name2.IndexOf(name) >= 0)
+                string key = kv.Key;
+                if (key.IndexOf(name) >= 0)
                 {
-                    if (m_sequenceList.ContainsKey(name2))
+                    if (m_sequenceList.ContainsKey(key))
                     {
-                        Sequence s = m_sequenceList[name2];
+                        Sequence s = m_sequenceList[key];
                         s.Kill(false);
-                        removenames.Add(name2);
+                        removenames.Add(key);
                     }
-                    m_sequenceList.Remove(name2);
-                    GameObject guide = m_guidesListCommon[name2];
+                    m_sequenceList.Remove(key);
+                    GameObject guide = m_guidesListCommon[key];
                     Destroy(guide);
                 }
             }
-            foreach (string name2 in removenames)
+            foreach (string key in removenames)
             {
                 Debug.Log("=======RemoveGuide======" + name);
-                m_guidesListCommon.Remove(name2);
+                m_guidesListCommon.Remove(key);
             }
         }
         
@@ -462,9 +462,9 @@ public class GuideManager : MonoBehaviour {
         guide.transform.position = pos-new Vector3(-0.4f*size.x,0.41000003f*size.y);
 
         GameObject cirlce = new GameObject("circle_click");
-        SpriteRenderer sp1 = cirlce.AddComponent<SpriteRenderer>();
-        sp1.sortingLayerName = "Guide";
-        sp1.sortingOrder = -1;
+        SpriteRenderer circleSp = cirlce.AddComponent<SpriteRenderer>();
+        circleSp.sortingLayerName = "Guide";
+        circleSp.sortingOrder = -1;
         cirlce.transform.SetParent(guide.transform, false);
         cirlce.transform.localPosition = new Vector3(-0.4f * size.x, 0.41000003f * size.y);
         cirlce.GetComponent<SpriteRenderer>().sprite = cacheSprite["click"];
@@ -522,9 +522,9 @@ public class GuideManager : MonoBehaviour {
         guide.GetComponent<SpriteRenderer>().sprite = cacheSprite["finger3_1"];
 
         GameObject cirlce = new GameObject("circle");
-        SpriteRenderer sp1 = cirlce.AddComponent<SpriteRenderer>();
-        sp1.sortingLayerName = "Guide";
-        sp1.sortingOrder = -1;
+        SpriteRenderer circleSp = cirlce.AddComponent<SpriteRenderer>();
+        circleSp.sortingLayerName = "Guide";
+        circleSp.sortingOrder = -1;
         cirlce.transform.SetParent(guide.transform, false);
         cirlce.transform.localPosition = new Vector3(-0.2f, -0.5f);
         cirlce.GetComponent<SpriteRenderer>().sprite = cacheSprite["click"];
