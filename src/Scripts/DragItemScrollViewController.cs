@@ -96,9 +96,9 @@ public class DragItemScrollViewController : MonoBehaviour {
 		
 		Dictionary<string,DecorationUtil> decs = DecorationConfig.Instance.Decorations;
 		Debug.Log ("=======m_decType==== ==" + m_decType);
-		DecorationUtil temp = decs[m_decType];
-		Debug.Log("===========x,y,z =="+temp.beginIndex+","+temp.totalCount+","+temp.freeCount);
-		m_cellCount = temp.totalCount;
+		DecorationUtil decUtil = decs[m_decType];
+		Debug.Log("===========x,y,z =="+decUtil.beginIndex+","+decUtil.totalCount+","+decUtil.freeCount);
+		m_cellCount = decUtil.totalCount;
 		
 		for(int i  = 0; i < m_content.transform.childCount ; i++){
 			GameObject go = m_content.transform.GetChild(i).gameObject;
@@ -123,7 +123,7 @@ public class DragItemScrollViewController : MonoBehaviour {
 			go.transform.localScale = new Vector3(scale,scale,scale);
 			go.GetComponent<BaseObject>().tag = i;
 
-			string iconPath =m_pathPre + (temp.beginIndex+i) + m_pathSuf+".png";
+			string iconPath =m_pathPre + (decUtil.beginIndex+i) + m_pathSuf+".png";
 			RectTransform goTra = go.GetComponent<RectTransform>();
 			goTra.anchorMin = new Vector2(0f,1f);
 			goTra.anchorMax = new Vector2(0f,1f);
