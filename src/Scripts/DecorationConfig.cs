@@ -37,7 +37,7 @@ public class DecorationConfig : MonoBehaviour
 	public const string m_packageCommon = "common";
 	public const string m_packageCandyApple = "candyapple";
 	public const string m_packagePizza = "pizza";
-	public const string m_m_packagecake = "cake";
+	public const string m_packageCake = "cake";
 	public const string m_packageBurger = "burger";
 	public const string m_packageCorndog = "corndog";
 	public const string m_packageCorndog2 = "corndog2";
@@ -181,7 +181,7 @@ public class DecorationConfig : MonoBehaviour
 		
 		AddDecorationTypeUtilSplit (m_packageCandyApple, m_candyAppleTypeStr, ref m_decorationTypes);
 		
-		AddDecorationTypeUtilSplit (m_m_packagecake, m_cakeTypeStr, ref m_decorationTypes);
+		AddDecorationTypeUtilSplit (m_packageCake, m_cakeTypeStr, ref m_decorationTypes);
 		
 		AddDecorationTypeUtilSplit (m_packagePizza, m_pizzaTypeStr, ref m_decorationTypes);
 		
