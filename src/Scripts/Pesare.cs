@@ -31,7 +31,7 @@ public class Pesare : MonoBehaviour
 
     public void Weight(float weight, bool animate = true)
     {
-        float percent = (float)weight / (float)m_maxWeight;
+        float percent = weight / m_maxWeight;
         m_tip.GetComponent<Text>().text = string.Empty;
         m_tip.SetActive(true);
         Sequence seq = DOTween.Sequence();
