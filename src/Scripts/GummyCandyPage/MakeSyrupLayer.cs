@@ -243,15 +243,15 @@ namespace GummyCandyPage
             }
 
             go.GetComponent<SpriteRenderer>().sortingLayerName = "Make";
-            Container container1 = go.GetComponent<Container>();
-            if (container1 != null)
+            Container container = go.GetComponent<Container>();
+            if (container != null)
             {
-                container1.SetSortLayer("Make");
+                container.SetSortLayer("Make");
             }
 
 			if (tag == (int)IngredientTag.eWater) {
                 GameObject particleWater;
-                if ((bool)transform.Find("waterParticle"))
+                if (transform.Find("waterParticle"))
                 {
                     particleWater = transform.Find("waterParticle").gameObject;
                 }
@@ -264,7 +264,7 @@ namespace GummyCandyPage
                 particleWater.GetComponent<Particle2DSystem>().sortingLayerName = "MakeFront";
 
                 GameObject particleWaterDrop;
-                if ((bool)transform.Find("dropParticle"))
+                if (transform.Find("dropParticle"))
                 {
                     particleWaterDrop = transform.Find("dropParticle").gameObject;
                 }
