@@ -81,9 +81,9 @@ namespace GummyCandyPage
             if (!m_accEnable)
                 return;
 
-            Vector3 vector = Input.acceleration;
-            if (Mathf.Abs(vector.x - m_startAcc.x) > 0.3f) {
-                m_startAcc = vector;
+            Vector3 acc = Input.acceleration;
+            if (Mathf.Abs(acc.x - m_startAcc.x) > 0.3f) {
+                m_startAcc = acc;
                 m_accCount++;
                 if (m_accCount % 40 == 0) {
                     m_accCount = 0;
@@ -152,11 +152,10 @@ namespace GummyCandyPage
                         item.GetComponent<SpriteRenderer>().sortingOrder = 10;
                         item.GetComponent<SpriteRenderer>().sortingLayerName = "Tool";
 
-                        int j = i;
-                        Sequence sequence1 = DOTween.Sequence();
-                        sequence1.Append(item.transform.DOLocalMove(new Vector3(-0.7f + 1.4f * UnityEngine.Random.value, -0.6f + 0.6f * j), 0.8f, false));
-                        sequence1.Join(item.transform.DOLocalRotate(new Vector3(0, 0, 360 + 30 * UnityEngine.Random.value), 1f, RotateMode.Fast));
-                        sequence1.AppendCallback(delegate ()
+                        Sequence sequence = DOTween.Sequence();
+                        sequence.Append(item.transform.DOLocalMove(new Vector3(-0.7f + 1.4f * UnityEngine.Random.value, -0.6f + 0.6f * i), 0.8f, false));
+                        sequence.Join(item.transform.DOLocalRotate(new Vector3(0, 0, 360 + 30 * UnityEngine.Random.value), 1f, RotateMode.Fast));
+                        sequence.AppendCallback(delegate ()
                         {
                             item.GetComponent<SpriteRenderer>().sortingLayerName = "MakeBack";
                         });
@@ -187,8 +186,8 @@ namespace GummyCandyPage
             {
                 go.GetComponent<DynamicAsset>().url = "soltevan/Ingredient/powdered_sugar1.png"; 
                 PourIngredient pourIngredient = go.GetComponent<PourIngredient>();
-                GameObject sugar = Resources.Load("soltevan/Prefab/PourSugar") as GameObject;
-                GameObject particle = Instantiate(sugar);
+                GameObject sugarPrefab = Resources.Load("soltevan/Prefab/PourSugar") as GameObject;
+                GameObject particle = Instantiate(sugarPrefab);
                 particle.transform.SetParent(m_sugar.transform.parent, false);
                 particle.GetComponent<Particle2DSystem>().sortingLayerName = "MakeFront";
                
