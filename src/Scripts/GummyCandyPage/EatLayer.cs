@@ -188,10 +188,10 @@ namespace GummyCandyPage
         void OnCandyClick(SpriteDrag drag)
         {
             GameObject particleObj;
-            var transP = transform.Find("eat_particle");
-            if (transP != null)
+            var particleTrans = transform.Find("eat_particle");
+            if (particleTrans != null)
             {
-                particleObj = transP.gameObject;
+                particleObj = particleTrans.gameObject;
             }
             else
             {
