@@ -64,10 +64,10 @@ namespace GummyCandyPage
             m_moduleIndex = index;
             if(m_module)
             {
-                GameObject temp = m_module;
+                GameObject oldModule = m_module;
                 m_module.transform.DOMoveX(m_module.transform.position.x + 15, 0.5f).OnComplete(delegate()
                 {
-                    Destroy(temp);
+                    Destroy(oldModule);
                 });
             }
             m_module = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
