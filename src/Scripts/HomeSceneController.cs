@@ -36,11 +36,11 @@ public class HomeSceneController : GamePageManager
         m_logo.GetComponent<UIEffect>().OnShowEnd += delegate()
         {
             Vector3 pos = m_logo.transform.position;
-            Sequence seq1 = DOTween.Sequence();
-            seq1.Append(m_logo.transform.DOMoveY(pos.y + 0.2f, 1));
-            seq1.Append(m_logo.transform.DOMoveY(pos.y, 1).SetEase(Ease.OutBounce));
-            seq1.AppendInterval(0.3f);
-            seq1.SetId("logo").SetLoops(-1); 
+            Sequence logoSeq = DOTween.Sequence();
+            logoSeq.Append(m_logo.transform.DOMoveY(pos.y + 0.2f, 1));
+            logoSeq.Append(m_logo.transform.DOMoveY(pos.y, 1).SetEase(Ease.OutBounce));
+            logoSeq.AppendInterval(0.3f);
+            logoSeq.SetId("logo").SetLoops(-1); 
         };
          
         AudioManager.Instance.PlayBgMusic(SoundConifgs.Bgm_home, true);
