@@ -174,7 +174,7 @@ namespace YogurtPage
 
             if (tag == (int)IngredientTag.eHaveCream)
             {
-                GameObject particle = (GameObject)GameObject.Instantiate(Resources.Load("ccats/Prefab/PourMilk") as GameObject);
+                GameObject particle = GameObject.Instantiate(Resources.Load("ccats/Prefab/PourMilk") as GameObject);
                 particle.transform.SetParent(go.transform.parent, false);
                 particle.GetComponent<Particle2DSystem>().sortingLayerName = "MakeFront";
                 PourIngredient pourIngredient = go.GetComponent<PourIngredient>();
@@ -327,8 +327,8 @@ namespace YogurtPage
             AudioManager.Instance.PlayMusic(SoundConifgs.Sound_liquid_mix,1f,true,false);
 
             MixMananger.Instance.DoMix(true);
-            float num = MixMananger.Instance.m_mixNumbs * MixMananger.Instance.m_mixSpeed ;
-            m_progress.GetComponent<Progress>().UpdateManualPercent(100f * MixMananger.Instance.mixCurrentCount / num);
+            float totalCount = MixMananger.Instance.m_mixNumbs * MixMananger.Instance.m_mixSpeed ;
+            m_progress.GetComponent<Progress>().UpdateManualPercent(100f * MixMananger.Instance.mixCurrentCount / totalCount);
         }
 
         public void OnToolHoverOutCollision(Collider2D col, SpriteDrag drag)
