@@ -85,13 +85,13 @@ public class Drink : MonoBehaviour {
 	}
 
     public void AddJuiceFinish() {
-		GameObject back  = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
+		GameObject back  = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject);
 		back.name = "back";
 		back.GetComponent<SpriteRenderer>().material = m_cupMat;
 		back.transform.SetParent(m_juice.transform, false);
 		back.transform.localPosition = new Vector3(0, m_maxY, 0);
 
-		GameObject juice = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
+		GameObject juice = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject);
 		juice.name = "front";
 		juice.GetComponent<SpriteRenderer>().material = m_cupMat;
 		juice.transform.SetParent(m_juice.transform, false);
@@ -108,7 +108,7 @@ public class Drink : MonoBehaviour {
     }
 	public void ShowJuice(int flavor){
 
-		GameObject back  = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
+		GameObject back  = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject);
 		back.name = "back";
 		back.GetComponent<SpriteRenderer>().material = m_cupMat;
 		back.transform.SetParent(m_juice.transform, false);
@@ -121,7 +121,7 @@ public class Drink : MonoBehaviour {
 		AudioManager.Instance.PlayMusic(SoundConifgs.Sound_pouring_juice,1,true);
 	    if(flavorIndex != m_flavorIndex){
 			if(m_juiceCount == 0){
-				GameObject back  = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
+				GameObject back  = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject);
 				back.name = "back";
 				back.GetComponent<SpriteRenderer>().material = m_cupMat;
 				back.transform.SetParent(m_juice.transform, false);
@@ -141,7 +141,7 @@ public class Drink : MonoBehaviour {
 
 				Transform backTrans = m_juice.transform.Find("back");
 				
-				GameObject front  = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
+				GameObject front  = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject);
 				front.name = "juice"+m_juiceCount;
 				front.GetComponent<SpriteRenderer>().material = m_cupMat;
 				front.transform.SetParent(m_juice.transform, false);
@@ -211,7 +211,7 @@ public class Drink : MonoBehaviour {
 	private void removeStraw(){
 		if(m_strawIndex < 0)
 			return ;
-		GameObject objTemp = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
+		GameObject objTemp = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject);
 		objTemp.name = "temp";
 		objTemp.transform.SetParent(transform,false);
 		objTemp.transform.localPosition = m_stickPosition;
