@@ -99,13 +99,13 @@ public class DecorateBaseLayer : BaseLayer {
 	}
 	private void OnFirtTouchBegin(TouchEventArgs args)
 	{
-		Vector3 touchPos = (Vector3)args.touchedPos;
+		Vector3 touchPos = args.touchedPos;
 		if(!m_canTouchDec)
 			return;
 
 		string path = "decoration/" + m_curUtil.typePath +"/"+ (m_curUtil.beginIndex + m_curIndex) +".png";
 		Debug.Log("==========path==="+path);
-		GameObject obj = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
+		GameObject obj = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject);
 		obj.name = m_curUtil.typeName;
 		obj.GetComponent<DynamicAsset>().url = path;
 
@@ -123,7 +123,7 @@ public class DecorateBaseLayer : BaseLayer {
 				for(int i = 0; i < count;i ++){
 					string pathC = "decoration/" + m_curUtil.typePath +"/"+ ((m_curUtil.beginIndex + m_curIndex))+"_"+(i+1)+".png";
 
-						GameObject objC = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject) as GameObject;
+						GameObject objC = Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic")as GameObject);
 						objC.name = m_curUtil.typeName;
 						objC.transform.localRotation = Quaternion.Euler(new Vector3(0,0,-20 + Random.Range(1,20) * 2));
 						objC.GetComponent<DynamicAsset>().url = pathC;
@@ -189,9 +189,9 @@ public class DecorateBaseLayer : BaseLayer {
 		m_banner.SetActive(true);
 		m_banner.GetComponent<UIEffect>().show();
 		m_decorateionScrollView.GetComponent<UIEffect>().show();
-		ScrollViewController content = m_decorateionScrollView.GetComponent<ScrollViewController>();
-		content.m_decType = unit.typeName;
-		content.LoadItem();
+		ScrollViewController scrollView = m_decorateionScrollView.GetComponent<ScrollViewController>();
+		scrollView.m_decType = unit.typeName;
+		scrollView.LoadItem();
 		
 		m_canTouchDec = false;
 		m_curIndex = -1;
