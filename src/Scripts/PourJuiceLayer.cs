@@ -38,24 +38,24 @@ public class PourJuiceLayer : BaseLayer
         for (int i = 0; i < count; i++)
         {
             var parent = content.transform.Find("Page" + (i + 1));
-            var juiceMachine = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/JuiceMachine")) as GameObject;
+            var juiceMachine = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/JuiceMachine"));
             juiceMachine.transform.SetParent(parent, false);
             juiceMachine.name = "Machine";
             juiceMachine.transform.localPosition = new Vector3(0, 0, 0);
             juiceMachine.transform.localScale = new Vector3(100, 100, 100);
-            var juice = juiceMachine.GetComponent<JuiceMachine>();
+            var machine = juiceMachine.GetComponent<JuiceMachine>();
             if (m_group==0)
             {
-                 juice.m_pathPre = "juice_machine/1/";
+                 machine.m_pathPre = "juice_machine/1/";
             }
             else  if (m_group == 1)
             {
-            	juice.m_pathPre = "juice_machine/2/";
+            	machine.m_pathPre = "juice_machine/2/";
             }
-            Material mat2 = Object.Instantiate(mat);
-            juiceMachine.GetComponent<SpriteMask>().maskMaterials = new Material[] { mat2 };
-            juice.m_juice.GetComponent<SpriteRenderer>().material = mat2;
-            juice.UpdateFlavor(i);
+            Material machineMat = Object.Instantiate(mat);
+            juiceMachine.GetComponent<SpriteMask>().maskMaterials = new Material[] { machineMat };
+            machine.m_juice.GetComponent<SpriteRenderer>().material = machineMat;
+            machine.UpdateFlavor(i);
 
             int unlockIndex = 4;
             if (m_group==1)
@@ -73,23 +73,23 @@ public class PourJuiceLayer : BaseLayer
                         break;
                     }
                 }
-                juice.setJuiceEmpty(!isUnlock);
-                juice.SetMachineEnable(isUnlock);
+                machine.setJuiceEmpty(!isUnlock);
+                machine.SetMachineEnable(isUnlock);
             }
             else
             {
-                juice.SetMachineEnable(true);
+                machine.SetMachineEnable(true);
             }
 
             if (m_flavorIndex == i)
             {
-                juice.setJuiceEmpty(true);
+                machine.setJuiceEmpty(true);
 
                 var seq = DOTween.Sequence();
 
                 seq.AppendCallback(()=>{ 
-                    juice.SetMachineEnable(true);
-                        juice.OpenMachine(true , true);
+                    machine.SetMachineEnable(true);
+                        machine.OpenMachine(true , true);
                         m_scrollView.GetComponent<PageView>().horizontal = false;
                         AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_open_lid, 0f, 1);
                         AudioManager.Instance.PlaySoundEffect(SoundConifgs.Vo_pour_slushy_machine ,0.3f , 1f);
@@ -100,7 +100,7 @@ public class PourJuiceLayer : BaseLayer
             m_machines.Add(juiceMachine);
         }
 
-        var cup = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/BlenderCup" + m_blenderTag)) as GameObject;
+        var cup = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/BlenderCup" + m_blenderTag));
         cup.name = "Cup";
         cup.transform.SetParent(m_cup.transform, false);
         cup.transform.localPosition = new Vector3(0, 0, 0);
@@ -149,7 +149,7 @@ public class PourJuiceLayer : BaseLayer
 
     private void OnDragActionTriggerEvent(SpriteDrag drag, CollisionSpriteTool tool)
     {
-        var particle = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/PourJuice")) as GameObject;
+        var particle = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/PourJuice"));
         if (m_group==0)
         {
             particle.GetComponent<Particle2DSystem>().configValues.texture = Resources.Load("soltevan/Texture/milkshake" + (m_flavorIndex + 1)) as Texture;
