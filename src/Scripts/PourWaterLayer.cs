@@ -64,7 +64,7 @@ public class PourWaterLayer : BaseLayer
         }
         else
         {
-            particleWater = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/Water")) as GameObject;
+            particleWater = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/Water"));
             particleWater.name = "waterParticle";
             particleWater.transform.SetParent(transform, false);
         }
@@ -76,7 +76,7 @@ public class PourWaterLayer : BaseLayer
         }
         else
         {
-            particleWaterDrop = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/WaterDrop")) as GameObject;
+            particleWaterDrop = (GameObject)GameObject.Instantiate(Resources.Load("soltevan/Prefab/WaterDrop"));
             particleWaterDrop.name = "dropParticle";
             particleWaterDrop.transform.SetParent(transform, false);
         }
@@ -86,7 +86,7 @@ public class PourWaterLayer : BaseLayer
         { 
             AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_pouring_juice, 0f , 1f);
             go.GetComponent<DynamicAsset>().url = "soltevan/Ingredient/kettle2.png";
-            m_model.GetComponent<Container>().AddFood("soltevan/tool/module/" + (m_modelIndex + 1) + "/water" + (m_addCount + 1) + ".png", null, true, 2f, default(Vector2));
+            m_model.GetComponent<Container>().AddFood("soltevan/tool/module/" + (m_modelIndex + 1) + "/water" + (m_addCount + 1) + ".png", null, true, 2f, Vector2.zero);
             particleWater.GetComponent<Particle2DSystem>().Play();
             particleWater.transform.position = pourIngredient.triggle.transform.position;
             particleWaterDrop.GetComponent<Particle2DSystem>().Play();
