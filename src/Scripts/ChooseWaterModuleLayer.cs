@@ -69,10 +69,10 @@ public class ChooseWaterModuleLayer : BaseLayer
         GameDatas.Instance.m_shapeIndex = index;
         if (m_model)
         {
-            var tmp = m_model;
+            var oldModel = m_model;
             m_model.transform.DOMoveX(m_model.transform.position.x + 15, 0.5f).OnComplete(() =>
             {
-                Destroy(tmp);
+                Destroy(oldModel);
             });
         }
         m_model = Instantiate(Resources.Load("soltevan/Prefab/SpriteDynamic") as GameObject);
