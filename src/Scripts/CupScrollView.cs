@@ -38,25 +38,25 @@ public class CupScrollView : ScrollViewController
             GameObject item = Instantiate(m_itemPrefab);
             item.GetComponent<BaseObject>().tag= i;
             item.transform.SetParent(cell.transform, false);
-            UICup bucket = item.GetComponent<UICup>();
-            bucket.transform.localScale = Vector3.one * m_scale;
+            UICup cup = item.GetComponent<UICup>();
+            cup.transform.localScale = Vector3.one * m_scale;
             m_itemsList.Add(item);
-            bucket.m_cupIndex = i;
-            bucket.onCupClick += OnClick;
+            cup.m_cupIndex = i;
+            cup.onCupClick += OnClick;
         }
 
         GridLayoutGroup grid = m_content.GetComponent<GridLayoutGroup>();
         if (gameObject.GetComponent<ScrollRect>().vertical)
         {
             m_content.transform.localPosition = new Vector2(m_content.transform.localPosition.x, 0);
-            float height = ((int)((m_cellCount + m_col_row - 1) / m_col_row)) * (grid.cellSize.y + grid.spacing.y) + grid.spacing.y + grid.padding.top;
+            float height = ((m_cellCount + m_col_row - 1) / m_col_row) * (grid.cellSize.y + grid.spacing.y) + grid.spacing.y + grid.padding.top;
             float width = 1.2f * (grid.cellSize.x + grid.spacing.x) * m_col_row;
             grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
             grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
         }
         else if (gameObject.GetComponent<ScrollRect>().horizontal)
         {
-            float width = ((int)((m_cellCount + m_col_row - 1) / m_col_row)) * (grid.cellSize.x + grid.spacing.x) + grid.spacing.x + grid.padding.left;
+            float width = ((m_cellCount + m_col_row - 1) / m_col_row) * (grid.cellSize.x + grid.spacing.x) + grid.spacing.x + grid.padding.left;
             float height = 1.2f * (grid.cellSize.y + grid.spacing.y) * m_col_row;
             grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
             grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
