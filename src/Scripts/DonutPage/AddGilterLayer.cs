@@ -118,12 +118,12 @@ namespace DonutPage
 
 		private void OnGameUIClick(GameObject go)
 		{
-			string name = go.name;
-            if (name == "Btn_Next") {
+			string goName = go.name;
+            if (goName == "Btn_Next") {
                 m_gameUI.ShowButton("Btn_Next",false);
                 m_gameUI.ShowButton("Btn_Reset",false);
                 OnNextStep();
-			} else if (name == "Btn_Reset") {
+			} else if (goName == "Btn_Reset") {
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_reset);
                 Reset ();
 			}
@@ -155,7 +155,7 @@ namespace DonutPage
             
             GameDatas.Instance.m_creamIndex = m_gilterIndex;
             GameObject particlePrefab = Resources.Load("ccats/Prefab/PourGittle") as GameObject;
-            GameObject particle = GameObject.Instantiate(particlePrefab) as GameObject;
+            GameObject particle = GameObject.Instantiate(particlePrefab);
             particle.GetComponent<Particle2DSystem>().configValues.texture = Resources.Load("ccats/Texture/donut/" + (m_gilterIndex + 1)) as Texture2D;
             particle.transform.SetParent(m_bottle.transform.parent, false);
             particle.GetComponent<Particle2DSystem>().sortingLayerName = "MakeFront";
