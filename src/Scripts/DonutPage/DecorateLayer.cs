@@ -80,7 +80,7 @@ namespace DonutPage{
         }
         
         void OnFirtTouchBegin(TouchEventArgs args){
-            Vector3 pos = (Vector3)args.touchedPos;
+            Vector3 pos = args.touchedPos;
             if (!m_canTouchDec) {
                 return;
             }
@@ -104,12 +104,12 @@ namespace DonutPage{
 
                 if (m_curUtil.typeName=="sprinkle") {
 
-                    int num = 0;
+                    int pieceCount = 0;
                     dec.transform.localScale = Vector3.one * 2f;
                     if ((m_curIndex >= 5 && m_curIndex <= 7) || m_curIndex == 9 || m_curIndex == 10) {
-                        num = 2;
+                        pieceCount = 2;
                     }
-                    for (int i = 0; i < num; i++) {
+                    for (int i = 0; i < pieceCount; i++) {
                         string tempPath = "decoration/"+m_curUtil.typePath+"/"+(m_curUtil.beginIndex+m_curIndex)+"_"+(i+1)+".png";
                         GameObject temp = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
                         temp.GetComponent<DynamicAsset>().url = tempPath;
@@ -171,8 +171,8 @@ namespace DonutPage{
             }else if(go.name=="Btn_Reset"){
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_reset, 0f, 1f);
                 m_guidesShow = new bool[6];
-                foreach(Transform n in m_decorations){
-                    GameObject.DestroyObject(n.gameObject);
+                foreach(Transform child in m_decorations){
+                    GameObject.DestroyObject(child.gameObject);
                 }
 
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_fall_down, 0.5f, 1f);
