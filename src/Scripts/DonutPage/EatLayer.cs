@@ -43,7 +43,7 @@ namespace DonutPage{
         }
         
         void OnFirtTouchBegin(TouchEventArgs args){
-            Vector3 pos = (Vector3)args.touchedPos;
+            Vector3 pos = args.touchedPos;
 
             Debug.Log("======DoEat====");
             AudioManager.Instance.PlayEatEffect(SoundConifgs.Sound_monster_eat, 1.5f);
