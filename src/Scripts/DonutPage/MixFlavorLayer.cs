@@ -42,7 +42,7 @@ namespace DonutPage
             this.m_bowlSmallMats = new List<Material>();
             for (int i = 0; i < m_smallBowls.transform.childCount; i++)
             {
-                this.m_bowlSmallMats.Add(Instantiate(m_bowlSmallMat) as Material);
+                this.m_bowlSmallMats.Add(Instantiate(m_bowlSmallMat));
             }
             m_bowl.GetComponent<CollisionSpriteTool>().m_onHoverCollisions = OnToolHoverCollision;
             m_bowl.GetComponent<CollisionSpriteTool>().m_onHoverOutCollisions = OnToolHoverOutCollision;
@@ -108,9 +108,9 @@ namespace DonutPage
 
             }
         }
-        public void OnDragBegin(SpriteDrag go)
+        public void OnDragBegin(SpriteDrag drag)
         {
-            go.gameObject.GetComponent<SortLayerManager>().SetSortLayer("Tool");
+            drag.gameObject.GetComponent<SortLayerManager>().SetSortLayer("Tool");
         }
         public void OnDragEnd(SpriteDrag drag)
         {
