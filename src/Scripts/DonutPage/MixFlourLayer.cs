@@ -289,14 +289,14 @@ namespace DonutPage{
 					particle.transform.position = go.GetComponent<PourIngredient>().triggle.transform.position;
 					particle.GetComponent<Particle2DSystem>().Play();
 					m_flourSpoon.GetComponent<Container>().PourFood(true,2.5f);
-					int[] ikeep = {
+					int[] flourFrames = {
 						4,2,1
 					};
 					if (m_addCount == preStep) {
 						m_sieve.GetComponent<Container> ().AddFood ("soltevan/Ingredient/inbowl/sieve_flour5.png",null,true,1);
 					}
 					Debug.Log ("==============================m_addCount==="+m_addCount);
-					m_sieve.GetComponent<Container> ().AddFood ("soltevan/Ingredient/inbowl/sieve_flour"+ikeep [m_addCount - preStep]+".png",null,true,1);
+					m_sieve.GetComponent<Container> ().AddFood ("soltevan/Ingredient/inbowl/sieve_flour"+flourFrames [m_addCount - preStep]+".png",null,true,1);
 
 				};
 				ingredient.onPourFinish = () => {
@@ -434,10 +434,10 @@ namespace DonutPage{
 			AudioManager.Instance.PlayMusic (SoundConifgs.Sound_shake);
 			m_sieve.GetComponent<SpriteTouch>().enabled=false;
 			m_sieve.GetComponent<Container> ().PourFoodLastLayer(1.6f);
-			int[] ikeep = {
+			int[] flourFrames = {
 				4,2,1
 			};
-			m_bowl.GetComponent<Container> ().AddFood ("soltevan/Ingredient/inbowl/sieve_flour"+ikeep [2-m_sieveCount]+".png",null,true,1);
+			m_bowl.GetComponent<Container> ().AddFood ("soltevan/Ingredient/inbowl/sieve_flour"+flourFrames [2-m_sieveCount]+".png",null,true,1);
 			m_sieve.GetComponent<FlourFall> ().ShowAnimation ();
 			var seq = DOTween.Sequence ();
 			seq.Append (m_sieve.transform.DOShakePosition (2f, 0.5f, 5, 0, false, true));
