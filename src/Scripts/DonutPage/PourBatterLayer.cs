@@ -45,7 +45,7 @@ namespace DonutPage
             {
                 Material mat =  Instantiate(material);
                 mat.EnableKeyword("_MaskTex");
-                ResManager.Instance.LoadAsset(new ResManager.Asset("soltevan/donut/module/" + ((int)m_shapeIndex+1) + "/" + (i + 1) + ".png", ResManager.AssetType.Sprite,ResManager.AssetPath.StreamingAssets), (asset) =>
+                ResManager.Instance.LoadAsset(new ResManager.Asset("soltevan/donut/module/" + (m_shapeIndex+1) + "/" + (i + 1) + ".png", ResManager.AssetType.Sprite,ResManager.AssetPath.StreamingAssets), (asset) =>
                 {
                     mat.EnableKeyword("_MaskTex");
                     mat.SetTexture("_MaskTex", asset.sprite.texture);
@@ -79,17 +79,17 @@ namespace DonutPage
                 m_colorGuid.transform.position = m_module.transform.position + new Vector3(0, 0.3f, 0);
                 m_module.GetComponent<Container>().m_foodMaskSize = m_module.GetComponent<SpriteRenderer>().size;
             };
-            m_moduleMat = Instantiate(Resources.Load("soltevan/Material/ModuleMask" + (int)m_shapeIndex)) as Material;
-            m_module.GetComponent<DynamicAsset>().url = "soltevan/donut/module/" + ((int)m_shapeIndex + 1) + "/module_down.png";
-            m_module.GetComponent<Container>().AddFront("soltevan/donut/module/" + ((int)m_shapeIndex + 1) + "/module_on.png", "front", Vector2.zero);
-            m_module.GetComponent<Container>().AddShadow("soltevan/donut/module/" + ((int)m_shapeIndex + 1) + "/module_shadow.png", Vector2.zero);
+            m_moduleMat = Instantiate(Resources.Load("soltevan/Material/ModuleMask" + m_shapeIndex)) as Material;
+            m_module.GetComponent<DynamicAsset>().url = "soltevan/donut/module/" + (m_shapeIndex + 1) + "/module_down.png";
+            m_module.GetComponent<Container>().AddFront("soltevan/donut/module/" + (m_shapeIndex + 1) + "/module_on.png", "front", Vector2.zero);
+            m_module.GetComponent<Container>().AddShadow("soltevan/donut/module/" + (m_shapeIndex + 1) + "/module_shadow.png", Vector2.zero);
             if (m_shapeIndex<3)
-                m_module.GetComponent<Container>().AddOther("soltevan/donut/module/" + ((int)m_shapeIndex + 1) + "/module_on2.png", "other", 100, Vector3.zero);
+                m_module.GetComponent<Container>().AddOther("soltevan/donut/module/" + (m_shapeIndex + 1) + "/module_on2.png", "other", 100, Vector3.zero);
             for (int i = 0; i < m_smallBowls.transform.childCount; i++)
             {
-			    Transform go = m_smallBowls.transform.GetChild(i);
+			    Transform bowl = m_smallBowls.transform.GetChild(i);
 			    
-				go.GetComponent<Container>().AddFood("soltevan/donut/flavor/batter/" + (m_flavorsIndex[i] + 1) + "_4.png", m_bowlSmallMats[i], false);
+				bowl.GetComponent<Container>().AddFood("soltevan/donut/flavor/batter/" + (m_flavorsIndex[i] + 1) + "_4.png", m_bowlSmallMats[i], false);
             }
             m_smallBowls.GetComponent<UIEffect>().OnShowEnd += () =>
             {
@@ -111,9 +111,9 @@ namespace DonutPage
         {
             
         }
-        public void OnDragBegin(SpriteDrag go)
+        public void OnDragBegin(SpriteDrag drag)
         {
-            go.gameObject.GetComponent<SortLayerManager>().SetSortLayer("Tool");
+            drag.gameObject.GetComponent<SortLayerManager>().SetSortLayer("Tool");
         }
         public void OnDragEnd(SpriteDrag drag)
         {
@@ -254,7 +254,7 @@ namespace DonutPage
 						m_curCol = col.gameObject;
 
 						m_colorGuid.SetActive(true);
-						m_colorGuid.GetComponent<DynamicAsset>().url = "soltevan/donut/tip/mould" + ((int)m_shapeIndex + 1) + "_brighten"+(posIndex+1)+".png";
+						m_colorGuid.GetComponent<DynamicAsset>().url = "soltevan/donut/tip/mould" + (m_shapeIndex + 1) + "_brighten"+(posIndex+1)+".png";
 					}
 				}
 			}
@@ -332,14 +332,14 @@ namespace DonutPage
             {
                 for (int i = 0; i < m_smallBowls.transform.childCount; i++)
                 {
-                    Transform go = m_smallBowls.transform.GetChild(i);
+                    Transform bowl = m_smallBowls.transform.GetChild(i);
                     if (i < index)
                     {
-                        go.DOMoveX(-5, 0.5f);
+                        bowl.DOMoveX(-5, 0.5f);
                     }
                     else
                     {
-                        go.DOLocalMoveX(go.localPosition.x - 2, 0.5f);
+                        bowl.DOLocalMoveX(bowl.localPosition.x - 2, 0.5f);
                     }
                 }
             }
@@ -349,13 +349,13 @@ namespace DonutPage
             seq.AppendCallback(() =>
             {
                 Vector3 posz = bowlTrans.localPosition;
-                Sequence aa = DOTween.Sequence();
-                aa.Append(bowlTrans.DOLocalJump(posz, 0.1f, 2, 1));
-                aa.Join(bowlTrans.DOScale(Vector3.one * 0.7f, 1));
-                aa.Append(bowlTrans.DOScale(Vector3.one * 0.6f, 0.5f));
-                aa.PrependInterval(0.5f);
-                aa.SetId("bowl");
-                aa.SetLoops(-1);
+                Sequence bounce = DOTween.Sequence();
+                bounce.Append(bowlTrans.DOLocalJump(posz, 0.1f, 2, 1));
+                bounce.Join(bowlTrans.DOScale(Vector3.one * 0.7f, 1));
+                bounce.Append(bowlTrans.DOScale(Vector3.one * 0.6f, 0.5f));
+                bounce.PrependInterval(0.5f);
+                bounce.SetId("bowl");
+                bounce.SetLoops(-1);
             });
             seq.PrependInterval(0.6f);
         }
