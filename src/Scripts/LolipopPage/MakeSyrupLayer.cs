@@ -144,9 +144,9 @@ namespace LolipopPage
 			scrollVC.onFinishShow += () =>
 			{
 				GameObject item = scrollVC.GetItem(index);
-				Vector3 v = item.transform.position;
-				Vector3 v1 = m_pot.transform.position + new Vector3(0, 0.5f);
-				GuideManager.Instance.ShowGuideMove(imagePath, v, v1, true, 0.5f, 0.6f);
+				Vector3 fromPos = item.transform.position;
+				Vector3 toPos = m_pot.transform.position + new Vector3(0, 0.5f);
+				GuideManager.Instance.ShowGuideMove(imagePath, fromPos, toPos, true, 0.5f, 0.6f);
 			};
 		}
 
@@ -483,8 +483,8 @@ namespace LolipopPage
 				cap.DOMove(new Vector3(0, 10), 0.6f, false);
 			}
 
-			GameObject item = Resources.Load("soltevan/Prefab/Cottonsugar") as GameObject;
-			GameObject particle = GameObject.Instantiate(item);
+			GameObject prefab = Resources.Load("soltevan/Prefab/Cottonsugar") as GameObject;
+			GameObject particle = GameObject.Instantiate(prefab);
 			particle.GetComponent<Particle2DSystem>().configValues.texture = Resources.Load("soltevan/Texture/particle" + (m_flavorIndex + 1)) as Texture2D;
 			particle.transform.SetParent(m_flavorBottle.transform.parent, false);
 			particle.GetComponent<Particle2DSystem>().sortingLayerName = "UI";
