@@ -144,7 +144,7 @@ public class Container : MonoBehaviour {
 		daObj.GetComponent<DynamicAsset> ().url = path;
 		ResManager.Instance.LoadAsset (new ResManager.Asset (path, ResManager.AssetType.Sprite, ResManager.AssetPath.StreamingAssets, false), (asset) => {
 			if (callback != null) {
-				callback((GameObject)daObj);
+				callback(daObj);
 			}
 		});
 		m_allChildList.Add (daObj);
@@ -266,9 +266,9 @@ public class Container : MonoBehaviour {
 		render.sortingOrder = 1;
 	}
 
-	public void AddFront(Texture2D body, string name = "front", Vector2 pos = default(Vector2)) {
+	public void AddFront(Texture2D texture, string name = "front", Vector2 pos = default(Vector2)) {
 		CheckExit (name);
-		GameObject obj = CreateObject (body);
+		GameObject obj = CreateObject (texture);
 		obj.name = name;
 		obj.transform.localPosition = new Vector3 (pos.x , pos.y ,0);
 		SpriteRenderer render = obj.GetComponent<SpriteRenderer> ();
@@ -276,9 +276,9 @@ public class Container : MonoBehaviour {
 	}
 
 
-	public void AddShadow(Texture2D body, Vector2 pos = default(Vector2)) {
+	public void AddShadow(Texture2D texture, Vector2 pos = default(Vector2)) {
 		CheckExit ("shadow");
-		GameObject obj = CreateObject (body);
+		GameObject obj = CreateObject (texture);
 		obj.name = "shadow";
 		obj.transform.localPosition = new Vector3 (pos.x, pos.y,0);
 		SpriteRenderer render = obj.GetComponent<SpriteRenderer> ();
@@ -351,15 +351,15 @@ public class Container : MonoBehaviour {
 
 	public void showShadow(bool show = true) {
 		CheckExit (name);
-		var childList = m_allChildList.Find (obj => obj.name.Equals ("shadow"));
-		if (childList != null)
-			childList.SetActive (show);
+		var shadow = m_allChildList.Find (obj => obj.name.Equals ("shadow"));
+		if (shadow != null)
+			shadow.SetActive (show);
 	}
 
 	#endregion Dynamic Food
 
-	public void AddFood(Texture2D body, Material mat = null, bool animate = false , float dt = 3, Vector2 pos = default(Vector2)) {
-		GameObject obj = CreateObject (body);
+	public void AddFood(Texture2D texture, Material mat = null, bool animate = false , float dt = 3, Vector2 pos = default(Vector2)) {
+		GameObject obj = CreateObject (texture);
 		setFood (obj, mat, animate, dt, pos);
 	}
 
@@ -492,9 +492,9 @@ public class Container : MonoBehaviour {
 		mySequence.Append(child.GetComponent<SpriteRenderer> ().DOFade (0, dt));
 		// clean
 		mySequence.AppendCallback (() => {
-			var foodMask2 = m_foodMask.GetComponent<SpriteMask2> ();
-			if (foodMask2.maskRenderer.Contains (child.GetComponent<SpriteRenderer> ())) {
-				foodMask2.maskRenderer.Remove (child.GetComponent<SpriteRenderer> ());
+			var foodMask = m_foodMask.GetComponent<SpriteMask2> ();
+			if (foodMask.maskRenderer.Contains (child.GetComponent<SpriteRenderer> ())) {
+				foodMask.maskRenderer.Remove (child.GetComponent<SpriteRenderer> ());
 			}
 			Destroy (child.gameObject);
 		});
@@ -514,9 +514,9 @@ public class Container : MonoBehaviour {
 		mySequence.Append(child.GetComponent<SpriteRenderer> ().DOFade (0, dt));
 		// clean
 		mySequence.AppendCallback (() => {
-			var foodMask2 = m_foodMask.GetComponent<SpriteMask2> ();
-			if (foodMask2.maskRenderer.Contains (child.GetComponent<SpriteRenderer> ())) {
-				foodMask2.maskRenderer.Remove (child.GetComponent<SpriteRenderer> ());
+			var foodMask = m_foodMask.GetComponent<SpriteMask2> ();
+			if (foodMask.maskRenderer.Contains (child.GetComponent<SpriteRenderer> ())) {
+				foodMask.maskRenderer.Remove (child.GetComponent<SpriteRenderer> ());
 			}
 			Destroy (child.gameObject);
 		});
