@@ -8,13 +8,13 @@ public class CandyBottleScrollViewController : DragItemScrollViewController {
 	public override void LoadItem(){
 		base.LoadItem();
 
-		DecorationUtil temp = DecorationConfig.Instance.Decorations[m_decType];
+		DecorationUtil deco = DecorationConfig.Instance.Decorations[m_decType];
 		for(int i = 0; i < m_itemsList.Count; i++)
 		{
 			CandyBottle bottle = m_itemsList[i].GetComponent<CandyBottle>();
 			if(bottle != null)
 			{
-				bottle.UpdateFlavor(i, m_pathPre + (temp.beginIndex+i) + m_pathSuf + ".png");
+				bottle.UpdateFlavor(i, m_pathPre + (deco.beginIndex+i) + m_pathSuf + ".png");
 			}
 		}
 	}
