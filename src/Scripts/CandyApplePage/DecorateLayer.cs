@@ -115,25 +115,25 @@ namespace CandyApplePage
         }
         void OnFirtTouchBegin(TouchEventArgs args)
         {
-            Vector3 pos59 = (Vector3)args.touchedPos;
+            Vector3 touchPos = args.touchedPos;
             if (!m_canTouchDec)
                 return;
-            string path = "decoration/" + m_curUtil.typePath + "/" + ((int)(m_curUtil.beginIndex + m_curIndex)) + ".png";
+            string path = "decoration/" + m_curUtil.typePath + "/" + (m_curUtil.beginIndex + m_curIndex) + ".png";
             Debug.Log("==========path===" + path);
-            GameObject temp = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
-            temp.GetComponent<DynamicAsset>().url = path;
-            if (ContainWorldPos(pos59))
+            GameObject decoration = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
+            decoration.GetComponent<DynamicAsset>().url = path;
+            if (ContainWorldPos(touchPos))
             {
                 m_gameUI.GetComponent<GameUIManager>().ShowButton("Btn_Next", true);
                 m_gameUI.GetComponent<GameUIManager>().ShowButton("Btn_Reset", true);
                 GuideManager.Instance.RemoveAllGuides();
-                temp.transform.SetParent(m_decorations.transform, false);
-                temp.GetComponent<SpriteRenderer>().sortingOrder = 10;
-                temp.GetComponent<SpriteRenderer>().sortingLayerName = "Make";
+                decoration.transform.SetParent(m_decorations.transform, false);
+                decoration.GetComponent<SpriteRenderer>().sortingOrder = 10;
+                decoration.GetComponent<SpriteRenderer>().sortingLayerName = "Make";
 
                 if (m_curUtil.typeName == "fruit")
                 {
-                    temp.transform.localScale = Vector3.one * 1.5f;
+                    decoration.transform.localScale = Vector3.one * 1.5f;
                 }
                 if (m_curUtil.typeName == "sprinkle")
                 {
@@ -142,41 +142,41 @@ namespace CandyApplePage
                     {
                         count = 2;
                     }
-                    temp.transform.localScale = Vector3.one * 1.5f;
+                    decoration.transform.localScale = Vector3.one * 1.5f;
                     for (int i = 0; i < count; i++)
                     {
-                        string path2 = "decoration/" + m_curUtil.typePath + "/" + ((int)(m_curUtil.beginIndex + m_curIndex)) + "_" + ((int)(i + 1)) + ".png";
-                        GameObject temp2 = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
-                        temp2.GetComponent<DynamicAsset>().url = path2;
-                        temp2.transform.SetParent(m_decorations.transform, false);
-                        temp2.transform.position = pos59 + new Vector3((i * 0.01f - UnityEngine.Random.value * 0.05f), -0.01f + UnityEngine.Random.value * 0.05f, 0);
-                        temp2.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -20 + (UnityEngine.Random.Range(1, 20) * 2)));
-                        temp2.GetComponent<SpriteRenderer>().sortingOrder = 10;
-                        temp2.transform.localScale = Vector3.one * 1.5f;
+                        string path2 = "decoration/" + m_curUtil.typePath + "/" + (m_curUtil.beginIndex + m_curIndex) + "_" + (i + 1) + ".png";
+                        GameObject extraPiece = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
+                        extraPiece.GetComponent<DynamicAsset>().url = path2;
+                        extraPiece.transform.SetParent(m_decorations.transform, false);
+                        extraPiece.transform.position = touchPos + new Vector3((i * 0.01f - UnityEngine.Random.value * 0.05f), -0.01f + UnityEngine.Random.value * 0.05f, 0);
+                        extraPiece.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -20 + (UnityEngine.Random.Range(1, 20) * 2)));
+                        extraPiece.GetComponent<SpriteRenderer>().sortingOrder = 10;
+                        extraPiece.transform.localScale = Vector3.one * 1.5f;
                     }
                     AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_shake_sprinkles);
                 }
                 else
                 {
-                    temp.GetComponent<SpriteRenderer>().sortingOrder = 12;
+                    decoration.GetComponent<SpriteRenderer>().sortingOrder = 12;
                     AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_click_button);
                 }
                 m_gameUI.GetComponent<GameUIManager>().ShowButton("Btn_Reset", true);
             }
             else
             {
-                temp.transform.SetParent(transform, false);
-                temp.GetComponent<SpriteRenderer>().sortingLayerName = "UI";
+                decoration.transform.SetParent(transform, false);
+                decoration.GetComponent<SpriteRenderer>().sortingLayerName = "UI";
                 Sequence sequence = DOTween.Sequence();
-                sequence.Append(temp.transform.DOLocalMove(pos59 + new Vector3(0, -15f, 0), 2f));
+                sequence.Append(decoration.transform.DOLocalMove(touchPos + new Vector3(0, -15f, 0), 2f));
                 sequence.AppendCallback(delegate ()
                 {
-                    Destroy(temp);
+                    Destroy(decoration);
                 });
 
             }
-            temp.transform.position = pos59;
-            temp.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -20 + (UnityEngine.Random.Range(1, 20) * 2)));
+            decoration.transform.position = touchPos;
+            decoration.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -20 + (UnityEngine.Random.Range(1, 20) * 2)));
         }
 
         void OnGameUIClick(GameObject go)
@@ -232,8 +232,8 @@ namespace CandyApplePage
                 m_gameUI.GetComponent<GameUIManager>().ShowButton("Btn_Eat", false);
                 m_gameUI.GetComponent<GameUIManager>().ShowButton("Btn_Serve", false);
                 GameDatas.Instance.m_serveFood = GameObject.Instantiate(m_stick);
-                GameObject platePre = Instantiate(m_plate);
-                platePre.transform.SetParent(GameDatas.Instance.m_serveFood.transform);
+                GameObject plateCopy = Instantiate(m_plate);
+                plateCopy.transform.SetParent(GameDatas.Instance.m_serveFood.transform);
                 GameDatas.Instance.m_serveFood.transform.parent = null;
                 GameDatas.Instance.m_serveFood.transform.position = Vector3.zero;
                 GameDatas.Instance.m_serveFood.transform.localScale = Vector3.one * 2;
@@ -328,9 +328,9 @@ namespace CandyApplePage
             {
                 return true;
             }
-            foreach (Transform con in go.transform)
+            foreach (Transform child in go.transform)
             {
-                if (Contain(con.gameObject, col))
+                if (Contain(child.gameObject, col))
                 {
                     return true;
                 }
