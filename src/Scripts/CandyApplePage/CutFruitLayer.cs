@@ -244,28 +244,28 @@ namespace CandyApplePage
                 }
                 for (int i = 0; i < pieceCount; i++)
                 {
-                    int isEven = 0;
+                    int variant = 0;
                     string fruitPath = "soltevan/Prefab/fruit";
                     if (m_group == 1)
                     {
                         fruitPath = "soltevan/Prefab/2fruit";
                         if (m_flavorIndex == 1)
                         {
-                            isEven = i % 2;
+                            variant = i % 2;
                         }
                     }
                     else if (m_group == 0)
                     {
                         if (m_flavorIndex == 4 || m_flavorIndex == 10)
                         {
-                            isEven = i % 2;
+                            variant = i % 2;
                         }
                     }
-                    Debug.Log(fruitPath + (m_flavorIndex + 1) + "_" + isEven);
-                    GameObject m_fruit = UnityEngine.Object.Instantiate(Resources.Load(fruitPath + (m_flavorIndex + 1) + "_" + isEven)) as GameObject;
-                    m_fruit.transform.SetParent(m_bowl.transform, false);
-                    m_fruit.transform.localPosition = new Vector3(0.5f + i * 0.05f, 2f + i * 0.05f);
-                    m_fruit.GetComponent<SpriteRenderer>().sortingOrder = 5;
+                    Debug.Log(fruitPath + (m_flavorIndex + 1) + "_" + variant);
+                    GameObject piece = UnityEngine.Object.Instantiate(Resources.Load(fruitPath + (m_flavorIndex + 1) + "_" + variant)) as GameObject;
+                    piece.transform.SetParent(m_bowl.transform, false);
+                    piece.transform.localPosition = new Vector3(0.5f + i * 0.05f, 2f + i * 0.05f);
+                    piece.GetComponent<SpriteRenderer>().sortingOrder = 5;
                 }
 
                 m_fruits.SetActive(false);
