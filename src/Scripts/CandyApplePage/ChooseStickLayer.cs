@@ -64,9 +64,9 @@ namespace CandyApplePage
 			m_moduleIndex = index;
 			if(m_module)
 			{
-				GameObject tmp = m_module;
+				GameObject oldModule = m_module;
 				m_module.transform.DOMoveX(m_module.transform.position.x + 15, 0.5f).OnComplete(() => {
-					Destroy(tmp);
+					Destroy(oldModule);
 				});
 			}
 
