@@ -167,8 +167,8 @@ namespace CandyApplePage
 			//===========================show======================
 			scrollVC.onFinishShow += () => {
 				string path = m_flavorScrollView.GetComponent<FlavorScrollViewController> ().m_pathPre + "bottle/color" + (m_guideBottleIndex + 1) + "-2";
-				GameObject m_bottle = scrollVC.GetItem (m_guideBottleIndex);
-				Vector3 inPos = m_bottle.transform.position;
+				GameObject guideBottle = scrollVC.GetItem (m_guideBottleIndex);
+				Vector3 inPos = guideBottle.transform.position;
 				Vector3 outPos = m_pot.transform.position + new Vector3(0,0.5f);
 				GuideManager.Instance.ShowGuideMove (path,inPos,outPos);
 			};
