@@ -31,7 +31,7 @@ namespace CandyApplePage
                 for (int i = 0; i < 3; i++)
                 {
                     Vector3 startPos = m_stickFood.GetComponent<SpriteDrag>().triggerPos.position;
-                    GameObject go = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject) as GameObject;
+                    GameObject go = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
                     go.name = "fruit" + i;
                     go.GetComponent<DynamicAsset>().url = "ccats/candyapple/fruit/stick/" + m_flavorIndex + "_" + i + ".png";
                     go.transform.SetParent(m_stickFood.transform, false);
@@ -45,12 +45,12 @@ namespace CandyApplePage
             else
             {
                 Vector3 startPos = m_stickFood.GetComponent<SpriteDrag>().triggerPos.position;
-                GameObject go = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject) as GameObject;
+                GameObject go = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
                 go.name = "fruit";
                 go.GetComponent<DynamicAsset>().url = "ccats/candyapple/fruit/stick/" + 0 + ".png";
                 go.transform.SetParent(m_stickFood.transform, false);
                 go.transform.position = startPos;
-                m_stick.GetComponent<SpriteRenderer>().material = GameObject.Instantiate(Resources.Load("ccats/Material/AppleStickMask") as Material) as Material;
+                m_stick.GetComponent<SpriteRenderer>().material = GameObject.Instantiate(Resources.Load("ccats/Material/AppleStickMask") as Material);
                 m_stickFood.transform.localEulerAngles = new Vector3(0, 0, 0);
                 m_stickFood.transform.localPosition = new Vector3(0, 1.1f, 0);
                 go.transform.localPosition = new Vector3(0, -0.68f, 0);
@@ -117,7 +117,7 @@ namespace CandyApplePage
                     }
                 }
 
-                GameObject go = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject) as GameObject;
+                GameObject go = GameObject.Instantiate(Resources.Load("ccats/Prefab/SpriteDynamic") as GameObject);
                 go.name = "fruit";
                 if (GameDatas.Instance.m_flavorType == 0)
                 {
