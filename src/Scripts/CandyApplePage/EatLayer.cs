@@ -58,7 +58,7 @@ namespace CandyApplePage
 
         void OnFirtTouchBegin(TouchEventArgs args)
         {
-            Vector3 touchPos = (Vector3)args.touchedPos;
+            Vector3 touchPos = args.touchedPos;
             Debug.Log("======DoEat====");
             AudioManager.Instance.PlayEatEffect(SoundConifgs.Sound_monster_eat, 1.5f);
 
@@ -82,7 +82,7 @@ namespace CandyApplePage
             }
             else
             {
-                bitParticle = GameObject.Instantiate(Resources.Load("ccats/Prefab/Bit") as GameObject) as GameObject;
+                bitParticle = GameObject.Instantiate(Resources.Load("ccats/Prefab/Bit") as GameObject);
                 bitParticle.name = "eat_particle";
                 bitParticle.transform.SetParent(transform, false);
             }
