@@ -40,7 +40,7 @@ namespace CandyApplePage
 			pour.onPouring = () => {
 				AudioManager.Instance.PlaySoundEffect (SoundConifgs.Sound_pouring_sauce);
 				m_pot.GetComponent<Container> ().PourFood (true,2.5f);
-				m_bottle.GetComponent<Container> ().AddFood ("soltevan/rockcandy/flavor/syrup/" + (m_flavorIndex + 1) + ".png", m_matBottle,true,3f,default(Vector2));
+				m_bottle.GetComponent<Container> ().AddFood ("soltevan/rockcandy/flavor/syrup/" + (m_flavorIndex + 1) + ".png", m_matBottle,true,3f,Vector2.zero);
 			};
 			pour.onPourFinish = () => {
 				AudioManager.Instance.PlaySoundEffect(SoundConifgs.Vo_sweet);
