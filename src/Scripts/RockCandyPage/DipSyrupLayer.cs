@@ -90,7 +90,7 @@ namespace RockCandyPage
             m_stick.GetComponent<DynamicAsset>().url = "soltevan/rockcandy/stick/stick" + (GameDatas.Instance.m_strawIndex +1)+ ".png";
 
             m_stickCandy2.GetComponent<DynamicAsset>().url = "soltevan/rockcandy/rock/" + (m_flavorIndex+1) + ".png";
-            m_matBottle = (Instantiate(Resources.Load("soltevan/Material/RockcandyBottleMask") as Material)) as Material;
+            m_matBottle = Instantiate(Resources.Load("soltevan/Material/RockcandyBottleMask") as Material);
             m_bottle.GetComponent<Container>().AddFood("soltevan/rockcandy/flavor/syrup/"+ (m_flavorIndex +1)+".png", m_matBottle, false, 3);
             AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_tool_slide, 0);
         }
@@ -106,8 +106,8 @@ namespace RockCandyPage
 
         public void OnDragBegin(SpriteDrag go)
         {
-            BaseObject tag = go.gameObject.GetComponent<BaseObject>();
-            if (tag.tag == (int)IngredientTag.eTool)
+            BaseObject baseObj = go.gameObject.GetComponent<BaseObject>();
+            if (baseObj.tag == (int)IngredientTag.eTool)
             {
                 go.GetComponent<SortLayerManager>().SetSortLayer("Default");
             }
@@ -120,18 +120,18 @@ namespace RockCandyPage
 
 	    public void OnDragEnd(SpriteDrag go)
         {
-            BaseObject tag = go.gameObject.GetComponent<BaseObject>();
-            if (tag.tag == (int)IngredientTag.eTool)
+            BaseObject baseObj = go.gameObject.GetComponent<BaseObject>();
+            if (baseObj.tag == (int)IngredientTag.eTool)
             {
                 m_toolParticle.GetComponent<Particle2DSystem>().Stop(false);
             
             }else{
-                Sequence us = DOTween.Sequence();
-                us.AppendCallback(() =>
+                Sequence seq = DOTween.Sequence();
+                seq.AppendCallback(() =>
                 {
                     go.GetComponent<SortLayerManager>().SetSortLayer("Default");
                 });
-                us.PrependInterval(go.backDuring);
+                seq.PrependInterval(go.backDuring);
 
             }
           
@@ -140,32 +140,32 @@ namespace RockCandyPage
         private void OnDragActionTrigger(SpriteDrag dragSprite, CollisionSpriteTool tool)
         {
             GuideManager.Instance.RemoveAllGuides();
-            BaseObject tag = dragSprite.gameObject.GetComponent<BaseObject>();
-            if (tag.tag == (int)IngredientTag.eStick)
+            BaseObject baseObj = dragSprite.gameObject.GetComponent<BaseObject>();
+            if (baseObj.tag == (int)IngredientTag.eStick)
             {
-				Sequence us = DOTween.Sequence();
-                us.Append(dragSprite.transform.DOLocalRotate(new Vector3(0, 0, 180), 0.5f));
-                us.Join(dragSprite.transform.DOMove(new Vector3(0, 1, 0), 0.5f));
-                us.AppendCallback(() =>
+				Sequence seq = DOTween.Sequence();
+                seq.Append(dragSprite.transform.DOLocalRotate(new Vector3(0, 0, 180), 0.5f));
+                seq.Join(dragSprite.transform.DOMove(new Vector3(0, 1, 0), 0.5f));
+                seq.AppendCallback(() =>
                 {
                     dragSprite.gameObject.GetComponent<SortLayerManager>().SetSortLayer("Default");
                 });
-                us.Append(dragSprite.transform.DOMove(m_bottle.transform.position + new Vector3(0, 1, 0), 0.5f));
+                seq.Append(dragSprite.transform.DOMove(m_bottle.transform.position + new Vector3(0, 1, 0), 0.5f));
 
-                us.AppendCallback(() =>
+                seq.AppendCallback(() =>
                 {
                     m_clamp.SetActive(true);
                 });
 
 
             }
-            else if (tag.tag == (int)IngredientTag.eClamp)
+            else if (baseObj.tag == (int)IngredientTag.eClamp)
             {
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_single_click,0.3f);
-                Sequence us = DOTween.Sequence();
-                us.Append(dragSprite.transform.DOLocalRotate(new Vector3(0, 0, 360), 0.5f, RotateMode.FastBeyond360));
-                us.Join(dragSprite.transform.DOMove(m_bottle.transform.position + new Vector3(0, 1.3f, 0), 0.5f));
-                us.AppendCallback(() =>
+                Sequence seq = DOTween.Sequence();
+                seq.Append(dragSprite.transform.DOLocalRotate(new Vector3(0, 0, 360), 0.5f, RotateMode.FastBeyond360));
+                seq.Join(dragSprite.transform.DOMove(m_bottle.transform.position + new Vector3(0, 1.3f, 0), 0.5f));
+                seq.AppendCallback(() =>
                 {
                     dragSprite.gameObject.GetComponent<SortLayerManager>().SetSortLayer("Default");
                     m_sandClock.SetActive(true);
@@ -177,11 +177,11 @@ namespace RockCandyPage
         public void OnToolHoverCollision(Collider2D col, SpriteDrag drag)
         {
             if (hited) return;
-            BaseObject tag = drag.gameObject.GetComponent<BaseObject>();
-            if (tag.tag == (int)IngredientTag.eTool)
+            BaseObject baseObj = drag.gameObject.GetComponent<BaseObject>();
+            if (baseObj.tag == (int)IngredientTag.eTool)
             {
-              if(tag.flag == 0) {
-                   tag.flag = 1;
+              if(baseObj.flag == 0) {
+                   baseObj.flag = 1;
                    drag.gameObject.GetComponent<SortLayerManager>().SetSortLayer("Default");
                    GuideManager.Instance.RemoveAllGuides();
                    AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_ice_hit);
@@ -196,7 +196,7 @@ namespace RockCandyPage
                    
                    if(m_moveCount == 1)
                    {
-                      GameObject go =  m_bottle.GetComponent<Container>().AddFood("soltevan/rockcandy/flavor/rock/" + (m_flavorIndex + 1) + "_0.png", m_matBottle,true,0.3f, default(Vector2));
+                      GameObject go =  m_bottle.GetComponent<Container>().AddFood("soltevan/rockcandy/flavor/rock/" + (m_flavorIndex + 1) + "_0.png", m_matBottle,true,0.3f, Vector2.zero);
                        go.transform.DOLocalMoveY(-0.8f,0.5f).OnComplete(()=>{
                            GameObject.Destroy(go);
                        });
@@ -206,7 +206,7 @@ namespace RockCandyPage
 
                    }
                    else{
-                      GameObject go =  m_bottle.GetComponent<Container>().AddFood("soltevan/rockcandy/flavor/rock/" + (m_flavorIndex + 1) + "_0.png", m_matBottle,true,0.3f, default(Vector2));
+                      GameObject go =  m_bottle.GetComponent<Container>().AddFood("soltevan/rockcandy/flavor/rock/" + (m_flavorIndex + 1) + "_0.png", m_matBottle,true,0.3f, Vector2.zero);
                        go.transform.DOLocalMoveY(-1,0.5f).OnComplete(()=>{
                            GameObject.Destroy(go);
                        });
@@ -217,17 +217,17 @@ namespace RockCandyPage
                            m_toolParticle.GetComponent<Particle2DSystem>().Stop(false);
                            drag.gameObject.GetComponent<UIEffect>().disAppear(true);
                            AudioManager.Instance.PlaySoundEffect(SoundConifgs.Vo_cant_wait_try2, 0.5f);
-                           Sequence us = DOTween.Sequence();
-                           us.Append(m_stick.transform.DOMove(new Vector3(0,1,0),0.5f));
-                           us.AppendCallback(() =>
+                           Sequence seq = DOTween.Sequence();
+                           seq.Append(m_stick.transform.DOMove(new Vector3(0,1,0),0.5f));
+                           seq.AppendCallback(() =>
                            {
                                m_stick.GetComponent<SortLayerManager>().SetSortLayer("Tool");
                                m_sandClock.SetActive(true);
                            });
-                           us.Append(m_stick.transform.DOLocalRotate(Vector3.zero,0.5f));
-                           us.Join(m_stick.transform.DOMove(new Vector3(0,-1,0),0.5f));
-                           us.Join(m_stick.transform.DOScale(Vector3.one,0.5f));
-                           us.AppendCallback(() =>
+                           seq.Append(m_stick.transform.DOLocalRotate(Vector3.zero,0.5f));
+                           seq.Join(m_stick.transform.DOMove(new Vector3(0,-1,0),0.5f));
+                           seq.Join(m_stick.transform.DOScale(Vector3.one,0.5f));
+                           seq.AppendCallback(() =>
                            {
                                m_bottle.GetComponent<UIEffect>().disAppear(true);
                                OnNextStep(2.0f);
@@ -246,11 +246,11 @@ namespace RockCandyPage
         public void OnToolHoverOutCollision(Collider2D col, SpriteDrag drag)
         {
              AudioManager.Instance.StopMusicByPath(SoundConifgs.Sound_liquid_mix);
-            BaseObject tag = drag.gameObject.GetComponent<BaseObject>();
-            if (tag.tag == (int)IngredientTag.eTool)
+            BaseObject baseObj = drag.gameObject.GetComponent<BaseObject>();
+            if (baseObj.tag == (int)IngredientTag.eTool)
             {
-                if(tag.flag == 1) {
-                     tag.flag = 0;
+                if(baseObj.flag == 1) {
+                     baseObj.flag = 0;
                     drag.gameObject.GetComponent<SortLayerManager>().SetSortLayer("Tool");
                     m_toolParticle.GetComponent<Particle2DSystem>().Stop(false);
                     hited = false;
