@@ -73,8 +73,8 @@ namespace RockCandyPage
             }
 
             Camera cam = Camera.main;
-            Vector3 pos2 = cam.WorldToScreenPoint(pos);
-            m_foodRender.ClickDraw(pos2, null, null, 1 / m_foodRender.transform.localScale.x * 0.65f);
+            Vector3 screenPos = cam.WorldToScreenPoint(pos);
+            m_foodRender.ClickDraw(screenPos, null, null, 1 / m_foodRender.transform.localScale.x * 0.65f);
             
             GameObject drop = GameObject.Instantiate(m_drop);
             drop.GetComponent<DynamicAsset>().url = "soltevan/rockcandy/flavor/rock/" + (GameDatas.Instance.m_flavorIndex + 1) + ".png";
@@ -104,9 +104,9 @@ namespace RockCandyPage
             m_eatCount++;
             if ((TouchManager.Instance.TouchTimeDelt > 0.8f) || (m_eatCount % 6 == 0))
             {
-                float scale = m_capture.CaculateTransparentPercent(gameObject.name) * 100;
-                Debug.Log("========percent====="+scale);
-                if (scale <= 60)
+                float percent = m_capture.CaculateTransparentPercent(gameObject.name) * 100;
+                Debug.Log("========percent====="+percent);
+                if (percent <= 60)
                 {
                     m_eatCount = 0;
                     m_gameUI.GetComponent<GameUIManager>().ShowButton("Btn_Next", true);
