@@ -163,8 +163,8 @@ public class CutFruitLayer : BaseLayer
                m_fruits.SetActive(false);
                for (int i = 0; i < 5; i++)
                {
-                   GameObject vipSaucer = m_plate.GetComponent<Container>().AddFood("ccats/candyapple/fruit/cut/3.png", null, false, 0, new Vector2(0.7f - UnityEngine.Random.value * 1.3f, 0.5f - UnityEngine.Random.value * 0.6f));
-                   vipSaucer.transform.DOLocalRotate(new Vector3(0, 0, -20 + 40 * UnityEngine.Random.value), 0.3f);
+                   GameObject piece = m_plate.GetComponent<Container>().AddFood("ccats/candyapple/fruit/cut/3.png", null, false, 0, new Vector2(0.7f - UnityEngine.Random.value * 1.3f, 0.5f - UnityEngine.Random.value * 0.6f));
+                   piece.transform.DOLocalRotate(new Vector3(0, 0, -20 + 40 * UnityEngine.Random.value), 0.3f);
                }
            }
         });
