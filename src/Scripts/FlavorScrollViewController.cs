@@ -78,17 +78,17 @@ public class FlavorScrollViewController : DragItemScrollViewController
         for (int i = 0; i < count; i++)
         {
             Vector2 pos = new Vector2();
-            int num = index + i;
+            int itemIndex = index + i;
             if (gameObject.GetComponent<ScrollRect>().horizontal)
             {
-                pos = new Vector2(m_spacing.x + (m_cellSize.x + m_spacing.x) * (num + 1) + space * (i + 0.5f), -m_spacing.y - m_cellSize.y / 2);
+                pos = new Vector2(m_spacing.x + (m_cellSize.x + m_spacing.x) * (itemIndex + 1) + space * (i + 0.5f), -m_spacing.y - m_cellSize.y / 2);
             }
             else
             {
-                pos = new Vector2(-m_spacing.x - m_cellSize.x / 2, m_spacing.y + m_cellSize.y * (num + 1));
+                pos = new Vector2(-m_spacing.x - m_cellSize.x / 2, m_spacing.y + m_cellSize.y * (itemIndex + 1));
             }
 
-            GameObject go = GameObject.Instantiate(prefab) as GameObject;
+            GameObject go = GameObject.Instantiate(prefab);
             go.name = "Image" + i;
             m_itemsList.Add(go);
             go.transform.SetParent(m_content.transform, false);
@@ -113,9 +113,9 @@ public class FlavorScrollViewController : DragItemScrollViewController
             DynamicAsset d_asset = go.GetComponent<DynamicAsset>();
             d_asset.url = path;
 
-            Bottle panel = go.GetComponent<Bottle>();
-            panel.UpdateFlavor(i, path, path2);
-            panel.flag = flag;
+            Bottle bottle = go.GetComponent<Bottle>();
+            bottle.UpdateFlavor(i, path, path2);
+            bottle.flag = flag;
 
             var drag = go.GetComponent<UGUIDrag>();
             drag.releaseAutoBack = true;
